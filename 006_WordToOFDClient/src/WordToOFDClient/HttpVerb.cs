@@ -1,0 +1,12 @@
+namespace WordToOFDClient
+{
+    /// <summary>
+    /// Member order fixes the underlying values 0, 1, 2; reordering changes stored integers.
+    /// </summary>
+    public enum HttpVerb
+    {
+        GET,
+        POST,
+        HEAD
+    }
+}
