@@ -250,7 +250,7 @@ namespace WordToOFDClient
                 string api = url + "ConvertWord";
                 // The whole JSON request is sent Base64-encoded as UTF-8.
                 string data1 = StringToBase64String(sContent);
-                string result = HttpClient.GetHttp(api, data1, "text/html;charset=UTF-8");
+                string result = USBListener.HttpUtil.GetHttp(api, data1, "text/html;charset=UTF-8");
                 if (string.IsNullOrEmpty(result)) throw new LocalException(-5001, "无法从签章服务获取数据");
                 JObject obj = ConvertUtil.GetJObjectFromJson(result);
                 // A missing filePath becomes an empty string, which decodes to an empty result.

@@ -1,0 +1,17 @@
+// Stand-in for the local TrustReader signing service: runs the stand-in server until stopped.
+using System;
+using System.Threading;
+
+namespace TrustReaderService
+{
+    internal static class Program
+    {
+        private static void Main(string[] args)
+        {
+            var server = new TrustReaderServer();
+            server.Start();
+            Console.WriteLine("TrustReader stand-in listening on http://localhost:53618/");
+            Thread.Sleep(Timeout.Infinite);
+        }
+    }
+}
