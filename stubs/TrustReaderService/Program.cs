@@ -10,7 +10,7 @@ namespace TrustReaderService
         {
             var server = new TrustReaderServer();
             server.Start();
-            Console.WriteLine("TrustReader stand-in listening on http://localhost:53618/");
+            Console.WriteLine("TrustReader stand-in listening on http://localhost:53618/ and http://127.0.0.1:55661/ (keys: " + server.KeyDir + ")");
             Thread.Sleep(Timeout.Infinite);
         }
     }
