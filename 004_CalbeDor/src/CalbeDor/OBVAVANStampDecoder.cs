@@ -6,6 +6,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.X509;
+using EStamper.Token;
 using X509Certificate = Org.BouncyCastle.X509.X509Certificate;
 
 namespace CalbeDor
@@ -152,7 +153,7 @@ namespace CalbeDor
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private static bool IsBase64String(string str)
+		internal static bool IsBase64String(string str)
 		{
 			if (string.IsNullOrEmpty(str))
 			{
@@ -172,12 +173,9 @@ namespace CalbeDor
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void Decode_ASN1(byte[] data)
 		{
-			Asn1StampDecoder asn1StampDecoder = new Asn1StampDecoder();
-			OBVAVANStamp stamp = asn1StampDecoder.ReadAsn1Stamp(data);
-			if (stamp != null)
-			{
-				_stampList.Add(stamp);
-			}
+			WeltaNoStampDecoder asn1StampDecoder = new WeltaNoStampDecoder();
+			asn1StampDecoder.Read(data);
+			_stampList.AddRange(asn1StampDecoder.GetStampList());
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -241,12 +239,12 @@ namespace CalbeDor
 				stringBuilder.Append("最终用户证书：");
 				stringBuilder.Append(userCertBase64);
 				stringBuilder.Append("\r\n");
-				DerUtcTime createTime = (DerUtcTime)property[3];
+				Asn1UtcTime createTime = (Asn1UtcTime)property[3];
 				DateTime createDate = createTime.ToDateTime();
 				stringBuilder.Append("印章制作时间：");
 				stringBuilder.Append(createTime.ToString());
 				stringBuilder.Append("\r\n");
-				DerUtcTime validStartTime = (DerUtcTime)property[4];
+				Asn1UtcTime validStartTime = (Asn1UtcTime)property[4];
 				DateTime startDate = validStartTime.ToDateTime().ToLocalTime();
 				if (startDate.Year < 1990)
 				{
@@ -255,7 +253,7 @@ namespace CalbeDor
 				stringBuilder.Append("印章有效起始时间：");
 				stringBuilder.Append(validStartTime.ToString());
 				stringBuilder.Append("\r\n");
-				DerUtcTime validEndTime = (DerUtcTime)property[5];
+				Asn1UtcTime validEndTime = (Asn1UtcTime)property[5];
 				DateTime endDate = validEndTime.ToDateTime().ToLocalTime();
 				if (endDate.Year < 1990)
 				{
@@ -351,11 +349,11 @@ namespace CalbeDor
 				byte[] userCertBytes = userCertOctets.GetOctets();
 				X509Certificate userBcCert = CreateSignCert(userCertBytes);
 				X509Certificate2 userCert = new X509Certificate2(userBcCert.GetEncoded());
-				DerGeneralizedTime createTime = (DerGeneralizedTime)property[4];
+				Asn1GeneralizedTime createTime = (Asn1GeneralizedTime)property[4];
 				DateTime createDate = createTime.ToDateTime();
-				DerGeneralizedTime validStartTime = (DerGeneralizedTime)property[5];
+				Asn1GeneralizedTime validStartTime = (Asn1GeneralizedTime)property[5];
 				DateTime startDate = validStartTime.ToDateTime().ToLocalTime();
-				DerGeneralizedTime validEndTime = (DerGeneralizedTime)property[6];
+				Asn1GeneralizedTime validEndTime = (Asn1GeneralizedTime)property[6];
 				DateTime endDate = validEndTime.ToDateTime().ToLocalTime();
 				Asn1Sequence picture = sealInfo[3] as Asn1Sequence;
 				DerIA5String pictureTypeString = (DerIA5String)picture[0];

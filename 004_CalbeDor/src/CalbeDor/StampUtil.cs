@@ -8,10 +8,11 @@ using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
 using System.Text.RegularExpressions;
+using EStamper.Token;
 
 namespace CalbeDor
 {
-    class StampUtil
+    public class StampUtil
     {
         private static List<OBVAVANStamp> _LocalStampList;
         private static List<OBVAVANStamp> _CloudStampList;
@@ -313,7 +314,7 @@ namespace CalbeDor
 
                     if (_LocalStampList != null)
                         _LocalStampList.Clear();
-                    GGStampDecoder ggDecoder = new GGStampDecoder();
+                    WeltaNoStampDecoder ggDecoder = new WeltaNoStampDecoder();
                     ggDecoder.Read(data);
                     _LocalStampList = ggDecoder.GetStampList();
                     if (_LocalStampList.Count > 0)
@@ -472,7 +473,7 @@ namespace CalbeDor
             string ret = string.Empty;
             string value = string.Empty;
             string licenseId = "TSA";
-            string requestXml = "<tsa_service>";
+            string requestXml = "<tsa_service><servicetype>[servicetype]</servicetype><trustid>[trustid]</trustid></tsa_service>";
             requestXml = requestXml.Replace("[servicetype]", licenseId);
             requestXml = requestXml.Replace("[trustid]", trustId);
             try
@@ -522,7 +523,8 @@ namespace CalbeDor
 
             string documentHash = "";
             string userName = "TSA";
-            string requestXml = "<tsa_service>";
+            string requestXml = "<tsa_service><servicetype>[servicetype]</servicetype><servicetoken>[servicetoken]</servicetoken>"
+                + "<trustid>[trustid]</trustid><documentHash>[documentHash]</documentHash></tsa_service>";
             requestXml = requestXml.Replace("[servicetype]", userName);
             requestXml = requestXml.Replace("[servicetoken]", serviceToken);
             requestXml = requestXml.Replace("[trustid]", trustId);
@@ -602,6 +604,7 @@ namespace CalbeDor
                 {
                     stamp = _LocalStampList[0];
                     stamp.MuType = 0;
+                    _fileStamp = stamp;
                 }
             }
             catch

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Runtime.CompilerServices;
 using Org.BouncyCastle.Asn1;
+using EStamper.Token;
 
 namespace CalbeDor
 {
