@@ -1,0 +1,36 @@
+using System;
+
+namespace QUANETIX.UI
+{
+    /// <summary>
+    /// Colour theme of a form or control. Custom keeps the colours set on it, and every 001 form
+    /// and control is Custom; the message dialogs take the others by name.
+    /// </summary>
+    public enum UIStyle
+    {
+        Custom,
+        Blue,
+        Red,
+        Gray,
+        Info,
+        Warn
+    }
+
+    /// <summary>Colour scheme of a menu; Custom keeps the colours set on it.</summary>
+    public enum UIMenuStyle
+    {
+        Custom
+    }
+
+    /// <summary>Corners drawn rounded; None draws square corners, as plain Windows Forms does.</summary>
+    [Flags]
+    public enum UICornerRadiusSides
+    {
+        None = 0
+    }
+}
+
+// Named by a using in ExpandablePanel/EventTypeEnum.cs; 001 uses no type from it.
+namespace QUANETIX.UI.MainFrame
+{
+}
