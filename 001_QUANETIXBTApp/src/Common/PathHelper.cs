@@ -1,0 +1,12 @@
+using System.IO;
+
+namespace QUANETIX.BT.Common
+{
+    public static class PathHelper
+    {
+        public static string AppDir => Const.AppDir;
+
+        /// <summary>The program's scratch folder (made on first use); each opened project is unpacked into a folder of its own here.</summary>
+        public static string AppTemporaryDir => Directory.CreateDirectory(Path.Combine(AppDir, "Temp")).FullName;
+    }
+}

@@ -1,0 +1,8 @@
+namespace QUANETIX.BT.Framework
+{
+    /// <summary>The kinds of sign-in.</summary>
+    public enum AuthTpyeEnum
+    {
+        None
+    }
+}
