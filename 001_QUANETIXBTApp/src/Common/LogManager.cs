@@ -7,7 +7,7 @@ namespace QUANETIX.BT.Common
     /// <summary>
     /// The program's log. Info, Warn and Error join their parts into one dated line and hand it to
     /// LogFile; SaveLog, hooked to LogFile.LogInfoEvent at start, appends each line to log.txt in
-    /// the program's folder.
+    /// the program's folder; a line that cannot be written is dropped rather than stopping the program.
     /// </summary>
     public class LogManager
     {
@@ -28,8 +28,17 @@ namespace QUANETIX.BT.Common
 
         public static void SaveLog(string line)
         {
-            lock (FileLock)
-                File.AppendAllText(Path.Combine(PathHelper.AppDir, "log.txt"), line + Environment.NewLine);
+            try
+            {
+                lock (FileLock)
+                    File.AppendAllText(Path.Combine(PathHelper.AppDir, "log.txt"), line + Environment.NewLine);
+            }
+            catch (IOException)
+            {
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
         }
     }
 }
