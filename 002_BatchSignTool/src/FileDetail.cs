@@ -51,7 +51,7 @@ namespace BatchSignTool
             PdfReader reader = null;
             try
             {
-                reader = new PdfReader(this.filePath, null, true);
+                reader = new PdfReader(this.filePath);
                 this.filePage = reader.NumberOfPages;
 
                 // Rotation-aware size; used as the fallback when the page reports no crop box.
@@ -140,7 +140,7 @@ namespace BatchSignTool
                 {
 
 
-                    reader = new iTextSharp.text.pdf.PdfReader(file, null, true);
+                    reader = new iTextSharp.text.pdf.PdfReader(file);
                     int totalPage = reader.NumberOfPages;
                     // Pages past the end are clamped to the last page. A value of 0 or below is
                     // not clamped here; that throws or fails inside the reader and ends in the
