@@ -27,6 +27,16 @@ namespace QUANETIX.BT.App
             InitializeComponent();
         }
 
+        /// <summary>The project file of the card opened last (the open project's file).</summary>
+        public static string OpeningPath { get; private set; }
+
+        /// <summary>Opens the card's project, as a click on its name does.</summary>
+        public void Open()
+        {
+            OpeningPath = Path;
+            OpenProjectEvent?.Invoke(this, EventArgs.Empty);
+        }
+
         public string Number
         {
             get => lblNumber.Text;
@@ -68,7 +78,7 @@ namespace QUANETIX.BT.App
             lblZbr = new UILabel { Location = new Point(60, 28), AutoSize = true, ForeColor = Color.DimGray, Font = new Font("微软雅黑", 9F) };
             lblPath = new UILabel { Location = new Point(300, 28), AutoSize = true, ForeColor = Color.DimGray, Font = new Font("微软雅黑", 9F) };
             btnDelete = new UIButton { Text = "删除", Location = new Point(660, 10), Size = new Size(70, 30), Anchor = AnchorStyles.Top | AnchorStyles.Right, Cursor = Cursors.Hand, RectColor = Color.Silver };
-            uiLinkLabelProjectName.LinkClicked += (sender, e) => OpenProjectEvent?.Invoke(this, e);
+            uiLinkLabelProjectName.LinkClicked += (sender, e) => Open();
             btnDelete.Click += (sender, e) => DeleteEvent?.Invoke(this, e);
             BackColor = Color.White;
             Size = new Size(750, 50);

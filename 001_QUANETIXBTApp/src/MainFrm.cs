@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using QUANETIX.BT.App.forms;
 using QUANETIX.BT.Common;
@@ -11,8 +12,9 @@ using QUANETIX.UI;
 namespace QUANETIX.BT.App
 {
     /// <summary>
-    /// The main window: a bar with the About button over the recent-projects page (HistoryFrm),
-    /// whose records it keeps in History.xml in the program's folder.
+    /// The main window: a bar (open a project file, the open project's name, About) over the
+    /// recent-projects page (HistoryFrm), whose records it keeps in History.xml in the program's
+    /// folder. The open project is packed back into its file by timerBackup and on closing.
     /// </summary>
     public class MainFrm : UIForm
     {
@@ -21,24 +23,114 @@ namespace QUANETIX.BT.App
         /// <summary>The multi-stage dialog the wizard shows after signing.</summary>
         public Form _stageForm;
         private UIPanel barPanel;
+        private UIButton btnOpen;
         private UIButton btnAbout;
+        private UILabel lblProject;
         private IContainer components;
         private readonly string _historyFileName = Path.Combine(PathHelper.AppDir, "History.xml");
+        private readonly History _history;
+        private HistoryFrm _historyFrm;
+        private string _projectFile;
 
         public MainFrm()
         {
             InitializeComponent();
             RectColor = StyleHelper.FormTitleColor;
-            var history = XmlHelper.DeserializeByPath<History>(_historyFileName) ?? new History();
-            var historyFrm = new HistoryFrm(this, history, _historyFileName) { Dock = DockStyle.Fill };
-            Controls.Add(historyFrm);
-            historyFrm.BringToFront();
-            historyFrm.Show();
+            _history = XmlHelper.DeserializeByPath<History>(_historyFileName) ?? new History();
+            ShowHistory();
         }
 
-        /// <summary>Loads the project unpacked in folder (the next issue's work).</summary>
+        /// <summary>The open project (null before one is opened).</summary>
+        public ConfData ConfData { get; private set; }
+
+        private void ShowHistory()
+        {
+            if (_historyFrm != null)
+            {
+                Controls.Remove(_historyFrm);
+                _historyFrm.Dispose();
+            }
+            _historyFrm = new HistoryFrm(this, _history, _historyFileName) { Dock = DockStyle.Fill };
+            Controls.Add(_historyFrm);
+            _historyFrm.BringToFront();
+            _historyFrm.Show();
+        }
+
+        private void btnOpen_Click(object sender, EventArgs e)
+        {
+            using (var dialog = new OpenFileDialog { Title = "打开项目文件" })
+                if (dialog.ShowDialog(this) == DialogResult.OK)
+                    OpenProjectFile(dialog.FileName);
+        }
+
+        /// <summary>
+        /// Records the project file in the recent projects (its name and tenderer from its
+        /// configuration, its path, now) and opens it as its card opens it.
+        /// </summary>
+        public void OpenProjectFile(string path)
+        {
+            path = Path.GetFullPath(path);
+            string folder = Path.Combine(PathHelper.AppTemporaryDir, Guid.NewGuid().ToString());
+            Configuration configuration = null;
+            if (SevZipHelper.Un7Z(path, folder))
+            {
+                string stage = File.Exists(Path.Combine(folder, "StageInfo.xml")) ? "Configuration1.xml" : "Configuration.xml";
+                configuration = XmlHelper.DeserializeByPath<Configuration>(Path.Combine(folder, stage));
+            }
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+            if (configuration == null)
+            {
+                UIMessageDialog.ShowErrorDialog(this, "文件解析失败!", UIStyle.Red);
+                return;
+            }
+            var zb = configuration.Summarys?.SummaryTitleList.Find(t => t.Token == "zb")?.SummaryItemList.FirstOrDefault()?.SummaryItemList;
+            _history.Nodes.RemoveAll(n => n.Path == path);
+            _history.Nodes.Add(new HistoryNode
+            {
+                ProjectName = zb?.Find(i => i.Token == "ZB_PRJ_XMMC")?.Value ?? Path.GetFileNameWithoutExtension(path),
+                zbr = zb?.Find(i => i.Token == "ZB_PRJ_ZBR")?.Value,
+                Path = path,
+                ModifyTime = DateTime.Now
+            });
+            XmlHelper.SerializerFile(_history, _historyFileName);
+            ShowHistory();
+            _historyFrm.Controls.OfType<HistoryControl>().FirstOrDefault(c => c.Path == path)?.Open();
+        }
+
+        /// <summary>
+        /// Loads the project unpacked in folder (from the project file of the card opened,
+        /// fileName its name): the configuration, the 评标办法 outline and the project's state in
+        /// GlobalHelper. The project open until then is packed back into its file first.
+        /// </summary>
         public void OpenProject(string folder, string fileName)
         {
+            SaveProject();
+            Configuration configuration = GlobalHelper.LoadProject(folder, fileName);
+            string pbbf = configuration?.Attachments?.AttachmentList.Find(a => a.Token == "评标办法")?.Value;
+            var confData = new ConfData
+            {
+                FilePath = folder,
+                Configuration = configuration,
+                ConfigurationFilePath = Path.Combine(folder, GlobalHelper.ConfigurationFileName),
+                PbbfFilePath = string.IsNullOrWhiteSpace(pbbf) ? null : Path.Combine(folder, pbbf)
+            };
+            confData.PbbfEntity = confData.PbbfFilePath == null ? null : XmlHelper.DeserializeByPath<FileDirectorys>(confData.PbbfFilePath);
+            ConfData = confData;
+            _projectFile = HistoryControl.OpeningPath;
+            lblProject.Text = "当前项目：" + (GlobalHelper.GetZbValueByToken("ZB_PRJ_XMMC") ?? fileName);
+            timerBackup.Start();
+        }
+
+        /// <summary>Writes the open project's configuration and packs its folder back into its project file.</summary>
+        private void SaveProject()
+        {
+            if (ConfData == null || string.IsNullOrEmpty(_projectFile) || !Directory.Exists(ConfData.FilePath))
+                return;
+            if (ConfData.Configuration != null)
+                XmlHelper.SerializerFile(ConfData.Configuration, ConfData.ConfigurationFilePath);
+            if (!SevZipHelper.Zip7zFiles(Directory.GetFileSystemEntries(ConfData.FilePath).ToList(), _projectFile))
+                LogManager.Instance.Error("项目备份失败", _projectFile);
         }
 
         private void btnAbout_Click(object sender, EventArgs e)
@@ -57,10 +149,16 @@ namespace QUANETIX.BT.App
         private void InitializeComponent()
         {
             components = new Container();
-            timerBackup = new Timer(components);
+            timerBackup = new Timer(components) { Interval = 5 * 60 * 1000 };
+            timerBackup.Tick += (sender, e) => SaveProject();
             barPanel = new UIPanel { Dock = DockStyle.Top, Height = 45, Padding = new Padding(0, 0, 0, 1), FillColor = Color.White, RectColor = Color.Gainsboro, RectSides = ToolStripStatusLabelBorderSides.Bottom };
+            btnOpen = new UIButton { Text = "打开项目", Dock = DockStyle.Left, Width = 110, Cursor = Cursors.Hand, RectColor = Color.Transparent, Font = new Font("微软雅黑", 11F) };
+            btnOpen.Click += btnOpen_Click;
+            lblProject = new UILabel { Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleLeft, Font = new Font("微软雅黑", 11F) };
             btnAbout = new UIButton { Text = "关于", Dock = DockStyle.Right, Width = 90, Cursor = Cursors.Hand, RectColor = Color.Transparent, Font = new Font("微软雅黑", 11F) };
             btnAbout.Click += btnAbout_Click;
+            barPanel.Controls.Add(lblProject);
+            barPanel.Controls.Add(btnOpen);
             barPanel.Controls.Add(btnAbout);
             Controls.Add(barPanel);
             ClientSize = new Size(1000, 650);
@@ -68,6 +166,7 @@ namespace QUANETIX.BT.App
             Name = "MainFrm";
             ShowDragStretch = true;
             Text = "星河e采投标文件制作软件";
+            FormClosing += (sender, e) => SaveProject();
         }
     }
 }

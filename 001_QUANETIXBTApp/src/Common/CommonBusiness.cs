@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.IO;
 using System.Net;
 using QUANETIX.UI;
@@ -19,7 +18,7 @@ namespace QUANETIX.BT.Common
             bool newer = false;
             try
             {
-                string url = ConfigurationManager.OpenExeConfiguration(typeof(CommonBusiness).Assembly.Location).AppSettings.Settings["UpdateUrl"]?.Value;
+                string url = Util.GetAppSettingsValueByKey("UpdateUrl");
                 var request = WebRequest.Create(url);
                 request.Timeout = 3000;
                 using (var response = request.GetResponse())

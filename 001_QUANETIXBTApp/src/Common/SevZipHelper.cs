@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
+using System.Linq;
 
 namespace QUANETIX.BT.Common
 {
@@ -9,6 +13,24 @@ namespace QUANETIX.BT.Common
         public static bool Un7Z(string archivePath, string outDir, string password = "")
         {
             return Run($"x -y -p\"{password}\" -o\"{outDir}\" \"{archivePath}\"");
+        }
+
+        /// <summary>
+        /// Packs the files (a folder goes in with what it holds) into a new archive at
+        /// archivePath, of the kind its extension names (7z for any other), replacing the file
+        /// there only once the archive is made; false when 7-Zip fails.
+        /// </summary>
+        public static bool Zip7zFiles(List<string> files, string archivePath)
+        {
+            string made = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(archivePath)), Guid.NewGuid().ToString("N") + Path.GetExtension(archivePath));
+            if (!Run($"a -y \"{made}\" " + string.Join(" ", files.Select(f => $"\"{Path.GetFullPath(f)}\""))))
+            {
+                File.Delete(made);
+                return false;
+            }
+            File.Delete(archivePath);
+            File.Move(made, archivePath);
+            return true;
         }
 
         private static bool Run(string arguments)

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace QUANETIX.BT.Framework
 {
     /// <summary>One item of a project's summary (a name and its value); the flags are "1" for on.</summary>
@@ -10,5 +12,9 @@ namespace QUANETIX.BT.Framework
         public string Visible { get; set; }
         public string IsReadOnly { get; set; }
         public string Required { get; set; }
+        /// <summary>"number" or "string".</summary>
+        public string Kind { get; set; }
+        /// <summary>The items of a group (a summary title's groups hold the items).</summary>
+        public List<SummaryItem> SummaryItemList { get; set; }
     }
 }

@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace QUANETIX.BT.Common
+{
+    public static class FileHelper
+    {
+        public static string Read(string path) => File.ReadAllText(path);
+
+        /// <summary>Writes the text, creating or replacing the file.</summary>
+        public static void Write(string path, string text) => File.WriteAllText(path, text);
+
+        public static void BytesFile(byte[] data, string path) => File.WriteAllBytes(path, data);
+
+        /// <summary>Deletes the file when there is one (null, "" and missing files are let be).</summary>
+        public static void DeleteFile(string path)
+        {
+            if (!string.IsNullOrWhiteSpace(path) && File.Exists(path))
+                File.Delete(path);
+        }
+
+        public static void DeleteFiles(List<string> paths) => paths?.ForEach(DeleteFile);
+
+        public static void CreateDir(string path) => Directory.CreateDirectory(path);
+
+        /// <summary>The folder's files (not those of its sub-folders).</summary>
+        public static List<FileInfo> GetFiles(string dir) => new DirectoryInfo(dir).GetFiles().ToList();
+    }
+}

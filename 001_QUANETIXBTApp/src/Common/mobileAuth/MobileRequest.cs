@@ -1,0 +1,46 @@
+using System.IO;
+using System.Net;
+using System.Text;
+using Newtonsoft.Json;
+
+namespace QUANETIX.BT.Common.mobileAuth
+{
+    /// <summary>
+    /// A call to a phone sign-in service: Build() makes the HTTP POST to the method under the
+    /// service's address (the App.config setting serviceKey), Execute() sends the request's Body
+    /// as JSON and reads the JSON answer as T, synchronously.
+    /// </summary>
+    public abstract class MobileRequest<T>
+    {
+        private readonly string _serviceKey;
+        private readonly string _method;
+        private HttpWebRequest _request;
+
+        protected MobileRequest(string serviceKey, string method)
+        {
+            _serviceKey = serviceKey;
+            _method = method;
+        }
+
+        protected abstract object Body { get; }
+
+        public MobileRequest<T> Build()
+        {
+            _request = WebRequest.CreateHttp(Util.GetAppSettingsValueByKey(_serviceKey).TrimEnd('/') + "/" + _method);
+            _request.Method = "POST";
+            _request.ContentType = "application/json; charset=utf-8";
+            _request.Timeout = 10000;
+            return this;
+        }
+
+        public T Execute()
+        {
+            byte[] body = Encoding.UTF8.GetBytes(JSONHelper.EntityToJSON(Body));
+            using (Stream stream = _request.GetRequestStream())
+                stream.Write(body, 0, body.Length);
+            using (var response = _request.GetResponse())
+            using (var reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                return JsonConvert.DeserializeObject<T>(reader.ReadToEnd());
+        }
+    }
+}

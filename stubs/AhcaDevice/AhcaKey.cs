@@ -1,0 +1,72 @@
+// Stand-in for the CA USB key (and its driver) that 001's AhcaPkiSignUtils talks to; the device
+// can't be had here. The key is a folder holding its certificate (cert.pem, issued by the trading
+// platform's CA) and its SM2 private key (key.pem, PKCS#8 encrypted with the key's PIN): a login
+// opens the private key with the PIN given, so a wrong PIN is refused, and only a logged-in key
+// decrypts. The default key's PIN is 123456.
+using System;
+using System.IO;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Engines;
+using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.OpenSsl;
+
+namespace AhcaDevice
+{
+    public sealed class AhcaKey
+    {
+        /// <summary>Where the inserted key is: AHCA_KEY_PATH, else ahcakey/ beside the program.</summary>
+        public static string KeyPath = Environment.GetEnvironmentVariable("AHCA_KEY_PATH")
+            ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ahcakey");
+
+        private readonly string root;
+        private ECPrivateKeyParameters privateKey;
+
+        private AhcaKey(string root)
+        {
+            this.root = root;
+        }
+
+        /// <summary>Opens the inserted key; IOException when there is none.</summary>
+        public static AhcaKey Open()
+        {
+            if (!File.Exists(Path.Combine(KeyPath, "cert.pem")))
+                throw new IOException("no CA key inserted");
+            return new AhcaKey(KeyPath);
+        }
+
+        /// <summary>The key's certificate (PEM).</summary>
+        public string CertificatePem => File.ReadAllText(Path.Combine(root, "cert.pem"));
+
+        /// <summary>Logs in with the PIN; false when the PIN does not open the private key.</summary>
+        public bool Login(string pin)
+        {
+            try
+            {
+                using (var reader = new StreamReader(Path.Combine(root, "key.pem")))
+                    privateKey = new PemReader(reader, new Pin(pin ?? "")).ReadObject() as ECPrivateKeyParameters;
+            }
+            catch (Exception ex) when (ex is IOException || ex is InvalidCipherTextException || ex is PemException || ex is ArgumentException || ex is InvalidOperationException)
+            {
+                privateKey = null;
+            }
+            return privateKey != null;
+        }
+
+        /// <summary>Decrypts SM2 cipher text (C1C2C3) with the private key; needs a login.</summary>
+        public byte[] Decrypt(byte[] cipher)
+        {
+            if (privateKey == null)
+                throw new InvalidOperationException("the key is not logged in");
+            var engine = new SM2Engine();
+            engine.Init(false, privateKey);
+            return engine.ProcessBlock(cipher, 0, cipher.Length);
+        }
+
+        private sealed class Pin : IPasswordFinder
+        {
+            private readonly string pin;
+            public Pin(string pin) { this.pin = pin; }
+            public char[] GetPassword() => pin.ToCharArray();
+        }
+    }
+}
