@@ -19,9 +19,9 @@ namespace BTApps.Tests.App
     [Collection("001 program")]
     public class ProgramTests
     {
-        private static readonly string HistoryFile = Path.Combine(PathHelper.AppDir, "History.xml");
+        internal static readonly string HistoryFile = Path.Combine(PathHelper.AppDir, "History.xml");
 
-        private static Thread Start()
+        internal static Thread Start()
         {
             var thread = new Thread(() => typeof(MainFrm).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] })) { IsBackground = true };
             thread.SetApartmentState(ApartmentState.STA);
@@ -29,13 +29,13 @@ namespace BTApps.Tests.App
             return thread;
         }
 
-        private static Form[] OpenForms()
+        internal static Form[] OpenForms()
         {
             try { return Application.OpenForms.Cast<Form>().ToArray(); }
             catch (InvalidOperationException) { return new Form[0]; }
         }
 
-        private static T Wait<T>(Func<T> find) where T : class
+        internal static T Wait<T>(Func<T> find) where T : class
         {
             for (var until = DateTime.Now.AddSeconds(20); DateTime.Now < until; Thread.Sleep(100))
             {
@@ -46,10 +46,10 @@ namespace BTApps.Tests.App
             throw new TimeoutException();
         }
 
-        private static T WaitForm<T>() where T : Form => Wait(() => OpenForms().OfType<T>().FirstOrDefault());
+        internal static T WaitForm<T>() where T : Form => Wait(() => OpenForms().OfType<T>().FirstOrDefault());
 
         /// <summary>Clicks a button of the message box with this title.</summary>
-        private static void Answer(string title, string button)
+        internal static void Answer(string title, string button)
         {
             Form box = Wait(() => OpenForms().FirstOrDefault(f => f.Text == title && f.GetType().Name == "MessageBoxForm"));
             box.Invoke((Action)(() => box.Controls.OfType<Button>().First(b => b.Text == button).PerformClick()));
@@ -58,7 +58,7 @@ namespace BTApps.Tests.App
         private static HistoryControl[] Cards(MainFrm main) =>
             (HistoryControl[])main.Invoke((Func<HistoryControl[]>)(() => main.Controls.OfType<HistoryFrm>().Single().Controls.OfType<HistoryControl>().OrderBy(c => c.Number.ToInt()).ToArray()));
 
-        private static void Close(Thread program)
+        internal static void Close(Thread program)
         {
             foreach (Form form in Enumerable.Reverse(OpenForms()).Where(f => f.TopLevel && f.IsHandleCreated))
                 form.Invoke((Action)form.Close);

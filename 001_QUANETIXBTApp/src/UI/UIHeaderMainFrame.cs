@@ -20,6 +20,18 @@ namespace QUANETIX.UI
         public UINavBar Header { get; }
         public TabControl MainTabControl { get; }
 
+        /// <summary>
+        /// The pages are forms of their own: a modal run (Mono's) disables every other open form,
+        /// these pages too, so they are enabled again once this form shows.
+        /// </summary>
+        protected override void OnShown(System.EventArgs e)
+        {
+            base.OnShown(e);
+            foreach (TabPage tab in MainTabControl.TabPages)
+                foreach (Control page in tab.Controls)
+                    page.Enabled = true;
+        }
+
         /// <summary>Adds a page, shown when a Header node with this page index is selected.</summary>
         public void AddPage(UIPage page, int pageIndex)
         {

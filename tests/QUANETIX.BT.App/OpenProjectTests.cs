@@ -1,0 +1,209 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using AhcaDevice;
+using QUANETIX.BT.App;
+using QUANETIX.BT.App.forms.auth;
+using QUANETIX.BT.Common;
+using QUANETIX.BT.Framework;
+using Xunit;
+using static BTApps.Tests.App.ProgramTests;
+
+namespace BTApps.Tests.App
+{
+    /// <summary>
+    /// A project file opened from the main window and from its card, signed in by each phone kind
+    /// (the phone sign-in stand-in hosted here, its scan call playing the phone) and by the CA key
+    /// stand-in, loaded, and packed back into its file.
+    /// </summary>
+    [Collection("001 program")]
+    public class OpenProjectTests : IDisposable
+    {
+        private readonly MobileAuthServer.MobileAuthServer phone = new MobileAuthServer.MobileAuthServer();
+        private readonly string project;
+        private readonly Thread program;
+        private readonly MainFrm main;
+
+        public OpenProjectTests()
+        {
+            phone.Start();
+            project = MakeProject();
+            new History { Nodes = { new HistoryNode { ProjectName = "p", Path = project } } }.SerializerFile(HistoryFile);
+            program = Start();
+            main = WaitForm<MainFrm>();
+        }
+
+        public void Dispose()
+        {
+            try { Close(program); }
+            finally { phone.Stop(); }
+        }
+
+        /// <summary>A packed project: its configuration (tender and bidder items, attachments) and its 评标办法 outline.</summary>
+        private static string MakeProject()
+        {
+            string dir = TestFiles.NewDir(), folder = Path.Combine(dir, "p");
+            Directory.CreateDirectory(folder);
+            SummaryTitle Title(string token, params (string, string)[] items) => new SummaryTitle
+            {
+                Token = token,
+                SummaryItemList = { new SummaryItem { SummaryItemList = items.Select(i => new SummaryItem { Token = i.Item1, Value = i.Item2 }).ToList() } }
+            };
+            var configuration = new Configuration
+            {
+                Version = "3.1",
+                Summarys = new Summarys { SummaryTitleList = { Title("zb", ("ZB_PRJ_XMMC", "示例工程"), ("ZB_PRJ_ZBR", "示例招标人")), Title("tb", ("TB_PRJ_TBR", "")) } },
+                Attachments = new Attachments { AttachmentList = { new Attachment { Token = "评标办法", Value = "pbbf.xml" }, new Attachment { Token = "已标价工程量清单" } } }
+            };
+            var outline = new FileDirectorys { DirectoryList = { new FileDirectory { Text = "商务标评审", NodesList = { new Nodes { NodeList = { new Node { Text = "报价" } } } } } } };
+            Assert.True(configuration.SerializerFile(Path.Combine(folder, "Configuration.xml")) && outline.SerializerFile(Path.Combine(folder, "pbbf.xml")));
+            string file = Path.Combine(dir, "示例工程.tbproj");
+            Assert.True(SevZipHelper.Zip7zFiles(Directory.GetFiles(folder).ToList(), file));
+            return file;
+        }
+
+        private T OnUi<T>(Func<T> f) => (T)main.Invoke(f);
+
+        private AuthFrm Open(Action open)
+        {
+            main.BeginInvoke(open);
+            return WaitForm<AuthFrm>();
+        }
+
+        private AuthFrm OpenCard() => Open(() => main.Controls.OfType<HistoryFrm>().Single().Controls.OfType<HistoryControl>().Single().Open());
+
+        private static T Page<T>(AuthFrm auth, int tab) where T : Control =>
+            (T)auth.Invoke((Func<T>)(() =>
+            {
+                auth.Header.SelectedIndex = tab;
+                return (T)auth.MainTabControl.TabPages[tab].Controls[0];
+            }));
+
+        private static void Scan(string kind)
+        {
+            using (var client = new WebClient { Encoding = Encoding.UTF8 })
+                Assert.Contains("\"success\":true", client.UploadString("http://127.0.0.1:18091/scan", "{\"kind\":\"" + kind + "\",\"account\":\"acc-" + kind + "\",\"name\":\"示例投标有限公司\",\"code\":\"91340100MA2T000001\"}"));
+        }
+
+        private static void Closed(AuthFrm auth) => Wait(() => OpenForms().Contains(auth) ? null : auth);
+
+        private static void Tip(string text) => Wait(() => OpenForms().FirstOrDefault(f => f.Controls.OfType<Label>().Any(l => l.Text == text)));
+
+        private void CaLogin(string pin)
+        {
+            AuthFrm auth = OpenCard();
+            var page = Page<AhcaPage>(auth, 3);
+            auth.BeginInvoke((Action)(() =>
+            {
+                page.Controls.OfType<TextBox>().Single().Text = pin;
+                page.Controls.OfType<Button>().Single().PerformClick();
+            }));
+            Closed(auth);
+        }
+
+        [Fact]
+        public void OpenFile_RecordsIt_SignsInByEachPhoneKind_AndLoadsTheProject()
+        {
+            AuthFrm auth = Open(() => main.OpenProjectFile(project));
+            var axb = (MobilePage)auth.MainTabControl.TabPages[0].Controls[0];
+            Wait(() => axb.Image);
+            Scan("axb");
+            Closed(auth);
+            Wait(() => main.ConfData);
+            Assert.Equal(("示例投标有限公司", AuthTpyeEnum.Axb), (GlobalHelper.QueryLoginData4Axb.entName, GlobalHelper.AuthTpye));
+            HistoryNode node = XmlHelper.DeserializeByPath<History>(HistoryFile).Nodes.Single();
+            Assert.Equal(("示例工程", "示例招标人", project), (node.ProjectName, node.zbr, node.Path));
+            Assert.Equal("当前项目：示例工程", OnUi(() => main.Controls.Cast<Control>().SelectMany(c => c.Controls.OfType<Label>()).Single().Text));
+            ConfData conf = main.ConfData;
+            Assert.Equal(("3.1", "报价"), (GlobalHelper.ZbFileVersion, conf.PbbfEntity.DirectoryList[0].NodesList[0].NodeList[0].Text));
+            Assert.True(GlobalHelper.IsExistBill && !GlobalHelper.IsExistPMInfo && !GlobalHelper.IsMultiStageBid);
+            Assert.Equal(("示例招标人", ""), (GlobalHelper.GetZbValueByToken("ZB_PRJ_ZBR"), GlobalHelper.GetValueByToken("TB_PRJ_TBR")));
+            Assert.Equal(Path.Combine(conf.FilePath, "Configuration.xml"), conf.ConfigurationFilePath);
+
+            foreach (var (tab, kind) in new[] { (1, "eqianbao"), (2, "sasd") })
+            {
+                auth = OpenCard();
+                var page = Page<MobilePage>(auth, tab);
+                Wait(() => page.Image);
+                Scan(kind);
+                Closed(auth);
+                Wait(() => main.ConfData != conf ? main.ConfData : null);
+                conf = main.ConfData;
+            }
+            Assert.Equal(("示例投标有限公司", "acc-eqianbao"), (GlobalHelper.QueryLoginTaskData.orgName, GlobalHelper.QueryLoginTaskData.ouid));
+            Assert.Equal(("2", "acc-sasd", AuthTpyeEnum.sasd), (GlobalHelper.QueryLoginTaskData4ASasd.taskStatus, GlobalHelper.QueryLoginTaskData4ASasd.accountId, GlobalHelper.AuthTpye));
+        }
+
+        [Fact]
+        public void CaKey_RefusesAWrongPinAndACertificateOfAnotherOu_AcceptsTheRightPin()
+        {
+            CaLogin("000000");
+            Tip("CA口令错误！");
+            Assert.Null(main.ConfData);
+
+            CaLogin("123456");
+            ConfData conf = Wait(() => main.ConfData);
+            Assert.Equal(("374", AuthTpyeEnum.Ca), (AhCaService.GetCertificateOU(), GlobalHelper.AuthTpye));
+
+            string key = AhcaKey.KeyPath, other = TestFiles.NewDir();
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "QUANETIX.BT.App", "ahcakey999", "cert.pem"), Path.Combine(other, "cert.pem"));
+            File.Copy(Path.Combine(key, "key.pem"), Path.Combine(other, "key.pem"));
+            AhcaKey.KeyPath = other;
+            try
+            {
+                CaLogin("123456");
+                Tip("请插入示例交易平台的Ca锁！");
+                Assert.Same(conf, main.ConfData);
+            }
+            finally
+            {
+                AhcaKey.KeyPath = key;
+            }
+        }
+
+        [Fact]
+        public void OpenProject_IsPackedBackIntoItsFile_ByTheBackupTimerAndOnClosing()
+        {
+            CaLogin("123456");
+            string folder = Wait(() => main.ConfData).FilePath;
+            File.WriteAllText(Path.Combine(folder, "work.txt"), "kept");
+            main.Invoke((Action)(() => main.timerBackup.Interval = 100));
+            Wait(() => Packed().Contains("work.txt") ? "" : null);
+
+            File.WriteAllText(Path.Combine(folder, "more.txt"), "kept too");
+            Close(program);
+            Assert.Contains("more.txt", Packed());
+        }
+
+        private List<string> Packed()
+        {
+            string dir = TestFiles.NewDir();
+            Assert.True(SevZipHelper.Un7Z(project, dir));
+            return Directory.GetFiles(dir).Select(Path.GetFileName).ToList();
+        }
+    }
+
+    public class AuthTpyeEnumTests
+    {
+        [Fact]
+        public void EachSignInsNamesShareOneValue_WithItsDescription()
+        {
+            var kinds = new[]
+            {
+                new[] { AuthTpyeEnum.Ahca, AuthTpyeEnum.Ca, AuthTpyeEnum.CAPwd, AuthTpyeEnum.PdfView, AuthTpyeEnum.DDNY_CaSign },
+                new[] { AuthTpyeEnum.Axb, AuthTpyeEnum.JDCA, AuthTpyeEnum.JT_OCX_AXB, AuthTpyeEnum.eqianbao },
+                new[] { AuthTpyeEnum.Eqianbao, AuthTpyeEnum.ESign, AuthTpyeEnum.DDNY_LoginAccount, AuthTpyeEnum.Zwb, AuthTpyeEnum.固定值 },
+                new[] { AuthTpyeEnum.sasd, AuthTpyeEnum.Sasd, AuthTpyeEnum.SASD, AuthTpyeEnum.smack, AuthTpyeEnum.JT_OCX_A_SASD },
+                new[] { AuthTpyeEnum.None }, new[] { AuthTpyeEnum.SasdMiniPro }, new[] { AuthTpyeEnum.EC_exe, AuthTpyeEnum.JT_OCX_CA_SHARE }
+            };
+            Assert.All(kinds, names => Assert.Single(names.Distinct()));
+            Assert.Equal(kinds.Length, kinds.Select(names => names[0]).Distinct().Count());
+            Assert.Equal(new[] { "CA锁", "安签宝", "e签盾", "数信签", "无", "安数通", "CA互认" }, kinds.Select(names => EnumUtil.GetDescription(names[1 % names.Length], true)));
+        }
+    }
+}
