@@ -5,7 +5,6 @@
 // decrypts. The default key's PIN is 123456.
 using System;
 using System.IO;
-using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Engines;
 using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.OpenSsl;
@@ -45,8 +44,9 @@ namespace AhcaDevice
                 using (var reader = new StreamReader(Path.Combine(root, "key.pem")))
                     privateKey = new PemReader(reader, new Pin(pin ?? "")).ReadObject() as ECPrivateKeyParameters;
             }
-            catch (Exception ex) when (ex is IOException || ex is InvalidCipherTextException || ex is PemException || ex is ArgumentException || ex is InvalidOperationException)
+            catch (Exception)
             {
+                // a wrong PIN shows as bad padding, a broken key structure or an unreadable PEM
                 privateKey = null;
             }
             return privateKey != null;
