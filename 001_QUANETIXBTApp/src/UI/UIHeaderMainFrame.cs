@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace QUANETIX.UI
@@ -30,6 +31,15 @@ namespace QUANETIX.UI
             foreach (TabPage tab in MainTabControl.TabPages)
                 foreach (Control page in tab.Controls)
                     page.Enabled = true;
+        }
+
+        /// <summary>The pages go with the form: closed (a dialog is only hidden), it disposes them.</summary>
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            base.OnFormClosed(e);
+            foreach (TabPage tab in MainTabControl.TabPages)
+                foreach (Control page in tab.Controls.Cast<Control>().ToArray())
+                    page.Dispose();
         }
 
         /// <summary>Adds a page, shown when a Header node with this page index is selected.</summary>

@@ -8,7 +8,7 @@ namespace QUANETIX.BT.App.forms.auth
 {
     /// <summary>
     /// A phone sign-in page of AuthFrm: the login task's QR code and, under it, how to scan it.
-    /// Image and ScanMode may be set from any thread.
+    /// Image and ScanMode may be set from any thread (the page is made on the dialog's thread).
     /// </summary>
     public class MobilePage : UIPage
     {
@@ -23,6 +23,8 @@ namespace QUANETIX.BT.App.forms.auth
             lblScanMode = new UILabel { Dock = DockStyle.Bottom, Height = 40, TextAlign = ContentAlignment.MiddleCenter, Font = new Font("微软雅黑", 10F) };
             Controls.Add(picQrCode);
             Controls.Add(lblScanMode);
+            // made here, on the dialog's thread, so a set from the login task's thread is handed to it
+            CreateHandle();
         }
 
         /// <summary>The sign-in kind the page is for.</summary>
