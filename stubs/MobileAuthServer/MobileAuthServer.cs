@@ -84,6 +84,7 @@ namespace MobileAuthServer
             }
             byte[] bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(reply));
             ctx.Response.ContentType = "application/json; charset=utf-8";
+            ctx.Response.KeepAlive = false;
             ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
             ctx.Response.Close();
         }
