@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace QUANETIX.UI
@@ -19,6 +20,27 @@ namespace QUANETIX.UI
 
         public UINavBar Header { get; }
         public TabControl MainTabControl { get; }
+
+        /// <summary>
+        /// The pages are forms of their own: a modal run (Mono's) disables every other open form,
+        /// these pages too, so they are enabled again once this form shows.
+        /// </summary>
+        protected override void OnShown(System.EventArgs e)
+        {
+            base.OnShown(e);
+            foreach (TabPage tab in MainTabControl.TabPages)
+                foreach (Control page in tab.Controls)
+                    page.Enabled = true;
+        }
+
+        /// <summary>The pages go with the form: closed (a dialog is only hidden), it disposes them.</summary>
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            base.OnFormClosed(e);
+            foreach (TabPage tab in MainTabControl.TabPages)
+                foreach (Control page in tab.Controls.Cast<Control>().ToArray())
+                    page.Dispose();
+        }
 
         /// <summary>Adds a page, shown when a Header node with this page index is selected.</summary>
         public void AddPage(UIPage page, int pageIndex)
