@@ -23,43 +23,16 @@ using QRCoder;
 
 namespace MobileAuthServer
 {
-    public class MobileAuthServer
+    public class MobileAuthServer : Stubs.StubHttpServer
     {
         private static readonly string[] Kinds = { "axb", "eqianbao", "sasd" };
-        private readonly HttpListener listener = new HttpListener();
         private readonly ConcurrentDictionary<string, LoginTask> tasks = new ConcurrentDictionary<string, LoginTask>();
 
-        public MobileAuthServer(string prefix = "http://127.0.0.1:18091/")
+        public MobileAuthServer(string prefix = "http://127.0.0.1:18091/") : base(prefix)
         {
-            Prefix = prefix;
-            listener.Prefixes.Add(prefix);
         }
 
-        public string Prefix { get; private set; }
-
-        public void Start()
-        {
-            listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
-        }
-
-        public void Stop()
-        {
-            listener.Close();
-        }
-
-        private void Serve()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext ctx;
-                try { ctx = listener.GetContext(); }
-                catch { return; }
-                ThreadPool.QueueUserWorkItem(_ => Answer(ctx));
-            }
-        }
-
-        private void Answer(HttpListenerContext ctx)
+        protected override void Answer(HttpListenerContext ctx)
         {
             object reply;
             try

@@ -18,10 +18,8 @@ using Spire.Doc;
 
 namespace TrustReaderService
 {
-    public class TrustReaderServer
+    public class TrustReaderServer : Stubs.StubHttpServer
     {
-        private readonly HttpListener listener = new HttpListener();
-
         /// <summary>The USB keys plugged in: one certificate file each.</summary>
         public string KeyDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UKeys");
         /// <summary>The seal loaded for stamping, until /ClearUkeyStamp.</summary>
@@ -30,34 +28,11 @@ namespace TrustReaderService
         public readonly Dictionary<int, uint> Config = new Dictionary<int, uint>();
 
         public TrustReaderServer(string convertPrefix = "http://localhost:53618/", string commandPrefix = "http://127.0.0.1:55661/")
+            : base(convertPrefix, commandPrefix)
         {
-            listener.Prefixes.Add(convertPrefix);
-            listener.Prefixes.Add(commandPrefix);
         }
 
-        public void Start()
-        {
-            listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
-        }
-
-        public void Stop()
-        {
-            listener.Close();
-        }
-
-        private void Serve()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext ctx;
-                try { ctx = listener.GetContext(); }
-                catch { return; }
-                ThreadPool.QueueUserWorkItem(_ => Answer(ctx));
-            }
-        }
-
-        private void Answer(HttpListenerContext ctx)
+        protected override void Answer(HttpListenerContext ctx)
         {
             object reply;
             try

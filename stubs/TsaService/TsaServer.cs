@@ -19,44 +19,17 @@ using System.Xml.Linq;
 
 namespace TsaService
 {
-    public class TsaServer
+    public class TsaServer : Stubs.StubHttpServer
     {
-        private readonly HttpListener listener = new HttpListener();
         private readonly ConcurrentDictionary<string, string> tokens = new ConcurrentDictionary<string, string>();
         private readonly string sealDir;
 
-        public TsaServer(string sealDir, string prefix = "http://127.0.0.1:18080/")
+        public TsaServer(string sealDir, string prefix = "http://127.0.0.1:18080/") : base(prefix)
         {
             this.sealDir = sealDir;
-            Prefix = prefix;
-            listener.Prefixes.Add(prefix);
         }
 
-        public string Prefix { get; private set; }
-
-        public void Start()
-        {
-            listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
-        }
-
-        public void Stop()
-        {
-            listener.Close();
-        }
-
-        private void Serve()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext ctx;
-                try { ctx = listener.GetContext(); }
-                catch { return; }
-                ThreadPool.QueueUserWorkItem(_ => Answer(ctx));
-            }
-        }
-
-        private void Answer(HttpListenerContext ctx)
+        protected override void Answer(HttpListenerContext ctx)
         {
             string map;
             try
