@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Text;
+using System.Xml.Linq;
 
 namespace BTApps.Tests
 {
@@ -13,6 +15,25 @@ namespace BTApps.Tests
             string dir = Path.Combine(Path.GetTempPath(), "btapps-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             return dir;
+        }
+
+        /// <summary>
+        /// Mono's file dialog opens the folder it showed last (LastFolder in ~/.mono/mwf_config) and
+        /// can't be answered once that folder is gone (an earlier checkout's test folder): forget
+        /// such a folder before a test opens a dialog.
+        /// </summary>
+        public static void ForgetGoneDialogFolder()
+        {
+            string config = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".mono", "mwf_config");
+            if (!File.Exists(config))
+                return;
+            XDocument doc = XDocument.Load(config);
+            XElement last = doc.Descendants("value").FirstOrDefault(v => (string)v.Attribute("name") == "LastFolder");
+            if (last != null && !Directory.Exists(last.Value))
+            {
+                last.Remove();
+                doc.Save(config);
+            }
         }
 
         public static string Rtf(string dir, string name, string text)

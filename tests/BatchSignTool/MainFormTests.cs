@@ -46,6 +46,7 @@ namespace BTApps.Tests.BatchSignTool
             ParamInfo.AtPage = 0;
             ParamInfo.percentX = ParamInfo.percentY = 0;
             UKeyDevice.KeyPath = Path.Combine(Bin, "ukey");
+            TestFiles.ForgetGoneDialogFolder();
         }
 
         public void Dispose() => form?.Dispose();

@@ -100,6 +100,7 @@ namespace BTApps.Tests.USBListener
         [Fact]
         public void OpenFileAndSaveFile_ReturnThePathChosenInTheDialog()
         {
+            TestFiles.ForgetGoneDialogFolder();
             string dir = TestFiles.NewDir();
             string pdf = Path.Combine(dir, "a.pdf");
             File.WriteAllText(pdf, "%PDF");
