@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
@@ -73,10 +74,7 @@ namespace QUANETIX.BT.App
             string folder = Path.Combine(PathHelper.AppTemporaryDir, Guid.NewGuid().ToString());
             Configuration configuration = null;
             if (SevZipHelper.Un7Z(path, folder))
-            {
-                string stage = File.Exists(Path.Combine(folder, "StageInfo.xml")) ? "Configuration1.xml" : "Configuration.xml";
-                configuration = XmlHelper.DeserializeByPath<Configuration>(Path.Combine(folder, stage));
-            }
+                configuration = XmlHelper.DeserializeByPath<Configuration>(Path.Combine(folder, Configuration.FileNameIn(folder)));
             if (Directory.Exists(folder))
                 Directory.Delete(folder, true);
             if (configuration == null)
@@ -84,12 +82,12 @@ namespace QUANETIX.BT.App
                 UIMessageDialog.ShowErrorDialog(this, "文件解析失败!", UIStyle.Red);
                 return;
             }
-            var zb = configuration.Summarys?.SummaryTitleList.Find(t => t.Token == "zb")?.SummaryItemList.FirstOrDefault()?.SummaryItemList;
+            List<SummaryItem> zb = configuration.GetSummaryItems("zb");
             _history.Nodes.RemoveAll(n => n.Path == path);
             _history.Nodes.Add(new HistoryNode
             {
-                ProjectName = zb?.Find(i => i.Token == "ZB_PRJ_XMMC")?.Value ?? Path.GetFileNameWithoutExtension(path),
-                zbr = zb?.Find(i => i.Token == "ZB_PRJ_ZBR")?.Value,
+                ProjectName = zb.Find(i => i.Token == "ZB_PRJ_XMMC")?.Value ?? Path.GetFileNameWithoutExtension(path),
+                zbr = zb.Find(i => i.Token == "ZB_PRJ_ZBR")?.Value,
                 Path = path,
                 ModifyTime = DateTime.Now
             });

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 
 namespace QUANETIX.BT.Framework
 {
@@ -9,6 +10,16 @@ namespace QUANETIX.BT.Framework
         public string Version { get; set; }
         public Summarys Summarys { get; set; }
         public Attachments Attachments { get; set; }
+
+        /// <summary>
+        /// The configuration's file name in an unpacked project: Configuration1.xml beside the
+        /// StageInfo.xml of a multi-stage bid, else Configuration.xml.
+        /// </summary>
+        public static string FileNameIn(string folder) => File.Exists(Path.Combine(folder, "StageInfo.xml")) ? "Configuration1.xml" : "Configuration.xml";
+
+        /// <summary>The items of the summary title with this token ("zb" the tender's, "tb" the bidder's): its first group's; empty when there are none.</summary>
+        public List<SummaryItem> GetSummaryItems(string token) =>
+            Summarys?.SummaryTitleList.Find(t => t.Token == token)?.SummaryItemList?.Find(g => g != null)?.SummaryItemList ?? new List<SummaryItem>();
     }
 
     /// <summary>The summary titles: "zb" (the tender's items) and "tb" (the bidder's).</summary>

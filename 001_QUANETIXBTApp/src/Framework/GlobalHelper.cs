@@ -54,11 +54,10 @@ namespace QUANETIX.BT.Framework
             string stageFile = Path.Combine(folder, "StageInfo.xml");
             IsMultiStageBid = File.Exists(stageFile);
             StageInfo = IsMultiStageBid ? Common.XmlHelper.DeserializeByPath<Configuration>(stageFile) : null;
-            ConfigurationFileName = IsMultiStageBid ? "Configuration1.xml" : "Configuration.xml";
+            ConfigurationFileName = Configuration.FileNameIn(folder);
             Configuration configuration = Common.XmlHelper.DeserializeByPath<Configuration>(Path.Combine(folder, ConfigurationFileName));
-            List<SummaryTitle> titles = configuration?.Summarys?.SummaryTitleList ?? new List<SummaryTitle>();
-            ZbItems = titles.Find(t => t.Token == "zb")?.SummaryItemList?.Find(g => g != null)?.SummaryItemList ?? new List<SummaryItem>();
-            TbItems = titles.Find(t => t.Token == "tb")?.SummaryItemList?.Find(g => g != null)?.SummaryItemList ?? new List<SummaryItem>();
+            ZbItems = configuration?.GetSummaryItems("zb") ?? new List<SummaryItem>();
+            TbItems = configuration?.GetSummaryItems("tb") ?? new List<SummaryItem>();
             List<Attachment> attachments = configuration?.Attachments?.AttachmentList ?? new List<Attachment>();
             IsExistBill = attachments.Exists(a => a.Token == "已标价工程量清单");
             IsExistPMInfo = attachments.Exists(a => a.Token == "项目经理信息");
