@@ -85,36 +85,42 @@ namespace QUANETIX.BT.App
         {
             var caption = "是否删除该历史记录！";
             if (UIMessageDialog.ShowAskDialog(this, caption, UIStyle.Blue))
+                DeleteHistory((HistoryControl)sender);
+        }
+
+        /// <summary>
+        /// Removes the card, its record (found by the card's project file) and that file, and
+        /// renumbers the cards.
+        /// </summary>
+        private void DeleteHistory(HistoryControl hc)
+        {
+            try
             {
-                try
+                this.Controls.Remove(hc);
+
+                //删除历史记录节点
+                var historyNode = _history.Nodes.Find(n => n.Path == hc.Path);
+                _history.Nodes.Remove(historyNode);
+                //重新生成历史记录文件
+                XmlHelper.SerializerFile(_history, _historyFileName);
+
+                string projFile = hc.Path;
+                if (File.Exists(projFile)) { File.Delete(projFile); }
+
+                // Every control on the page is cast to HistoryControl, so only cards may be
+                // added here. Deleting card 3 of 5 renumbers cards 4 and 5 to 3 and 4.
+                foreach (var item in this.Controls)
                 {
-                    HistoryControl hc = (HistoryControl)sender;
-                    this.Controls.Remove(hc);
-
-                    //删除历史记录节点
-                    var historyNode = _history.Nodes.Find(n => n.ProjectName == hc.uiLinkLabelProjectName.Text);
-                    _history.Nodes.Remove(historyNode);
-                    //重新生成历史记录文件
-                    XmlHelper.SerializerFile(_history, _historyFileName);
-
-                    string projFile = hc.Path;
-                    if (File.Exists(projFile)) { File.Delete(projFile); }
-
-                    // Every control on the page is cast to HistoryControl, so only cards may be
-                    // added here. Deleting card 3 of 5 renumbers cards 4 and 5 to 3 and 4.
-                    foreach (var item in this.Controls)
+                    HistoryControl hc2 = (HistoryControl)item;
+                    if (hc2.Number.ToInt() > hc.Number.ToInt())
                     {
-                        HistoryControl hc2 = (HistoryControl)item;
-                        if (hc2.Number.ToInt() > hc.Number.ToInt())
-                        {
-                            hc2.Number = (hc2.Number.ToInt() - 1).ToString();
-                        }
+                        hc2.Number = (hc2.Number.ToInt() - 1).ToString();
                     }
                 }
-                catch (Exception ex)
-                {
-                    LogManager.Instance.Error("历史记录删除错误", ex.Message.ToString());
-                }
+            }
+            catch (Exception ex)
+            {
+                LogManager.Instance.Error("历史记录删除错误", ex.Message.ToString());
             }
         }
 
@@ -134,10 +140,7 @@ namespace QUANETIX.BT.App
                 {
                     var caption = "文件不存在，是否删除该记录？";
                     if (UIMessageDialog.ShowAskDialog(this, caption, UIStyle.Blue))
-                    {
-                        // Only the card is removed here; the saved history keeps the node.
-                        Controls.Remove(hc);
-                    }
+                        DeleteHistory(hc);
                     return;
                 }
 
@@ -147,6 +150,8 @@ namespace QUANETIX.BT.App
                 // overwritten.
                 _filePath = Path.Combine(PathHelper.AppTemporaryDir, Guid.NewGuid().ToString());
                 if (!Directory.Exists(_filePath)) Directory.CreateDirectory(_filePath);
+                // The open project is packed back first: it may be this very file.
+                _mainFrm.SaveProject();
                 var result = SevZipHelper.Un7Z(path, _filePath, "");
                 // The wait dialog is closed before the result is checked; the catch closes it when
                 // unpacking throws.

@@ -99,11 +99,11 @@ namespace QUANETIX.BT.App
         /// <summary>
         /// Loads the project unpacked in folder (from the project file of the card opened,
         /// fileName its name): the configuration, the 评标办法 outline and the project's state in
-        /// GlobalHelper. The project open until then is packed back into its file first.
+        /// GlobalHelper. The project open until then was packed back into its file before that
+        /// file was unpacked.
         /// </summary>
         public void OpenProject(string folder, string fileName)
         {
-            SaveProject();
             Configuration configuration = GlobalHelper.LoadProject(folder, fileName);
             string pbbf = configuration?.Attachments?.AttachmentList.Find(a => a.Token == "评标办法")?.Value;
             var confData = new ConfData
@@ -121,7 +121,7 @@ namespace QUANETIX.BT.App
         }
 
         /// <summary>Writes the open project's configuration and packs its folder back into its project file.</summary>
-        private void SaveProject()
+        public void SaveProject()
         {
             if (ConfData == null || string.IsNullOrEmpty(_projectFile) || !Directory.Exists(ConfData.FilePath))
                 return;

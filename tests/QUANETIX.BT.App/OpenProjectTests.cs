@@ -167,13 +167,18 @@ namespace BTApps.Tests.App
         }
 
         [Fact]
-        public void OpenProject_IsPackedBackIntoItsFile_ByTheBackupTimerAndOnClosing()
+        public void OpenProject_IsPackedBackIntoItsFile_BeforeItIsOpenedAgain_ByTheBackupTimerAndOnClosing()
         {
             CaLogin("123456");
             string folder = Wait(() => main.ConfData).FilePath;
             File.WriteAllText(Path.Combine(folder, "work.txt"), "kept");
+            CaLogin("123456");
+            folder = Wait(() => main.ConfData.FilePath != folder ? main.ConfData.FilePath : null);
+            Assert.True(File.Exists(Path.Combine(folder, "work.txt")));
+
+            File.WriteAllText(Path.Combine(folder, "timed.txt"), "kept");
             main.Invoke((Action)(() => main.timerBackup.Interval = 100));
-            Wait(() => Packed().Contains("work.txt") ? "" : null);
+            Wait(() => Packed().Contains("timed.txt") ? "" : null);
 
             File.WriteAllText(Path.Combine(folder, "more.txt"), "kept too");
             Close(program);

@@ -138,6 +138,36 @@ namespace BTApps.Tests.App
         }
 
         [Fact]
+        public void DeleteCard_OfTwoOfOneName_DropsItsOwnRecord_AndAMissingFilesCardDropsItsRecordOnOk()
+        {
+            string[] files = WriteHistory(4);
+            History history = XmlHelper.DeserializeByPath<History>(HistoryFile);
+            history.Nodes[1].ProjectName = history.Nodes[2].ProjectName = "同名项目";
+            Assert.True(history.SerializerFile(HistoryFile));
+            File.Delete(files[3]);
+            Thread program = Start();
+            try
+            {
+                MainFrm main = WaitForm<MainFrm>();
+                HistoryControl[] cards = Cards(main);
+                main.BeginInvoke((Action)cards[1].Controls.OfType<Button>().Single().PerformClick);
+                Answer("询问", "OK");
+                Wait(() => Cards(main).Length == 3 ? "" : null);
+                main.BeginInvoke((Action)cards[0].Open);
+                Answer("询问", "OK");
+                cards = Wait(() => Cards(main).Length == 2 ? Cards(main) : null);
+                Assert.Equal(new[] { "1", "2" }, cards.Select(c => c.Number));
+                Assert.Equal(new[] { files[1], files[0] }, cards.Select(c => c.Path));
+                Assert.Equal(new[] { files[0], files[1] }, XmlHelper.DeserializeByPath<History>(HistoryFile).Nodes.Select(n => n.Path));
+                Assert.False(File.Exists(files[2]));
+            }
+            finally
+            {
+                Close(program);
+            }
+        }
+
+        [Fact]
         public void About_OpensFromTheMainWindow_WithThisVersion()
         {
             WriteHistory(0);
