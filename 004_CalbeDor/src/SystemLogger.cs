@@ -172,7 +172,7 @@ public static class SystemLogger
                 }
                 StreamWriter sw = new StreamWriter(fs);
                 // Each line is prefixed with its timestamp, three spaces, then the message.
-                msg = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + "   " + msg;
+                msg = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "   " + msg;
                 sw.Write(msg);
                 sw.Write("\r\n");
                 sw.Close();

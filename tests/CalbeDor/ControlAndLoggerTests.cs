@@ -50,6 +50,7 @@ namespace BTApps.Tests.CalbeDor
             Logger.SetLogFilePath(log);
             try
             {
+                DateTime before = DateTime.Now;
                 Logger.Log("GetLocalStamp ex", new IOException("key gone"));
                 Logger.Debug("hidden");
                 Logger.SetDebug(true);
@@ -57,6 +58,7 @@ namespace BTApps.Tests.CalbeDor
                 Logger.SetDebug(false);
                 string text = File.ReadAllText(log);
                 Assert.Matches(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d   GetLocalStamp ex; 捕获异常信息：key gone", text);
+                Assert.InRange(DateTime.ParseExact(text.Substring(0, 19), "yyyy-MM-dd HH:mm:ss", null), before.AddSeconds(-1), DateTime.Now);
                 Assert.DoesNotContain("hidden", text);
                 Assert.Contains("shown\r\n", text);
             }

@@ -67,6 +67,20 @@ namespace BTApps.Tests.CalbeDor
         }
 
         [Fact]
+        public void GetLocalStamp_AnEmptySlotGivesNoSeals_AndAnUnreadableFileLeavesTheOtherFiles()
+        {
+            InsertKey(("slots/39", SealData.GB("GB-1", "合同章", Cert)), ("files/a.seal", SealData.GM("GM-1", "公章", Cert)),
+                ("files/b.seal", new byte[0]), ("files/c.seal", SealData.GB("GB-2", "合同章", Cert)));
+            Assert.Single(StampUtil.GetLocalStamp(Cert, 39));
+            Assert.Empty(StampUtil.GetLocalStamp(Cert, 80));
+            Assert.Single(StampUtil.GetLocalStamp(Cert, 39));
+            Assert.Empty(StampUtil.GetLocalStamp(Other, 39));
+
+            var files = StampUtil.GetLocalStamp(Cert, DataDefine.AllStamp);
+            Assert.Equal(new[] { ("GM-1", "a.seal"), ("GB-2", "c.seal") }, files.Select(s => (s.ID, s.UkeyFileName)));
+        }
+
+        [Fact]
         public void GetCloudStamp_GetsTheCertificatesSealsFromTheService()
         {
             string seals = TestFiles.NewDir();

@@ -108,6 +108,9 @@ namespace CalbeDor
             {
                 String container = CertificateUtil.GetContianerByCert(cert);
                 byte[] data = ReadDataFromKey(container, ref muType);
+                // An empty slot, an unknown container or another certificate reads no data, which
+                // leaves the list as it is: earlier stamps are dropped first.
+                _LocalStampList.Clear();
                 // This fills _LocalStampList as a side effect. The list is read right after, so
                 // this call has to come first.
                 ReadOBVAVANStamp(data);
@@ -214,8 +217,8 @@ namespace CalbeDor
                 foreach (String fileName in ListFileName)
                 {
                     byte[] data = GetFileDataFromKey(container, fileName);
-                    // Files that cannot be read add no entry, so ListSealData can end up shorter
-                    // than ListFileName.
+                    // Files that cannot be read add an empty entry, so ListSealData stays in step
+                    // with ListFileName.
                     if (data != null)
                     {
                         // A file may already hold Base64 text, which is kept as it is. Otherwise
@@ -225,6 +228,8 @@ namespace CalbeDor
                         String writeBase64 = isBase64 ? writeData : Convert.ToBase64String(data);
                         ListSealData.Add(writeBase64);
                     }
+                    else
+                        ListSealData.Add("");
                 }
             }
             catch (LocalException le)
@@ -282,7 +287,7 @@ namespace CalbeDor
         private static void ReadOBVAVANStamp(byte[] data)
         {
             // When data is null nothing changes, so _LocalStampList keeps whatever it held before
-            // this call.
+            // this call (GetLocalStamp empties it first).
             if (data != null)
             {
                 try
