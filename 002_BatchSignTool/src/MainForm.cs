@@ -100,7 +100,7 @@ namespace BatchSignTool
             List<string> names = new List<string>();
             try
             {
-                using (UKeyDevice key = UKeyDevice.Open())
+                using (UKeyDevice key = UKeyDevice.Open(ParamInfo.PIN))
                 {
                     foreach (string container in key.GetContainers())
                     {

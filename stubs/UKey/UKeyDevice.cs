@@ -1,7 +1,8 @@
 // Stand-in for the USB key device (and its driver) that 004's SafUtil and CertificateUtil talk to;
 // the device can't be had here. The key is a folder, one sub-folder a container, each holding the
 // container's certificate (cert.cer, DER), its named seal files (files/<name>) and its numbered
-// seal slots (slots/<number>). The key answers with whatever that folder holds.
+// seal slots (slots/<number>); the key's PIN is the text of its pin file (the default key's is
+// 123456). The key answers with whatever that folder holds.
 using System;
 using System.IO;
 using System.Linq;
@@ -27,6 +28,16 @@ namespace UKey
             if (!Directory.Exists(KeyPath))
                 throw new IOException("no USB key inserted");
             return new UKeyDevice(KeyPath);
+        }
+
+        /// <summary>Opens the inserted key with the PIN; UnauthorizedAccessException when it is not the key's.</summary>
+        public static UKeyDevice Open(string pin)
+        {
+            UKeyDevice key = Open();
+            string file = Path.Combine(KeyPath, "pin");
+            if (!File.Exists(file) || File.ReadAllText(file).Trim() != pin)
+                throw new UnauthorizedAccessException("wrong PIN");
+            return key;
         }
 
         public string[] GetContainers()

@@ -175,6 +175,16 @@ namespace BTApps.Tests.BatchSignTool
         }
 
         [Fact]
+        public void ReadKey_WithAWrongPin_IsRefused_AndListsNoUser()
+        {
+            Start();
+            Named("txtPin").Text = "000000";
+            Click("读取Key");
+            Assert.Equal(new[] { "读取Key失败：wrong PIN" }, form.Said);
+            Assert.Empty(All(form).OfType<UserSelectItem>());
+        }
+
+        [Fact]
         public void Preview_TurnsPagesZooms_AndTheSealIsDraggedKeptInPlaceAndDeleted()
         {
             Start();
