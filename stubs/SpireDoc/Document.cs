@@ -1,5 +1,6 @@
 // Stand-in for Spire.Doc's Document and FileFormat (the library is not served).
-// Loading hands the Word/RTF/HTML/WPS file to LibreOffice (soffice --headless --convert-to pdf);
+// Loading hands the Word/RTF/HTML/WPS file to LibreOffice (soffice --headless --convert-to pdf;
+// HTML with the Writer import filter);
 // saving writes that PDF, or an OFD package built from the PDF's pages.
 using System;
 using System.Diagnostics;
@@ -30,8 +31,10 @@ namespace Spire.Doc
                 // a copy with a plain name, so LibreOffice's output name is known
                 string input = Path.Combine(outDir, "in" + Path.GetExtension(fileName));
                 File.Copy(fileName, input);
+                // HTML is opened in Writer itself (its default, Writer/Web, loses the first block)
+                string filter = Path.GetExtension(input).StartsWith(".htm", StringComparison.OrdinalIgnoreCase) ? "--infilter=\"HTML (StarWriter)\" " : "";
                 var psi = new ProcessStartInfo("soffice",
-                    "--headless --norestore \"-env:UserInstallation=file://" + profile + "\" --convert-to pdf --outdir \"" + outDir + "\" \"" + input + "\"")
+                    "--headless --norestore \"-env:UserInstallation=file://" + profile + "\" " + filter + "--convert-to pdf --outdir \"" + outDir + "\" \"" + input + "\"")
                 {
                     UseShellExecute = false,
                     RedirectStandardOutput = true,

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
+using Docnet.Core;
+using Docnet.Core.Models;
 using WordToOFDClient;
 using Xunit;
 
@@ -37,6 +39,19 @@ namespace BTApps.Tests.WordToOFDClient
             AssertOfd(ConvertUtil.ConvertWord(rtf, "ofd", false));
             Assert.Equal("", ConvertUtil.ConvertWord(rtf, "txt", false));
             Assert.Equal("", ConvertUtil.ConvertWord(Path.Combine(dir, "missing.doc"), "pdf", false));
+        }
+
+        [Fact]
+        public void ConvertWord_Local_TurnsHtmlIntoPdf_WithItsFirstBlock_OnOnePage()
+        {
+            string html = Path.Combine(TestFiles.NewDir(), "a.html");
+            File.WriteAllText(html, "<html><body><h1>First block</h1><p>Second block</p></body></html>");
+            using (var pdf = DocLib.Instance.GetDocReader(ConvertUtil.ConvertWord(html, "pdf", false), new PageDimensions(1, 1)))
+            using (var page = pdf.GetPageReader(0))
+            {
+                Assert.Equal(1, pdf.GetPageCount());
+                Assert.Contains("First block", page.GetText());
+            }
         }
 
         [Fact]
