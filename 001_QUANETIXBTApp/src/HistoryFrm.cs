@@ -84,43 +84,38 @@ namespace QUANETIX.BT.App
 		private void DeleteHistoryEvent(object sender, EventArgs e)
         {
             var caption = "是否删除该历史记录！";
-            if (UIMessageDialog.ShowAskDialog(this, caption, UIStyle.Blue))
-                DeleteHistory((HistoryControl)sender);
-        }
-
-        /// <summary>
-        /// Removes the card, its record (found by the card's project file) and that file, and
-        /// renumbers the cards.
-        /// </summary>
-        private void DeleteHistory(HistoryControl hc)
-        {
-            try
+            // e is null when the caller has already asked (a card whose file is missing)
+            if (e == null || UIMessageDialog.ShowAskDialog(this, caption, UIStyle.Blue))
             {
-                this.Controls.Remove(hc);
-
-                //删除历史记录节点
-                var historyNode = _history.Nodes.Find(n => n.Path == hc.Path);
-                _history.Nodes.Remove(historyNode);
-                //重新生成历史记录文件
-                XmlHelper.SerializerFile(_history, _historyFileName);
-
-                string projFile = hc.Path;
-                if (File.Exists(projFile)) { File.Delete(projFile); }
-
-                // Every control on the page is cast to HistoryControl, so only cards may be
-                // added here. Deleting card 3 of 5 renumbers cards 4 and 5 to 3 and 4.
-                foreach (var item in this.Controls)
+                try
                 {
-                    HistoryControl hc2 = (HistoryControl)item;
-                    if (hc2.Number.ToInt() > hc.Number.ToInt())
+                    HistoryControl hc = (HistoryControl)sender;
+                    this.Controls.Remove(hc);
+
+                    //删除历史记录节点
+                    var historyNode = _history.Nodes.Find(n => n.Path == hc.Path);
+                    _history.Nodes.Remove(historyNode);
+                    //重新生成历史记录文件
+                    XmlHelper.SerializerFile(_history, _historyFileName);
+
+                    string projFile = hc.Path;
+                    if (File.Exists(projFile)) { File.Delete(projFile); }
+
+                    // Every control on the page is cast to HistoryControl, so only cards may be
+                    // added here. Deleting card 3 of 5 renumbers cards 4 and 5 to 3 and 4.
+                    foreach (var item in this.Controls)
                     {
-                        hc2.Number = (hc2.Number.ToInt() - 1).ToString();
+                        HistoryControl hc2 = (HistoryControl)item;
+                        if (hc2.Number.ToInt() > hc.Number.ToInt())
+                        {
+                            hc2.Number = (hc2.Number.ToInt() - 1).ToString();
+                        }
                     }
                 }
-            }
-            catch (Exception ex)
-            {
-                LogManager.Instance.Error("历史记录删除错误", ex.Message.ToString());
+                catch (Exception ex)
+                {
+                    LogManager.Instance.Error("历史记录删除错误", ex.Message.ToString());
+                }
             }
         }
 
@@ -140,7 +135,9 @@ namespace QUANETIX.BT.App
                 {
                     var caption = "文件不存在，是否删除该记录？";
                     if (UIMessageDialog.ShowAskDialog(this, caption, UIStyle.Blue))
-                        DeleteHistory(hc);
+                    {
+                        DeleteHistoryEvent(hc, null);
+                    }
                     return;
                 }
 
