@@ -1,6 +1,8 @@
 // Stand-in for the Spire.PDF library (not served), with the members 001 calls, on
-// iTextSharp.LGPLv2.Core: a PDF document loaded from a file, and its document information.
+// iTextSharp.LGPLv2.Core: a PDF document loaded from a file, its document information, its pages
+// (PdfPageBase.cs: their images re-compressed) and saving it whole or as an incremental update.
 using System;
+using System.IO;
 using iTextSharp.text.pdf;
 
 namespace Spire.Pdf
@@ -13,6 +15,19 @@ namespace Spire.Pdf
         {
             reader?.Close();
             reader = new PdfReader(fileName);
+            Pages = new PdfPageCollection(reader);
+        }
+
+        public PdfFileInfo FileInfo { get; } = new PdfFileInfo();
+
+        /// <summary>The pages (null before a file is loaded).</summary>
+        public PdfPageCollection Pages { get; private set; }
+
+        /// <summary>Writes the document with its changes: appended to the file loaded as an update, or whole (FileInfo.IncrementalUpdate).</summary>
+        public void SaveToFile(string fileName)
+        {
+            using (var stream = new FileStream(fileName, FileMode.Create))
+                new PdfStamper(reader, stream, '\0', FileInfo.IncrementalUpdate).Close();
         }
 
         /// <summary>The document's information dictionary (null before a file is loaded).</summary>
@@ -25,6 +40,12 @@ namespace Spire.Pdf
             reader?.Close();
             reader = null;
         }
+    }
+
+    public class PdfFileInfo
+    {
+        /// <summary>Saving appends the changes to the file loaded (the default) instead of writing it whole.</summary>
+        public bool IncrementalUpdate { get; set; } = true;
     }
 
     public class PdfDocumentInformation

@@ -33,5 +33,25 @@ namespace QUANETIX.BT.Common
                 UIMessageTip.Show("已是最新版本");
             return newer;
         }
+
+        /// <summary>
+        /// Checks a scoring point's page range against the bid document's page count: unless it
+        /// has no page index, both pages are whole numbers and 1 ≤ start ≤ end ≤ pageCount. Item2
+        /// tells what is wrong.
+        /// </summary>
+        public static Tuple<bool, string> CheckPageIndex(bool noPageIndex, string startPage, string endPage, int pageCount)
+        {
+            if (noPageIndex)
+                return Tuple.Create(true, string.Empty);
+            if (string.IsNullOrWhiteSpace(startPage) || string.IsNullOrWhiteSpace(endPage))
+                return Tuple.Create(false, "请填写起始页码和结束页码，或选择“无”");
+            if (!int.TryParse(startPage, out int start) || !int.TryParse(endPage, out int end))
+                return Tuple.Create(false, "页码只能是数字");
+            if (start < 1 || start > end)
+                return Tuple.Create(false, "起始页码不能小于1或大于结束页码");
+            if (end > pageCount)
+                return Tuple.Create(false, $"结束页码不能大于投标文件总页数（{pageCount}页）");
+            return Tuple.Create(true, string.Empty);
+        }
     }
 }

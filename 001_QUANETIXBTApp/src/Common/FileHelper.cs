@@ -6,6 +6,14 @@ namespace QUANETIX.BT.Common
 {
     public static class FileHelper
     {
+        public enum FileSizeUnit
+        {
+            B,
+            KB,
+            MB,
+            GB
+        }
+
         public static string Read(string path) => File.ReadAllText(path);
 
         /// <summary>Writes the text, creating or replacing the file.</summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -6,6 +7,9 @@ namespace QUANETIX.BT.Common
 {
     public static class OsHelper
     {
+        /// <summary>The byte count in the unit (1 KB = 1024 B).</summary>
+        public static double ToFileFormat(this long bytes, FileHelper.FileSizeUnit unit) => bytes / Math.Pow(1024, (int)unit);
+
         /// <summary>This machine's internet address: its first public IPv4 address, else its local one.</summary>
         public static string GetInternetIp()
         {

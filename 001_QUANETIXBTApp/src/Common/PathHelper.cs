@@ -8,5 +8,8 @@ namespace QUANETIX.BT.Common
 
         /// <summary>The program's scratch folder (made on first use); each opened project is unpacked into a folder of its own here.</summary>
         public static string AppTemporaryDir => Directory.CreateDirectory(Path.Combine(AppDir, "Temp")).FullName;
+
+        /// <summary>The folder the priced bill's report PDFs are written to (made on first use).</summary>
+        public static string AppTempCopeDirByReport => Directory.CreateDirectory(Path.Combine(AppTemporaryDir, "Report")).FullName;
     }
 }
