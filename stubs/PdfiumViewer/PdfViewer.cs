@@ -49,10 +49,16 @@ namespace PdfiumViewer
         public bool ShowToolbar { get; set; }
     }
 
-    public class PdfRenderer : Panel
+    /// <summary>
+    /// Draws the pages under each other, scrolled by its own scroll bars: moving a window's contents
+    /// (AutoScrollPosition) hung under Mono when the viewer was not on the program's first thread.
+    /// </summary>
+    public class PdfRenderer : Control
     {
         private const int Gap = 8;
         private readonly Dictionary<int, Bitmap> shown = new Dictionary<int, Bitmap>();
+        private readonly VScrollBar vertical = new VScrollBar { Dock = DockStyle.Right, SmallChange = 40 };
+        private readonly HScrollBar horizontal = new HScrollBar { Dock = DockStyle.Bottom, SmallChange = 40, Visible = false };
         private PdfDocument document;
         private PdfViewerZoomMode zoomMode = PdfViewerZoomMode.FitHeight;
         private double zoom = 1, scale;
@@ -61,10 +67,19 @@ namespace PdfiumViewer
 
         public PdfRenderer()
         {
-            AutoScroll = true;
             DoubleBuffered = true;
             BackColor = Color.FromArgb(230, 230, 230);
+            vertical.ValueChanged += (sender, e) =>
+            {
+                page = vertical.Value / Stride;
+                Invalidate();
+            };
+            horizontal.ValueChanged += (sender, e) => Invalidate();
+            Controls.Add(vertical);
+            Controls.Add(horizontal);
         }
+
+        private int Stride => slot.Height + Gap;
 
         /// <summary>Times the zoom mode's fit.</summary>
         public double Zoom
@@ -93,8 +108,9 @@ namespace PdfiumViewer
             get => page;
             set
             {
-                page = document == null ? 0 : Math.Max(0, Math.Min(value, document.PageCount - 1));
-                AutoScrollPosition = new Point(-AutoScrollPosition.X, page * (slot.Height + Gap));
+                int wanted = document == null ? 0 : Math.Max(0, Math.Min(value, document.PageCount - 1));
+                vertical.Value = Math.Min(wanted * Stride, Math.Max(0, vertical.Maximum - vertical.LargeChange + 1));
+                page = wanted;
                 Invalidate();
             }
         }
@@ -111,16 +127,21 @@ namespace PdfiumViewer
             Forget(shown.Keys.ToList());
             if (document == null)
             {
-                AutoScrollMinSize = Size.Empty;
+                vertical.Maximum = 0;
+                horizontal.Visible = false;
                 Invalidate();
                 return;
             }
             SizeF size = document.PageSize;
-            double width = Math.Max(1, Width - SystemInformation.VerticalScrollBarWidth - 2 * Gap) / size.Width,
-                height = Math.Max(1, Height - 2 * Gap) / size.Height;
+            int viewWidth = Math.Max(1, Width - vertical.Width), viewHeight = Math.Max(1, Height);
+            double width = Math.Max(1, viewWidth - 2 * Gap) / size.Width, height = Math.Max(1, viewHeight - 2 * Gap) / size.Height;
             scale = Math.Max(0.05, zoom * (zoomMode == PdfViewerZoomMode.FitWidth ? width : zoomMode == PdfViewerZoomMode.FitHeight ? height : Math.Min(width, height)));
             slot = new Size((int)(size.Width * scale), (int)(size.Height * scale));
-            AutoScrollMinSize = new Size(slot.Width + 2 * Gap, document.PageCount * (slot.Height + Gap) + Gap);
+            horizontal.Visible = slot.Width + 2 * Gap > viewWidth;
+            horizontal.Maximum = slot.Width + 2 * Gap;
+            horizontal.LargeChange = viewWidth;
+            vertical.Maximum = document.PageCount * Stride + Gap;
+            vertical.LargeChange = Math.Max(1, viewHeight - (horizontal.Visible ? horizontal.Height : 0));
             Page = page;
         }
 
@@ -139,17 +160,9 @@ namespace PdfiumViewer
             Relayout();
         }
 
-        protected override void OnScroll(ScrollEventArgs se)
-        {
-            base.OnScroll(se);
-            if (se.ScrollOrientation == ScrollOrientation.VerticalScroll && document != null)
-                page = Math.Min(se.NewValue / (slot.Height + Gap), document.PageCount - 1);
-            Invalidate();
-        }
-
         protected override void OnMouseWheel(MouseEventArgs e)
         {
-            Page -= Math.Sign(e.Delta);
+            vertical.Value = Math.Max(0, Math.Min(vertical.Value - e.Delta, vertical.Maximum - vertical.LargeChange + 1));
         }
 
         protected override void OnPaint(PaintEventArgs e)
@@ -157,12 +170,12 @@ namespace PdfiumViewer
             base.OnPaint(e);
             if (document == null || slot.Height <= 0)
                 return;
-            int stride = slot.Height + Gap, first = -AutoScrollPosition.Y / stride, last = Math.Min(document.PageCount - 1, (-AutoScrollPosition.Y + Height) / stride);
+            int top = vertical.Value, first = top / Stride, last = Math.Min(document.PageCount - 1, (top + Height) / Stride);
             Forget(shown.Keys.Where(i => i < first || i > last).ToList());
-            int x = AutoScrollPosition.X + Math.Max(Gap, (ClientSize.Width - slot.Width) / 2);
+            int x = horizontal.Visible ? Gap - horizontal.Value : Math.Max(Gap, (Width - vertical.Width - slot.Width) / 2);
             for (int i = first; i <= last; i++)
             {
-                var rect = new Rectangle(x, AutoScrollPosition.Y + Gap + i * stride, slot.Width, slot.Height);
+                var rect = new Rectangle(x, Gap + i * Stride - top, slot.Width, slot.Height);
                 e.Graphics.FillRectangle(Brushes.White, rect);
                 if (!shown.TryGetValue(i, out Bitmap bitmap) && (bitmap = document.Render(i, scale)) != null)
                     shown[i] = bitmap;

@@ -45,7 +45,7 @@ namespace BTApps.Tests.App
         }
 
         /// <summary>A packed project: its configuration (tender and bidder items, attachments) and its 评标办法 outline.</summary>
-        private static string MakeProject()
+        internal static string MakeProject(params Attachment[] more)
         {
             string dir = TestFiles.NewDir(), folder = Path.Combine(dir, "p");
             Directory.CreateDirectory(folder);
@@ -61,6 +61,7 @@ namespace BTApps.Tests.App
                 Attachments = new Attachments { AttachmentList = { new Attachment { Token = "评标办法", Value = "pbbf.xml" }, new Attachment { Token = "已标价工程量清单" } } }
             };
             var outline = new FileDirectorys { DirectoryList = { new FileDirectory { Text = "商务标评审", NodesList = { new Nodes { NodeList = { new Node { Text = "报价" } } } } } } };
+            configuration.Attachments.AttachmentList.AddRange(more);
             Assert.True(configuration.SerializerFile(Path.Combine(folder, "Configuration.xml")) && outline.SerializerFile(Path.Combine(folder, "pbbf.xml")));
             string file = Path.Combine(dir, "示例工程.tbproj");
             Assert.True(SevZipHelper.Zip7zFiles(Directory.GetFiles(folder).ToList(), file));
@@ -69,13 +70,13 @@ namespace BTApps.Tests.App
 
         private T OnUi<T>(Func<T> f) => (T)main.Invoke(f);
 
-        private AuthFrm Open(Action open)
+        private static AuthFrm Open(MainFrm main, Action open)
         {
             main.BeginInvoke(open);
             return WaitForm<AuthFrm>();
         }
 
-        private AuthFrm OpenCard() => Open(() => main.Controls.OfType<HistoryFrm>().Single().Controls.OfType<HistoryControl>().Single().Open());
+        private static AuthFrm OpenCard(MainFrm main) => Open(main, () => main.Controls.OfType<HistoryFrm>().Single().Controls.OfType<HistoryControl>().Single().Open());
 
         private static T Page<T>(AuthFrm auth, int tab) where T : Control =>
             (T)auth.Invoke((Func<T>)(() =>
@@ -94,9 +95,9 @@ namespace BTApps.Tests.App
 
         private static void Tip(string text) => Wait(() => OpenForms().FirstOrDefault(f => f.Controls.OfType<Label>().Any(l => l.Text == text)));
 
-        private void CaLogin(string pin)
+        internal static void CaLogin(MainFrm main, string pin)
         {
-            AuthFrm auth = OpenCard();
+            AuthFrm auth = OpenCard(main);
             var page = Page<AhcaPage>(auth, 3);
             auth.BeginInvoke((Action)(() =>
             {
@@ -109,7 +110,7 @@ namespace BTApps.Tests.App
         [Fact]
         public void OpenFile_RecordsIt_SignsInByEachPhoneKind_AndLoadsTheProject()
         {
-            AuthFrm auth = Open(() => main.OpenProjectFile(project));
+            AuthFrm auth = Open(main, () => main.OpenProjectFile(project));
             var axb = (MobilePage)auth.MainTabControl.TabPages[0].Controls[0];
             Wait(() => axb.Image);
             Scan("axb");
@@ -127,7 +128,7 @@ namespace BTApps.Tests.App
 
             foreach (var (tab, kind) in new[] { (1, "eqianbao"), (2, "sasd") })
             {
-                auth = OpenCard();
+                auth = OpenCard(main);
                 var page = Page<MobilePage>(auth, tab);
                 Wait(() => page.Image);
                 Scan(kind);
@@ -142,11 +143,11 @@ namespace BTApps.Tests.App
         [Fact]
         public void CaKey_RefusesAWrongPinAndACertificateOfAnotherOu_AcceptsTheRightPin()
         {
-            CaLogin("000000");
+            CaLogin(main, "000000");
             Tip("CA口令错误！");
             Assert.Null(main.ConfData);
 
-            CaLogin("123456");
+            CaLogin(main, "123456");
             ConfData conf = Wait(() => main.ConfData);
             Assert.Equal(("374", AuthTpyeEnum.Ca), (AhCaService.GetCertificateOU(), GlobalHelper.AuthTpye));
 
@@ -156,7 +157,7 @@ namespace BTApps.Tests.App
             AhcaKey.KeyPath = other;
             try
             {
-                CaLogin("123456");
+                CaLogin(main, "123456");
                 Tip("请插入示例交易平台的Ca锁！");
                 Assert.Same(conf, main.ConfData);
             }
@@ -169,7 +170,7 @@ namespace BTApps.Tests.App
         [Fact]
         public void OpenProject_IsPackedBackIntoItsFile_ByTheBackupTimerAndOnClosing()
         {
-            CaLogin("123456");
+            CaLogin(main, "123456");
             string folder = Wait(() => main.ConfData).FilePath;
             File.WriteAllText(Path.Combine(folder, "work.txt"), "kept");
             main.Invoke((Action)(() => main.timerBackup.Interval = 100));

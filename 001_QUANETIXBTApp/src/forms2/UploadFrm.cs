@@ -726,6 +726,7 @@ namespace QUANETIX.BT.App.forms2
                 if ("已标价工程量清单PDF" == token)
                 {
                     FileHelper.DeleteFile(Path.Combine(_filePath, fileNameWithoutExtension + ".18atb"));
+                    SaveAttachment("", "已标价工程量清单");
                 }
 
                 _importedPdfPath = string.Empty;
@@ -749,6 +750,7 @@ namespace QUANETIX.BT.App.forms2
                             node.EndPage = "";
                         }
                     }
+                    _pbbfEntity.SerializerFile(_pbbfFilePath);
                 }
 
                 // This runs for every token, so deleting the bill or the project-manager file also
