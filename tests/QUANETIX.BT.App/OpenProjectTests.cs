@@ -173,7 +173,7 @@ namespace BTApps.Tests.App
             CaLogin(main, "123456");
             string folder = Wait(() => main.ConfData).FilePath;
             File.WriteAllText(Path.Combine(folder, "work.txt"), "kept");
-            CaLogin("123456");
+            CaLogin(main, "123456");
             folder = Wait(() => main.ConfData.FilePath != folder ? main.ConfData.FilePath : null);
             Assert.True(File.Exists(Path.Combine(folder, "work.txt")));
 
