@@ -1,12 +1,13 @@
-// Stand-in for the CA USB key (and its driver) that 001's AhcaPkiSignUtils talks to; the device
-// can't be had here. The key is a folder holding its certificate (cert.pem, issued by the trading
-// platform's CA) and its SM2 private key (key.pem, PKCS#8 encrypted with the key's PIN): a login
-// opens the private key with the PIN given, so a wrong PIN is refused, and only a logged-in key
-// decrypts. The default key's PIN is 123456.
+// Stand-in for the CA USB key (and its driver) that 001's AhcaPkiSignUtils and the key's seal control
+// (the AxHWTDPOSTILLib stand-in) talk to; the device can't be had here. The key is a folder holding
+// its certificate (cert.pem, issued by the trading platform's CA) and its SM2 private key (key.pem,
+// PKCS#8 encrypted with the key's PIN): a login opens the private key with the PIN given, so a
+// wrong PIN is refused, and only a logged-in key decrypts and signs. The default key's PIN is 123456.
 using System;
 using System.IO;
 using Org.BouncyCastle.Crypto.Engines;
 using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Crypto.Signers;
 using Org.BouncyCastle.OpenSsl;
 
 namespace AhcaDevice
@@ -60,6 +61,17 @@ namespace AhcaDevice
             var engine = new SM2Engine();
             engine.Init(false, privateKey);
             return engine.ProcessBlock(cipher, 0, cipher.Length);
+        }
+
+        /// <summary>Signs the data (SM2 with SM3); needs a login.</summary>
+        public byte[] Sign(byte[] data)
+        {
+            if (privateKey == null)
+                throw new InvalidOperationException("the key is not logged in");
+            var signer = new SM2Signer();
+            signer.Init(true, privateKey);
+            signer.BlockUpdate(data, 0, data.Length);
+            return signer.GenerateSignature();
         }
 
         private sealed class Pin : IPasswordFinder

@@ -99,6 +99,15 @@ namespace PdfiumViewer
             }
         }
 
+        /// <summary>The page (0-based) under a point of this control and that point on it, in points from its top left; false off the pages.</summary>
+        public bool PageAt(Point at, out int page, out PointF point)
+        {
+            int stride = slot.Height + Gap, x = at.X - AutoScrollPosition.X - Math.Max(Gap, (ClientSize.Width - slot.Width) / 2), y = at.Y - AutoScrollPosition.Y - Gap;
+            page = Math.Max(0, y) / stride;
+            point = new PointF((float)(x / scale), (float)((y - page * stride) / scale));
+            return document != null && slot.Height > 0 && page < document.PageCount && x >= 0 && x < slot.Width && y >= 0 && y - page * stride < slot.Height;
+        }
+
         internal void Load(PdfDocument value)
         {
             document = value;

@@ -45,7 +45,7 @@ namespace BTApps.Tests.App
         }
 
         /// <summary>A packed project: its configuration (tender and bidder items, attachments) and its 评标办法 outline.</summary>
-        private static string MakeProject()
+        internal static string MakeProject()
         {
             string dir = TestFiles.NewDir(), folder = Path.Combine(dir, "p");
             Directory.CreateDirectory(folder);
@@ -57,7 +57,7 @@ namespace BTApps.Tests.App
             var configuration = new Configuration
             {
                 Version = "3.1",
-                Summarys = new Summarys { SummaryTitleList = { Title("zb", ("ZB_PRJ_XMMC", "示例工程"), ("ZB_PRJ_ZBR", "示例招标人")), Title("tb", ("TB_PRJ_TBR", "")) } },
+                Summarys = new Summarys { SummaryTitleList = { Title("zb", ("ZB_PRJ_XMMC", "示例工程"), ("ZB_PRJ_ZBR", "示例招标人"), ("ZB_PRJ_BDH", "01")), Title("tb", ("TB_PRJ_TBR", "")) } },
                 Attachments = new Attachments { AttachmentList = { new Attachment { Token = "评标办法", Value = "pbbf.xml" }, new Attachment { Token = "已标价工程量清单" } } }
             };
             var outline = new FileDirectorys { DirectoryList = { new FileDirectory { Text = "商务标评审", NodesList = { new Nodes { NodeList = { new Node { Text = "报价" } } } } } } };
@@ -69,34 +69,41 @@ namespace BTApps.Tests.App
 
         private T OnUi<T>(Func<T> f) => (T)main.Invoke(f);
 
-        private AuthFrm Open(Action open)
+        private AuthFrm Open(Action open) => Open(main, open);
+
+        private static AuthFrm Open(MainFrm main, Action open)
         {
             main.BeginInvoke(open);
             return WaitForm<AuthFrm>();
         }
 
-        private AuthFrm OpenCard() => Open(() => main.Controls.OfType<HistoryFrm>().Single().Controls.OfType<HistoryControl>().Single().Open());
+        private AuthFrm OpenCard() => OpenCard(main);
 
-        private static T Page<T>(AuthFrm auth, int tab) where T : Control =>
+        internal static AuthFrm OpenCard(MainFrm main) => Open(main, () => main.Controls.OfType<HistoryFrm>().Single().Controls.OfType<HistoryControl>().Single().Open());
+
+        internal static T Page<T>(AuthFrm auth, int tab) where T : Control =>
             (T)auth.Invoke((Func<T>)(() =>
             {
                 auth.Header.SelectedIndex = tab;
                 return (T)auth.MainTabControl.TabPages[tab].Controls[0];
             }));
 
-        private static void Scan(string kind)
+        internal static void Scan(string kind)
         {
             using (var client = new WebClient { Encoding = Encoding.UTF8 })
                 Assert.Contains("\"success\":true", client.UploadString("http://127.0.0.1:18091/scan", "{\"kind\":\"" + kind + "\",\"account\":\"acc-" + kind + "\",\"name\":\"示例投标有限公司\",\"code\":\"91340100MA2T000001\"}"));
         }
 
-        private static void Closed(AuthFrm auth) => Wait(() => OpenForms().Contains(auth) ? null : auth);
+        internal static void Closed(Form form) => Wait(() => OpenForms().Contains(form) ? null : form);
 
-        private static void Tip(string text) => Wait(() => OpenForms().FirstOrDefault(f => f.Controls.OfType<Label>().Any(l => l.Text == text)));
+        internal static void Tip(string text) => Wait(() => OpenForms().FirstOrDefault(f => f.Controls.OfType<Label>().Any(l => l.Text == text)));
 
-        private void CaLogin(string pin)
+        private void CaLogin(string pin) => CaLogin(main, pin);
+
+        internal static void CaLogin(MainFrm main, string pin)
         {
-            AuthFrm auth = OpenCard();
+            AuthFrm auth = OpenCard(main);
+            Wait(() => ((MobilePage)auth.MainTabControl.TabPages[0].Controls[0]).Image);
             var page = Page<AhcaPage>(auth, 3);
             auth.BeginInvoke((Action)(() =>
             {

@@ -32,6 +32,13 @@ namespace QUANETIX.BT.Common
 
         public static void CreateDir(string path) => Directory.CreateDirectory(path);
 
+        /// <summary>Deletes the folder when there is one (with what it holds when recursive).</summary>
+        public static void DeleteDir(string path, bool recursive)
+        {
+            if (Directory.Exists(path))
+                Directory.Delete(path, recursive);
+        }
+
         /// <summary>The folder's files (not those of its sub-folders).</summary>
         public static List<FileInfo> GetFiles(string dir) => new DirectoryInfo(dir).GetFiles().ToList();
     }

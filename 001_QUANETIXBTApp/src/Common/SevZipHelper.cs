@@ -6,13 +6,16 @@ using System.Linq;
 
 namespace QUANETIX.BT.Common
 {
-    /// <summary>7-Zip archives, handled by the 7-Zip program (7zz, Debian's 7zip package).</summary>
+    /// <summary>
+    /// 7-Zip archives, handled by the 7-Zip program (7zz, Debian's 7zip package). The paths it is
+    /// given use this system's separator: a backslash that Mono maps (MONO_IOMAP) is one too.
+    /// </summary>
     public static class SevZipHelper
     {
         /// <summary>Extracts the archive into outDir with the password ("" for none); false when 7-Zip fails.</summary>
         public static bool Un7Z(string archivePath, string outDir, string password = "")
         {
-            return Run($"x -y -p\"{password}\" -o\"{outDir}\" \"{archivePath}\"");
+            return Run($"x -y -p\"{password}\" -o\"{Native(outDir)}\" \"{Native(archivePath)}\"");
         }
 
         /// <summary>
@@ -22,8 +25,8 @@ namespace QUANETIX.BT.Common
         /// </summary>
         public static bool Zip7zFiles(List<string> files, string archivePath)
         {
-            string made = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(archivePath)), Guid.NewGuid().ToString("N") + Path.GetExtension(archivePath));
-            if (!Run($"a -y \"{made}\" " + string.Join(" ", files.Select(f => $"\"{Path.GetFullPath(f)}\""))))
+            string made = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(Native(archivePath))), Guid.NewGuid().ToString("N") + Path.GetExtension(archivePath));
+            if (!Run($"a -y \"{made}\" " + string.Join(" ", files.Select(f => $"\"{Path.GetFullPath(Native(f))}\""))))
             {
                 File.Delete(made);
                 return false;
@@ -32,6 +35,8 @@ namespace QUANETIX.BT.Common
             File.Move(made, archivePath);
             return true;
         }
+
+        private static string Native(string path) => path.Replace('\\', Path.DirectorySeparatorChar);
 
         private static bool Run(string arguments)
         {

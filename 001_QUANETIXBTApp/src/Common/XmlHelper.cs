@@ -20,6 +20,13 @@ namespace QUANETIX.BT.Common
             }
         }
 
+        /// <summary>The object in the XML text (XmlSerializer); text that is not one throws.</summary>
+        public static T Deserialize<T>(string xml)
+        {
+            using (var reader = new StringReader(xml))
+                return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
+        }
+
         /// <summary>Writes the object to the file, replacing it; false when that fails.</summary>
         public static bool SerializerFile<T>(this T obj, string path)
         {

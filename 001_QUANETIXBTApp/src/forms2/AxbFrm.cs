@@ -423,7 +423,7 @@ namespace QUANETIX.BT.App.forms2
                 tempFile = IO.Path.Combine(PathHelper.AppTempCopeDir, encryptFileName);
                 tempFileWithoutPassWord = IO.Path.Combine(PathHelper.AppTempCopeDir, encryptFileWithoutPassWord);
                 LogManager.Instance.Info(new string[] { "---------------------已加密的投标文件 生成开始---------------------" });
-                tuple = AhCaService.EncryptFiles(this, _confData.FilePath, AuthTpyeEnum.固定值, _encryptTempDirectory, tempFile, new Signs(), dcfile: false);
+                tuple = AhCaService.EncryptFiles(this, _confData.FilePath, AuthTpyeEnum.固定值, _encryptTempDirectory, tempFile, new Signs(), abFlag: false);
                 if (!tuple.Item1) return;
                 LogManager.Instance.Info(new string[] { "---------------------已加密的投标文件 生成结束---------------------" });
                 CommonService.SaveTbFile(this, AuthTpyeEnum.固定值, _confData, bdh!, encryptFileName, tempFile, encryptFileWithoutPassWord, tempFileWithoutPassWord, tuple);

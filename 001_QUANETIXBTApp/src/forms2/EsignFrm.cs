@@ -246,8 +246,6 @@ namespace QUANETIX.BT.App.forms2
                 //关闭文件
                 this.WebPDFClose();
 
-                this?.Dispose();
-
                 this?.Close();
             }
             catch (OutOfMemoryException ex)

@@ -1,11 +1,24 @@
+using System.Collections.Generic;
+
 namespace QUANETIX.BT.Common.mobileAuth.response
 {
-    /// <summary>A phone sign-in service's answer: success, its message, and its result.</summary>
+    /// <summary>A phone service's answer: success, its message, and its result.</summary>
     public class BaseResponse<T>
     {
         public bool success { get; set; }
         public string message { get; set; }
         public T result { get; set; }
+    }
+
+    public class CreateEncryptTaskResponse : BaseResponse<model.EncryptTaskData> { }
+
+    public class QueryEncryptTaskResponse : BaseResponse<EncryptResult> { }
+
+    /// <summary>What the phone encrypted: the texts (SM2, Base64) and the certificate they are encrypted to.</summary>
+    public class EncryptResult
+    {
+        public List<string> cipher { get; set; }
+        public string encCert { get; set; }
     }
 }
 
@@ -27,6 +40,14 @@ namespace QUANETIX.BT.Common.mobileAuth.model
         public string qcid { get; set; }
     }
 
+    /// <summary>A phone encryption task: its QR code (data URI), scan mode and id.</summary>
+    public class EncryptTaskData
+    {
+        public string id { get; set; }
+        public string image { get; set; }
+        public string scanMode { get; set; }
+    }
+
     /// <summary>A 数信签 login task: its QR code (data URI), scan mode and id.</summary>
     public class TaskData4Sasd
     {
@@ -41,6 +62,43 @@ namespace QUANETIX.BT.Common.mobileAuth.response.axb
     public class CreateLoginTaskResponse : BaseResponse<model.CreateLoginData> { }
 
     public class QueryLoginTaskResponse : BaseResponse<QueryLoginData> { }
+
+    public class QueryImgCertResponse : BaseResponse<QueryImgCertData> { }
+
+    /// <summary>An 安签宝 login's seals and signing certificate (Base64).</summary>
+    public class QueryImgCertData
+    {
+        public List<Seal> seals { get; set; }
+        public string signCert { get; set; }
+    }
+
+    /// <summary>A seal: its name and image (its format and Base64 data).</summary>
+    public class Seal
+    {
+        public string sealName { get; set; }
+        public string imgFormat { get; set; }
+        public string sealData { get; set; }
+    }
+
+    public class CreateSignQrcodeTaskResponse : BaseResponse<CreateSignQrcodeData> { }
+
+    /// <summary>An 安签宝 signing task: its QR code (data URI), scan mode and id; signb when it is signed without a scan.</summary>
+    public class CreateSignQrcodeData
+    {
+        public bool signb { get; set; }
+        public string qcid { get; set; }
+        public string image { get; set; }
+        public string scanMode { get; set; }
+    }
+
+    public class QuerySignQrcodeTaskResponse : BaseResponse<SignQrcodeData> { }
+
+    /// <summary>The phone's signature (Base64) and the certificate it verifies against (Base64).</summary>
+    public class SignQrcodeData
+    {
+        public string signCert { get; set; }
+        public string signData { get; set; }
+    }
 
     /// <summary>An 安签宝 login: the account, the company's code and name, the session token.</summary>
     public class QueryLoginData

@@ -1,0 +1,219 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using AhcaDevice;
+using iTextSharp.text;
+using iTextSharp.text.pdf;
+using PdfiumViewer;
+using QUANETIX.BT.App;
+using QUANETIX.BT.App.forms.auth;
+using QUANETIX.BT.App.forms2;
+using QUANETIX.BT.Common;
+using QUANETIX.BT.Framework;
+using Xunit;
+using static BTApps.Tests.App.OpenProjectTests;
+using static BTApps.Tests.App.ProgramTests;
+
+namespace BTApps.Tests.App
+{
+    /// <summary>
+    /// The wizard's step 4: each signing form opened as the wizard opens it, on a sign-in made
+    /// through the stand-ins, a seal placed through its seal control's stand-in, then the encrypted
+    /// bid built (the phone's part played through the phone stand-in's scan) and saved.
+    /// </summary>
+    [Collection("001 program")]
+    public class SigningFormsTests : IDisposable
+    {
+        private readonly MobileAuthServer.MobileAuthServer phone = new MobileAuthServer.MobileAuthServer();
+        private readonly System.Threading.Thread program;
+        private readonly MainFrm main;
+        private readonly string saved = Path.Combine(TestFiles.NewDir(), "01.JMTBWJ");
+        private DialogResult? result;
+
+        public SigningFormsTests()
+        {
+            phone.Start();
+            TestFiles.ForgetGoneDialogFolder();
+            new History { Nodes = { new HistoryNode { ProjectName = "p", Path = MakeProject() } } }.SerializerFile(HistoryFile);
+            program = Start();
+            main = WaitForm<MainFrm>();
+        }
+
+        public void Dispose()
+        {
+            try { Close(program); }
+            finally { phone.Stop(); }
+        }
+
+        private void PhoneLogin(int tab, string kind)
+        {
+            AuthFrm auth = OpenCard(main);
+            var page = Page<MobilePage>(auth, tab);
+            Wait(() => page.Image);
+            Scan(kind);
+            Closed(auth);
+        }
+
+        /// <summary>As the wizard: the project's files in a folder of its own with the bid PDF (watermarked), the form made on them and shown over the main window.</summary>
+        private T Open<T>(Func<string, string, ConfData, T> make) where T : Form
+        {
+            ConfData conf = Wait(() => main.ConfData);
+            GlobalHelper.UpdateTbItemsByToken("TB_PRJ_TBR", "示例投标有限公司");
+            string dir = Path.Combine(PathHelper.AppTemporaryDir, Guid.NewGuid() + "_ToDoEncrypt");
+            Directory.CreateDirectory(dir);
+            foreach (string file in Directory.GetFiles(conf.FilePath))
+                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+            string pdf = BatchSignTool.MainFormTests.Pdf(dir, GlobalHelper.TbFileName, PageSize.A4, PageSize.A4);
+            var mark = PDFHelperByITextSharp.SetWaterMark(pdf, "示例工程");
+            Assert.True(mark.Item1, mark.Item2);
+            main.BeginInvoke((Action)(() => result = make(pdf, dir, conf).ShowDialog(main)));
+            return WaitForm<T>();
+        }
+
+        private static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(All(k)));
+
+        private static void Click(Form form, string text) => form.BeginInvoke((Action)(() => All(form).OfType<Button>().First(b => b.Text == text && b.Visible).PerformClick()));
+
+        private static void Tool(Form form, string text) => form.BeginInvoke((Action)(() =>
+            All(form).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).First(i => i.Text == text).PerformClick()));
+
+        /// <summary>A click on the first page shown.</summary>
+        private static void ClickPage(Form form) => form.BeginInvoke((Action)(() =>
+        {
+            PdfRenderer renderer = All(form).OfType<PdfRenderer>().Single();
+            typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(renderer, new object[] { new MouseEventArgs(MouseButtons.Left, 1, renderer.ClientSize.Width / 2, 120, 0) });
+        }));
+
+        /// <summary>Answers the save dialog with the saved path and waits for the form to close with OK.</summary>
+        private void Save()
+        {
+            Form dialog = Wait(() => OpenForms().FirstOrDefault(f => f.Text == "保存投标文件"));
+            dialog.Invoke((Action)(() =>
+            {
+                All(dialog).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = saved;
+                ((Button)dialog.AcceptButton).PerformClick();
+            }));
+            Assert.Equal("OK", Wait(() => result?.ToString()));
+            Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(saved), "01.WJMTBWJ")));
+            Assert.True(File.Exists(Path.Combine(main.ConfData.FilePath, "01.JMTBWJ")));
+        }
+
+        /// <summary>The saved package unpacked: its files by name.</summary>
+        private Dictionary<string, string> Package()
+        {
+            string dir = TestFiles.NewDir();
+            Assert.True(SevZipHelper.Un7Z(saved, dir));
+            return Directory.GetFiles(dir).ToDictionary(Path.GetFileName);
+        }
+
+        /// <summary>The bid PDF signed into the project's folder has an image (the seal) on its first page.</summary>
+        private void Sealed()
+        {
+            var reader = new PdfReader(Path.Combine(main.ConfData.FilePath, GlobalHelper.TbFileName));
+            PdfDictionary images = reader.GetPageN(1).GetAsDict(PdfName.Resources).GetAsDict(PdfName.Xobject);
+            Assert.Contains(images.Keys, k => PdfName.Image.Equals(((PdfDictionary)PdfReader.GetPdfObject(images.Get(k))).Get(PdfName.Subtype)));
+        }
+
+        [Fact]
+        public void CaKeyForm_RefusesNoSealAndAWrongPin_ThenItsPackageDecryptsBackWithTheKey()
+        {
+            CaLogin(main, "123456");
+            var form = Open((pdf, dir, conf) => new PdfViewFrm(pdf, dir, conf));
+            Click(form, "确定");
+            Answer("提示", "OK");
+
+            Tool(form, "盖章");
+            Form pin = Wait(() => OpenForms().FirstOrDefault(f => f.Text == "CA口令"));
+            pin.Invoke((Action)(() =>
+            {
+                pin.Controls.OfType<TextBox>().Single().Text = "123456";
+                ((Button)pin.AcceptButton).PerformClick();
+            }));
+            Wait(() => form.axHWTDPostil1.CurrSubjectName == "" ? null : "");
+            ClickPage(form);
+            Wait(() => (string)form.Invoke((Func<string>)(() => form.axHWTDPostil1.GetNextNote("示例投标有限公司", 0, ""))) == "" ? null : "");
+            foreach (string key in new[] { "000000", "123456" })
+            {
+                Click(form, "确定");
+                var ask = WaitForm<PasswordFrm4Jmf>();
+                ask.Invoke((Action)(() =>
+                {
+                    foreach (var (box, text) in new[] { ("txtPassword", key), ("uiTextBox1", "Abcd1234"), ("uiTextBox2", "Abcd1234") })
+                        All(ask).Single(c => c.Name == box).Text = text;
+                    All(ask).OfType<Button>().First(b => b.Text == "确定").PerformClick();
+                }));
+                if (key == "000000")
+                    Tip("CA口令错误！");
+            }
+            Save();
+            Sealed();
+
+            Dictionary<string, string> files = Package();
+            Assert.Equal(new[] { "0.JMTBWJ", "TbFile.xml", "key.key" }, files.Keys.OrderBy(k => k, StringComparer.Ordinal));
+            AhcaKey ca = AhcaKey.Open();
+            Assert.True(ca.Login("123456"));
+            string password = Encoding.UTF8.GetString(ca.Decrypt(Convert.FromBase64String(File.ReadAllText(files["key.key"]))));
+            string zip = Path.Combine(TestFiles.NewDir(), "0.zip"), unpacked = TestFiles.NewDir();
+            File.WriteAllBytes(zip, AesEncryptHepler.AESDecrypt(File.ReadAllBytes(files["0.JMTBWJ"]), password + "0"));
+            Assert.True(SevZipHelper.Un7Z(zip, unpacked));
+            Assert.True(File.Exists(Path.Combine(unpacked, GlobalHelper.TbFileName)));
+            Dictionary<string, string> tb = XmlHelper.DeserializeByPath<Signs>(files["TbFile.xml"]).SignList.ToDictionary(s => s.Token, s => s.Value);
+            Assert.Equal(("CA锁", "示例投标有限公司", "01", "1"), (tb["authType"], tb["OrgName"], tb["BidSectionNo"], tb["PieceCount"]));
+            Assert.Equal(File.ReadAllText(files["key.key"]), tb["EncryptKey"]);
+            Assert.Equal(password, AESHelper.AESDecrypt(tb["JmfDecrypt"], "Abcd1234", tb["ServiceIdentifier"]));
+        }
+
+        [Fact]
+        public void AxbForm_PlacesTheSealSignedOnThePhone_AndThePhoneProtectsTheKey()
+        {
+            PhoneLogin(0, "axb");
+            var form = Open((pdf, dir, conf) => new AxbFrm(pdf, dir, conf));
+            Click(form, "签章");
+            var seal = WaitForm<SealFrm>();
+            Click(seal, "确定");
+            Closed(seal);
+            ClickPage(form);
+            var qr = WaitForm<MobileFrm>();
+            Scan("axb-sign");
+            Closed(qr);
+            Click(form, "生成投标文件");
+            WaitForm<MobileFrm4Jmf>();
+            Scan("axb-encrypt");
+            Save();
+            Sealed();
+            Assert.Equal(3, Package().Count);
+        }
+
+        [Fact]
+        public void EsignForm_SealsWithTheAddInsTool_AndBuildsFromTheToolAdded()
+        {
+            PhoneLogin(1, "eqianbao");
+            var form = Open((pdf, dir, conf) => new EsignFrm(pdf, dir, conf));
+            Tool(form, "扫码签章");
+            ClickPage(form);
+            Tool(form, "生成投标文件");
+            WaitForm<MobileFrm4Jmf>();
+            Scan("eqianbao-encrypt");
+            Save();
+            Sealed();
+        }
+
+        [Fact]
+        public void SasdForm_TakesASealWhoseCertificateHasItsNumber()
+        {
+            PhoneLogin(2, "sasd");
+            var form = Open((pdf, dir, conf) => new SasdFrm(pdf, dir, conf));
+            Tool(form, "盖章");
+            ClickPage(form);
+            Click(form, "确定");
+            WaitForm<MobileFrm4Jmf>();
+            Scan("sasd-encrypt");
+            Save();
+            Sealed();
+        }
+    }
+}
