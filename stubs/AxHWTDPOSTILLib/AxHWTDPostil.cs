@@ -81,25 +81,10 @@ namespace AxHWTDPOSTILLib
         public string GetNextNote(string userId, int type, string note) => pad.Next(userId, note);
 
         /// <summary>A note's property: 12 its type ("251", a seal), 38 its state ("2", signed).</summary>
-        public string GetValueEx(string note, int type, string s, int n, string s2)
-        {
-            Seal seal = pad[note];
-            return seal == null ? "" : type == 12 ? "251" : type == 38 && seal.Signature != null ? "2" : "";
-        }
+        public string GetValueEx(string note, int type, string s, int n, string s2) => pad.NoteValue(note, type);
 
         /// <summary>1 when the PDF with the seals is written, 0 when that fails.</summary>
-        public int SaveTo(string path, string format, int flags)
-        {
-            try
-            {
-                pad.SaveTo(path);
-                return 1;
-            }
-            catch (Exception)
-            {
-                return 0;
-            }
-        }
+        public int SaveTo(string path, string format, int flags) => pad.SaveTo(path) ? 1 : 0;
 
         private void Seal()
         {

@@ -92,12 +92,27 @@ namespace Stubs
             return i < own.Count ? own[i].Name : "";
         }
 
-        /// <summary>Writes the file with the seals stamped in to path (which may be the file itself).</summary>
-        public void SaveTo(string path)
+        /// <summary>A property of the seal named, as the HW seal controls tell their notes: 12 its type ("251", a seal), 38 its state ("2", signed).</summary>
+        public string NoteValue(string name, int type)
         {
-            string made = Stamped();
-            System.IO.File.Delete(path);
-            System.IO.File.Move(made, path);
+            Seal seal = this[name];
+            return seal == null ? "" : type == 12 ? "251" : type == 38 && seal.Signature != null ? "2" : "";
+        }
+
+        /// <summary>Writes the file as opened with the seals stamped in to path (which may be the file itself); false when that fails.</summary>
+        public bool SaveTo(string path)
+        {
+            try
+            {
+                string made = Stamped();
+                System.IO.File.Delete(path);
+                System.IO.File.Move(made, path);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         private void Place(Point at)

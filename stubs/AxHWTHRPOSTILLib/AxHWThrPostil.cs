@@ -124,13 +124,7 @@ namespace AxHWTHRPOSTILLib
         public string GetNextNote(string userId, int type, string note) => pad.Next(userId, note);
 
         /// <summary>GET_AIPSIGN_ORIDATA: the data to sign of the seal placed last ("" while none waits); else a note's property: 12 its type ("251", a seal), 38 its state ("2", signed).</summary>
-        public string GetValueEx(string name, int type, string s, int n, string s2)
-        {
-            if (name == "GET_AIPSIGN_ORIDATA")
-                return pending?.Digest ?? "";
-            Seal seal = pad[name];
-            return seal == null ? "" : type == 12 ? "251" : type == 38 && seal.Signature != null ? "2" : "";
-        }
+        public string GetValueEx(string name, int type, string s, int n, string s2) => name == "GET_AIPSIGN_ORIDATA" ? pending?.Digest ?? "" : pad.NoteValue(name, type);
 
         /// <summary>SET_AIPSIGN_ORIDATA:{certificate}: the signature (Base64) of the seal waiting; 1 when it verifies against that certificate, else 0.</summary>
         public int SetValueEx(string name, int type, int n, string value)
@@ -160,18 +154,7 @@ namespace AxHWTHRPOSTILLib
         }
 
         /// <summary>1 when the PDF with the seals is written, 0 when that fails.</summary>
-        public int SaveTo(string path, string format, int flags)
-        {
-            try
-            {
-                pad.SaveTo(path);
-                return 1;
-            }
-            catch (Exception)
-            {
-                return 0;
-            }
-        }
+        public int SaveTo(string path, string format, int flags) => pad.SaveTo(path) ? 1 : 0;
 
         private int Setting(string name, int otherwise) => values.TryGetValue(name, out string value) && int.TryParse(value, out int page) ? page : otherwise;
 

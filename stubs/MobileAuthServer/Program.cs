@@ -1,4 +1,4 @@
-// Stand-in for the phone sign-in services: serves them until stopped.
+// Stand-in for the phone services (sign-in, 安签宝's cloud seals, encryption): serves them until stopped.
 // usage: MobileAuthServer.exe [prefix]   (default http://127.0.0.1:18091/)
 using System;
 using System.Threading;
@@ -11,7 +11,7 @@ namespace MobileAuthServer
         {
             var server = args.Length > 0 ? new MobileAuthServer(args[0]) : new MobileAuthServer();
             server.Start();
-            Console.WriteLine("phone sign-in services stand-in on " + server.Prefix + " (axb/, eqianbao/, sasd/, scan)");
+            Console.WriteLine("phone services stand-in on " + server.Prefix + " (axb/, eqianbao/, sasd/, scan)");
             Thread.Sleep(Timeout.Infinite);
         }
     }
