@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace QUANETIX.BT.Common
 {
@@ -6,5 +7,8 @@ namespace QUANETIX.BT.Common
     {
         /// <summary>The program's folder, ending with a path separator.</summary>
         public static string AppDir => AppDomain.CurrentDomain.BaseDirectory;
+
+        /// <summary>The extensions of Excel files (lower case, with the dot).</summary>
+        public static List<string> excelExt { get; } = new List<string> { ".xls", ".xlsx" };
     }
 }

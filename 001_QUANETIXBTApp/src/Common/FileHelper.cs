@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security.AccessControl;
 
 namespace QUANETIX.BT.Common
 {
@@ -18,6 +19,24 @@ namespace QUANETIX.BT.Common
         {
             if (!string.IsNullOrWhiteSpace(path) && File.Exists(path))
                 File.Delete(path);
+        }
+
+        /// <summary>
+        /// Grants the Windows account the right ("F", icacls' letter for full control; else read)
+        /// on the file or folder. Where that can't be done (no such path or account, no Windows
+        /// ACLs) the path is let be.
+        /// </summary>
+        public static void AddDirectorySecurity(string path, string account, string rights)
+        {
+            try
+            {
+                FileSecurity security = File.GetAccessControl(path);
+                security.AddAccessRule(new FileSystemAccessRule(account, rights == "F" ? FileSystemRights.FullControl : FileSystemRights.Read, AccessControlType.Allow));
+                File.SetAccessControl(path, security);
+            }
+            catch (System.Exception)
+            {
+            }
         }
 
         public static void DeleteFiles(List<string> paths) => paths?.ForEach(DeleteFile);

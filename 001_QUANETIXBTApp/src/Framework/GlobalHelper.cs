@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.IO;
 using QUANETIX.BT.Common.mobileAuth.response.axb;
 using QUANETIX.BT.Common.mobileAuth.response.eqianbao;
@@ -20,6 +22,8 @@ namespace QUANETIX.BT.Framework
         public static string YwUuid4Axb { get; set; }
         /// <summary>The 数信签 login.</summary>
         public static SasdLoginData QueryLoginTaskData4ASasd { get; set; }
+        /// <summary>The CA互认 login; nothing signs in this way yet, so it stays null.</summary>
+        public static CaShareLoginData QueryLoginData4CaShare { get; set; }
 
         /// <summary>The open project's tender items ("zb") and bidder items ("tb").</summary>
         public static List<SummaryItem> ZbItems { get; set; }
@@ -47,7 +51,8 @@ namespace QUANETIX.BT.Framework
         /// Takes the project unpacked in folder as the open one and answers its configuration
         /// (null when it has none): Configuration1.xml beside the StageInfo.xml of a multi-stage
         /// bid, else Configuration.xml; then its items, flags and the file names it goes by
-        /// (fileName is the project file's name).
+        /// (fileName is the project file's name). The local database gets the bid's row of this
+        /// tender version (bid_file_info) when it has none, for the wizard to fill in.
         /// </summary>
         public static Configuration LoadProject(string folder, string fileName)
         {
@@ -65,6 +70,15 @@ namespace QUANETIX.BT.Framework
             string tbFile = attachments.Find(a => a.Token == "投标文件PDF")?.Value;
             TbFileName = string.IsNullOrWhiteSpace(tbFile) ? fileName + ".pdf" : tbFile;
             ZbFileVersion = configuration?.Version;
+            try
+            {
+                Common.SQLiteHelper.ExecuteNonQuery("INSERT INTO bid_file_info (version) SELECT @version WHERE NOT EXISTS (SELECT 1 FROM bid_file_info WHERE version = @version);",
+                    new SQLiteParameter("@version", ZbFileVersion));
+            }
+            catch (Exception ex)
+            {
+                Common.LogManager.Instance.Error("记录投标文件信息失败", ex.ToString());
+            }
             return configuration;
         }
 
@@ -80,5 +94,11 @@ namespace QUANETIX.BT.Framework
             if (item != null)
                 item.Value = value;
         }
+    }
+
+    /// <summary>A CA互认 login: the company's name.</summary>
+    public class CaShareLoginData
+    {
+        public string orgName { get; set; }
     }
 }

@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using QUANETIX.BT.App;
+using QUANETIX.BT.App.controls;
+using QUANETIX.BT.App.forms.auth;
+using QUANETIX.BT.App.forms2;
+using QUANETIX.BT.Common;
+using QUANETIX.BT.Common.mobileAuth.response.axb;
+using QUANETIX.BT.Common.mobileAuth.response.eqianbao;
+using QUANETIX.BT.Common.mobileAuth.response.sasd;
+using QUANETIX.BT.Framework;
+using Xunit;
+using static BTApps.Tests.App.ProgramTests;
+
+namespace BTApps.Tests.App
+{
+    /// <summary>
+    /// The bid wizard's step 1 (项目信息) shown for an open project: the tender and bidder items, the
+    /// bidder's name from the sign-in, and the 唱标附件 row with its upload dialog and file dialogs.
+    /// </summary>
+    [Collection("001 program")]
+    public class ProjectInfoTests : IDisposable
+    {
+        private readonly string dir = TestFiles.NewDir();
+        private readonly Thread program;
+        private readonly MainFrm main;
+
+        public ProjectInfoTests()
+        {
+            TestFiles.ForgetGoneDialogFolder();
+            new History().SerializerFile(HistoryFile);
+            program = Start();
+            main = WaitForm<MainFrm>();
+        }
+
+        public void Dispose() => Close(program);
+
+        /// <summary>Tender items, bidder items (the name, a number, a text) and the 唱标附件 with its template.</summary>
+        private static Configuration NewConfiguration(string template = "唱标模板.xlsx")
+        {
+            SummaryTitle Title(string token, params SummaryItem[] items) => new SummaryTitle { Token = token, SummaryItemList = { new SummaryItem { SummaryItemList = items.ToList() } } };
+            SummaryItem Item(string token, string kind, string value = "") => new SummaryItem { Token = token, Text = token, Kind = kind, Value = value, Visible = "1" };
+            return new Configuration
+            {
+                Version = "7.1",
+                Summarys = new Summarys { SummaryTitleList = { Title("zb", Item("ZB_PRJ_XMMC", "string", "示例工程")), Title("tb", Item("TB_PRJ_TBR", "string"), Item("TB_PRJ_TBBJ", "number"), Item("TB_PRJ_BZ", "string")) } },
+                Attachments = new Attachments { AttachmentList = { new Attachment { Token = "唱标附件", Tips = "请上传唱标附件", MBName = template } } }
+            };
+        }
+
+        private T OnUi<T>(Func<T> f) => (T)main.Invoke(f);
+
+        private void OnUi(Action a) => main.Invoke(a);
+
+        private static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(All(k)));
+
+        /// <summary>The page for the project, hosted in a window as the wizard's panel hosts it.</summary>
+        private ProjectInfoFrm ShowPage(ConfData conf) => OnUi(() =>
+        {
+            var host = new Form { ClientSize = new Size(1200, 700) };
+            var page = new ProjectInfoFrm(conf) { Dock = DockStyle.Fill };
+            host.Controls.Add(page);
+            host.Show(main);
+            page.Show();
+            return page;
+        });
+
+        private Dictionary<string, TextBox> Boxes(ProjectInfoFrm page) =>
+            OnUi(() => All(page).OfType<EditControl>().ToDictionary(e => e.uiTextBox.Name, e => (TextBox)e.uiTextBox));
+
+        private void Click(Control c) => main.BeginInvoke((Action)(() => c.GetType().GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty })));
+
+        /// <summary>Answers the file dialog now open with this path.</summary>
+        private static void Choose(string path)
+        {
+            Form dialog = Wait(() => OpenForms().FirstOrDefault(f => All(f).OfType<ComboBox>().Any(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown)));
+            dialog.Invoke((Action)(() =>
+            {
+                All(dialog).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                ((Button)dialog.AcceptButton).PerformClick();
+            }));
+            Wait(() => OpenForms().Contains(dialog) ? null : dialog);
+        }
+
+        private static Button Button(Form form, string text) => (Button)form.Invoke((Func<Button>)(() => All(form).OfType<Button>().First(b => b.Text == text)));
+
+        [Fact]
+        public void Page_FillsTheBidderFromTheCaKey_KeepsEdits_AndUploadsOpensDownloadsAndDeletesTheAttachment()
+        {
+            string packed = Path.Combine(dir, "p");
+            Directory.CreateDirectory(packed);
+            NewConfiguration().SerializerFile(Path.Combine(packed, "Configuration.xml"));
+            File.WriteAllText(Path.Combine(packed, "唱标模板.xlsx"), "template");
+            string project = Path.Combine(dir, "示例工程.tbproj"), excel = Path.Combine(dir, "报价.xlsx");
+            Assert.True(SevZipHelper.Zip7zFiles(Directory.GetFiles(packed).ToList(), project));
+            File.WriteAllText(excel, "bid");
+
+            main.BeginInvoke((Action)(() => main.OpenProjectFile(project)));
+            AuthFrm auth = WaitForm<AuthFrm>();
+            auth.BeginInvoke((Action)(() =>
+            {
+                auth.Header.SelectedIndex = 3;
+                var ca = (AhcaPage)auth.MainTabControl.TabPages[3].Controls[0];
+                ca.Controls.OfType<TextBox>().Single().Text = "123456";
+                ca.Controls.OfType<Button>().Single().PerformClick();
+            }));
+            ConfData conf = Wait(() => main.ConfData);
+            string folder = conf.FilePath;
+            ProjectInfoFrm page = ShowPage(conf);
+
+            Dictionary<string, TextBox> boxes = Boxes(page);
+            Assert.Equal(("示例工程", true), (boxes["ZB_PRJ_XMMC"].Text, boxes["ZB_PRJ_XMMC"].ReadOnly));
+            Assert.Equal(("示例投标有限公司", true), (boxes["TB_PRJ_TBR"].Text, boxes["TB_PRJ_TBR"].ReadOnly));
+            Assert.Equal("示例投标有限公司", GlobalHelper.GetValueByToken("TB_PRJ_TBR"));
+            OnUi(() => boxes["TB_PRJ_BZ"].Text = "备注");
+            Assert.False(boxes["TB_PRJ_BZ"].ReadOnly);
+            Assert.Equal("备注", GlobalHelper.GetValueByToken("TB_PRJ_BZ"));
+
+            AttachmentControl row = OnUi(() => All(page).OfType<AttachmentControl>().Single());
+            Button[] buttons = OnUi(() => All(row).OfType<Button>().OrderBy(b => b.Left).ToArray());
+            Attachment attachment = conf.Configuration.Attachments.AttachmentList.Single();
+            Click(buttons[0]);
+            UploadFileForm upload = WaitForm<UploadFileForm>();
+            Click(Button(upload, "选择文件"));
+            Choose(excel);
+            Click(Button(upload, "确定"));
+            string stored = Wait(() => attachment.Value);
+            Assert.Matches("^[0-9a-f-]{36}\\.xlsx$", stored);
+            Assert.Equal(("bid", stored), (File.ReadAllText(Path.Combine(folder, stored)), row.uiTextBox.Text));
+
+            // Mono starts no data file (Access denied), whether an opener is installed or not: the page shows that error
+            Click(OnUi(() => All(row).OfType<Label>().Single(l => l.Text == "预览")));
+            Answer("提示", "OK");
+
+            string copy = Path.Combine(dir, "copy.xlsx"), template = Path.Combine(dir, "template.xlsx");
+            Click(buttons[1]);
+            Choose(copy);
+            Answer("提示", "OK");
+            Assert.Equal("bid", File.ReadAllText(copy));
+
+            Click(buttons[0]);
+            upload = WaitForm<UploadFileForm>();
+            Click(Button(upload, "下载模板"));
+            Choose(template);
+            Answer("提示", "OK");
+            Assert.Equal("template", File.ReadAllText(template));
+            Click(Button(upload, "取消"));
+            Wait(() => OpenForms().Contains(upload) ? null : upload);
+
+            Click(buttons[2]);
+            Wait(() => attachment.Value == "" ? "" : null);
+            Assert.False(File.Exists(Path.Combine(folder, stored)));
+            Assert.Equal("", row.uiTextBox.Text);
+        }
+    }
+}
