@@ -159,5 +159,121 @@ namespace BTApps.Tests.App
             Assert.False(File.Exists(Path.Combine(folder, stored)));
             Assert.Equal("", row.uiTextBox.Text);
         }
+
+        private static void Tip(string text) => Wait(() => OpenForms().FirstOrDefault(f => f.Controls.OfType<Label>().Any(l => l.Text == text)));
+
+        [Fact]
+        public void BidderName_EachSignInKindReadsItsOwnLogin_AndStaysOpenWithoutOne()
+        {
+            GlobalHelper.QueryLoginTaskData = new EqbLoginData { orgName = "e签盾公司" };
+            GlobalHelper.QueryLoginData4Axb = new QueryLoginData { entName = "安签宝公司" };
+            GlobalHelper.QueryLoginTaskData4ASasd = new SasdLoginData { companyName = "数信签公司" };
+            foreach (var (kind, name) in new[] { (AuthTpyeEnum.Eqianbao, "e签盾公司"), (AuthTpyeEnum.Axb, "安签宝公司"), (AuthTpyeEnum.sasd, "数信签公司"), (AuthTpyeEnum.EC_exe, "") })
+            {
+                GlobalHelper.AuthTpye = kind;
+                TextBox box = Boxes(ShowPage(new ConfData { FilePath = dir, Configuration = NewConfiguration() }))["TB_PRJ_TBR"];
+                Assert.Equal((name, name != ""), (box.Text, box.ReadOnly));
+                Assert.Equal(name, GlobalHelper.GetValueByToken("TB_PRJ_TBR") ?? "");
+            }
+        }
+
+        [Fact]
+        public void Entries_NumbersTakeOnlyDigitsAndDot_AndAreCutAt15_TextsAt2000()
+        {
+            Dictionary<string, TextBox> boxes = Boxes(ShowPage(new ConfData { FilePath = dir, Configuration = NewConfiguration() }));
+            bool Refused(TextBox box, char key) => OnUi(() =>
+            {
+                var e = new KeyPressEventArgs(key);
+                typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { e });
+                return e.Handled;
+            });
+            Assert.Equal(new[] { false, false, false, true, true }, new[] { '5', '.', '\b', 'a', '-' }.Select(k => Refused(boxes["TB_PRJ_TBBJ"], k)));
+            Assert.False(Refused(boxes["TB_PRJ_BZ"], 'a'));
+
+            OnUi(() => boxes["TB_PRJ_TBBJ"].Text = "12345678901234567");
+            Tip("【TB_PRJ_TBBJ】不可超过15位");
+            OnUi(() => boxes["TB_PRJ_BZ"].Text = new string('字', 2001));
+            Tip("【TB_PRJ_BZ】不可超过2000字符");
+            Assert.Equal(("123456789012345", 2000), (GlobalHelper.GetValueByToken("TB_PRJ_TBBJ"), GlobalHelper.GetValueByToken("TB_PRJ_BZ").Length));
+            Assert.Equal("123456789012345", boxes["TB_PRJ_TBBJ"].Text);
+        }
+
+        [Fact]
+        public void Attachment_RowRefusesAFileOver50M_UploadDialogRefusesNoFileAndNonExcel()
+        {
+            var conf = new ConfData { FilePath = dir, Configuration = NewConfiguration("没有的模板.xlsx") };
+            Attachment attachment = conf.Configuration.Attachments.AttachmentList.Single();
+            ProjectInfoFrm page = ShowPage(conf);
+            string big = Path.Combine(dir, "big.xlsx");
+            using (var file = File.Create(big))
+                file.SetLength(50L * 1024 * 1024 + 1);
+            Click(OnUi(() => All(page).OfType<AttachmentControl>().Single().Controls[0].Controls[1].Controls.OfType<Button>().OrderBy(b => b.Left).First()));
+            Choose(big);
+            Tip("唱标附件大小不能超过50M！");
+            Assert.Null(attachment.Value);
+
+            string text = Path.Combine(dir, "a.txt");
+            File.WriteAllText(text, "not excel");
+            main.BeginInvoke((Action)(() => new UploadFileForm().ShowDialog(main)));
+            UploadFileForm upload = WaitForm<UploadFileForm>();
+            Click(Button(upload, "确定"));
+            Tip("请选择文件！");
+            Click(Button(upload, "选择文件"));
+            Choose(text);
+            Click(Button(upload, "确定"));
+            Tip("请导入excel文件！");
+            Assert.True(OpenForms().Contains(upload) && !upload.IsOK);
+            Click(Button(upload, "取消"));
+        }
+    }
+
+    /// <summary>The rules behind the wizard's checks: the configuration validator, the problem list, the bid row.</summary>
+    public class WizardCheckTests
+    {
+        [Fact]
+        public void XmlValidator_TakesAConfiguration_RefusesOtherText()
+        {
+            string path = Path.Combine(TestFiles.NewDir(), "c.xml");
+            new Configuration { Version = "1" }.SerializerFile(path);
+            Assert.Equal((true, ""), XmlValidator.ValidateXml(File.ReadAllText(path)).ToValueTuple());
+            foreach (string xml in new[] { "<Other />", "not xml", null })
+            {
+                Tuple<bool, string> result = XmlValidator.ValidateXml(xml);
+                Assert.False(result.Item1);
+                Assert.NotEmpty(result.Item2);
+            }
+        }
+
+        [Fact]
+        public void CheckFrm_ListsEachProblem_AndOkSetsIsOK()
+        {
+            using (var form = new CheckFrm(new List<CheckData> { new CheckData { ProjectName = "项目信息", Name = "投标报价", Type = "只允许输入数字" }, new CheckData { ProjectName = "评标办法索引", Name = "商务-报价", Type = "页码错误" } }))
+            {
+                Assert.Equal(new[] { "项目", "名称", "问题" }, form.grid.Columns.Cast<DataGridViewColumn>().Select(c => c.HeaderText));
+                Assert.Equal(new[] { "项目信息|投标报价|只允许输入数字", "评标办法索引|商务-报价|页码错误" },
+                    form.grid.Rows.Cast<DataGridViewRow>().Select(r => string.Join("|", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value))));
+                form.Show();
+                form.Controls.Cast<Control>().SelectMany(c => c.Controls.OfType<Button>()).Single(b => b.Text == "确定").PerformClick();
+                Assert.True(form.IsOK);
+            }
+        }
+
+        [Fact]
+        public void OpeningAProject_AddsItsVersionsBidRowOnce_InTheDatabaseBesideTheExe()
+        {
+            string folder = TestFiles.NewDir(), version = Guid.NewGuid().ToString();
+            new Configuration { Version = version }.SerializerFile(Path.Combine(folder, "Configuration.xml"));
+            GlobalHelper.LoadProject(folder, "p");
+            GlobalHelper.LoadProject(folder, "p");
+            Assert.Equal(1, SQLiteHelper.ExecuteNonQuery("UPDATE bid_file_info SET tbr_name = @tbr_name WHERE version = @version;",
+                new SQLiteParameter("@tbr_name", "示例投标有限公司"), new SQLiteParameter("@version", version)));
+            using (var connection = new SQLiteConnection("Data Source=" + Path.Combine(PathHelper.AppDir, "bidfile.db")))
+            using (var command = new SQLiteCommand("SELECT tbr_name FROM bid_file_info WHERE version = @version", connection))
+            {
+                connection.Open();
+                command.Parameters.AddWithValue("@version", version);
+                Assert.Equal("示例投标有限公司", command.ExecuteScalar());
+            }
+        }
     }
 }
