@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace QUANETIX.BT.Common
 {
@@ -11,5 +12,8 @@ namespace QUANETIX.BT.Common
         public static readonly string[] tbFileExt = { ".pdf", ".doc", ".docx" };
 
         public static readonly string[] ExtWordStr = { ".doc", ".docx" };
+
+        /// <summary>The extensions of Excel files (lower case, with the dot).</summary>
+        public static List<string> excelExt { get; } = new List<string> { ".xls", ".xlsx" };
     }
 }
