@@ -84,7 +84,8 @@ namespace QUANETIX.BT.App
 		private void DeleteHistoryEvent(object sender, EventArgs e)
         {
             var caption = "是否删除该历史记录！";
-            if (UIMessageDialog.ShowAskDialog(this, caption, UIStyle.Blue))
+            // e is null when the caller has already asked (a card whose file is missing)
+            if (e == null || UIMessageDialog.ShowAskDialog(this, caption, UIStyle.Blue))
             {
                 try
                 {
@@ -92,7 +93,7 @@ namespace QUANETIX.BT.App
                     this.Controls.Remove(hc);
 
                     //删除历史记录节点
-                    var historyNode = _history.Nodes.Find(n => n.ProjectName == hc.uiLinkLabelProjectName.Text);
+                    var historyNode = _history.Nodes.Find(n => n.Path == hc.Path);
                     _history.Nodes.Remove(historyNode);
                     //重新生成历史记录文件
                     XmlHelper.SerializerFile(_history, _historyFileName);
@@ -135,8 +136,7 @@ namespace QUANETIX.BT.App
                     var caption = "文件不存在，是否删除该记录？";
                     if (UIMessageDialog.ShowAskDialog(this, caption, UIStyle.Blue))
                     {
-                        // Only the card is removed here; the saved history keeps the node.
-                        Controls.Remove(hc);
+                        DeleteHistoryEvent(hc, null);
                     }
                     return;
                 }
@@ -147,6 +147,8 @@ namespace QUANETIX.BT.App
                 // overwritten.
                 _filePath = Path.Combine(PathHelper.AppTemporaryDir, Guid.NewGuid().ToString());
                 if (!Directory.Exists(_filePath)) Directory.CreateDirectory(_filePath);
+                // The open project is packed back first: it may be this very file.
+                _mainFrm.SaveProject();
                 var result = SevZipHelper.Un7Z(path, _filePath, "");
                 // The wait dialog is closed before the result is checked; the catch closes it when
                 // unpacking throws.
