@@ -13,7 +13,7 @@ using QUANETIX.UI;
 namespace QUANETIX.BT.App
 {
     /// <summary>
-    /// The main window: a bar (open a project file, the open project's name, About) over the
+    /// The main window: a bar (open a project file, the open project's outline, its name, About) over the
     /// recent-projects page (HistoryFrm), whose records it keeps in History.xml in the program's
     /// folder. The open project is packed back into its file by timerBackup and on closing.
     /// </summary>
@@ -25,6 +25,7 @@ namespace QUANETIX.BT.App
         public Form _stageForm;
         private UIPanel barPanel;
         private UIButton btnOpen;
+        private UIButton btnOutline;
         private UIButton btnAbout;
         private UILabel lblProject;
         private IContainer components;
@@ -131,6 +132,21 @@ namespace QUANETIX.BT.App
                 LogManager.Instance.Error("项目备份失败", _projectFile);
         }
 
+        /// <summary>The open project's outline browser, in a window of its own.</summary>
+        private void btnOutline_Click(object sender, EventArgs e)
+        {
+            if (ConfData == null)
+            {
+                UIMessageDialog.ShowInfoDialog(this, "请先打开项目!");
+                return;
+            }
+            var host = new UIForm { Text = "项目目录", ClientSize = new Size(1200, 700), RectColor = StyleHelper.FormTitleColor, ShowDragStretch = true };
+            var infoFrm2 = new InfoFrm2(ConfData.FilePath, ConfData.Configuration) { TopLevel = false, Dock = DockStyle.Fill };
+            host.Controls.Add(infoFrm2);
+            infoFrm2.Show();
+            host.Show(this);
+        }
+
         private void btnAbout_Click(object sender, EventArgs e)
         {
             using (var about = new AboutFrm())
@@ -152,10 +168,13 @@ namespace QUANETIX.BT.App
             barPanel = new UIPanel { Dock = DockStyle.Top, Height = 45, Padding = new Padding(0, 0, 0, 1), FillColor = Color.White, RectColor = Color.Gainsboro, RectSides = ToolStripStatusLabelBorderSides.Bottom };
             btnOpen = new UIButton { Text = "打开项目", Dock = DockStyle.Left, Width = 110, Cursor = Cursors.Hand, RectColor = Color.Transparent, Font = new Font("微软雅黑", 11F) };
             btnOpen.Click += btnOpen_Click;
+            btnOutline = new UIButton { Text = "项目目录", Dock = DockStyle.Left, Width = 110, Cursor = Cursors.Hand, RectColor = Color.Transparent, Font = new Font("微软雅黑", 11F) };
+            btnOutline.Click += btnOutline_Click;
             lblProject = new UILabel { Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleLeft, Font = new Font("微软雅黑", 11F) };
             btnAbout = new UIButton { Text = "关于", Dock = DockStyle.Right, Width = 90, Cursor = Cursors.Hand, RectColor = Color.Transparent, Font = new Font("微软雅黑", 11F) };
             btnAbout.Click += btnAbout_Click;
             barPanel.Controls.Add(lblProject);
+            barPanel.Controls.Add(btnOutline);
             barPanel.Controls.Add(btnOpen);
             barPanel.Controls.Add(btnAbout);
             Controls.Add(barPanel);

@@ -37,6 +37,8 @@ namespace QUANETIX.BT.App
                 _data = data;
                 _filePath = _data.FilePath?.ToString();
                 _attachmentPath = _data.AttachmentPath?.ToString();
+                // a new page shows no node yet (else the node a page showed before is not shown)
+                _currentNodeText = string.Empty;
             }
 
             this.Disposed += (s, e) =>
@@ -141,7 +143,8 @@ namespace QUANETIX.BT.App
                         return;
                     }
                     var ext = Path.GetExtension(filename).ToLower();
-                    if (!Const.ExtStr.Contains(ext))
+                    // the bill (.18atb) goes to the bill's node only
+                    if (!Const.ExtStr.Contains(ext) || (ext == ".18atb" && !isExistBill))
                     {
                         UIMessageDialog.ShowErrorDialog(this, "不支持的文件格式!", UIStyle.Red);
                         return;
@@ -409,7 +412,11 @@ namespace QUANETIX.BT.App
 
             try
             {
-                    
+                using (var officeFrm = new OfficeFrm(entryMode, _importedWordPath, _importedPdfPath))
+                {
+                    officeFrm.ShowDialog(this);
+                    ShowPdfByOfficeFrm(officeFrm.IsCancelOrException);
+                }
             }
             catch (Exception ex)
             {
@@ -463,6 +470,9 @@ namespace QUANETIX.BT.App
                 // The new pair shares one GUID, and the Word file always gets the .doc extension.
                 _importedPdfPath = Path.Combine(_filePath, id + ".pdf");
                 _importedWordPath = Path.Combine(_filePath, id + ".doc");
+                OpenOfficeFrm(OfficeFrmEntryMode.AddWord);
+                FileHelper.DeleteFile(oldPdfPath);
+                FileHelper.DeleteFile(oldWordPath);
             }
             catch (Exception ex)
             {

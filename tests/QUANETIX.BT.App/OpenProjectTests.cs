@@ -76,7 +76,7 @@ namespace BTApps.Tests.App
             return WaitForm<AuthFrm>();
         }
 
-        private static AuthFrm OpenCard(MainFrm main) => Open(main, () => main.Controls.OfType<HistoryFrm>().Single().Controls.OfType<HistoryControl>().Single().Open());
+        internal static AuthFrm OpenCard(MainFrm main) => Open(main, () => main.Controls.OfType<HistoryFrm>().Single().Controls.OfType<HistoryControl>().Single().Open());
 
         private static T Page<T>(AuthFrm auth, int tab) where T : Control =>
             (T)auth.Invoke((Func<T>)(() =>
@@ -85,7 +85,7 @@ namespace BTApps.Tests.App
                 return (T)auth.MainTabControl.TabPages[tab].Controls[0];
             }));
 
-        private static void Scan(string kind)
+        internal static void Scan(string kind)
         {
             using (var client = new WebClient { Encoding = Encoding.UTF8 })
                 Assert.Contains("\"success\":true", client.UploadString("http://127.0.0.1:18091/scan", "{\"kind\":\"" + kind + "\",\"account\":\"acc-" + kind + "\",\"name\":\"示例投标有限公司\",\"code\":\"91340100MA2T000001\"}"));
@@ -173,7 +173,7 @@ namespace BTApps.Tests.App
             CaLogin(main, "123456");
             string folder = Wait(() => main.ConfData).FilePath;
             File.WriteAllText(Path.Combine(folder, "work.txt"), "kept");
-            CaLogin("123456");
+            CaLogin(main, "123456");
             folder = Wait(() => main.ConfData.FilePath != folder ? main.ConfData.FilePath : null);
             Assert.True(File.Exists(Path.Combine(folder, "work.txt")));
 

@@ -58,9 +58,9 @@ namespace BTApps.Tests.App
 
         private T OnUi<T>(Func<T> f) => (T)main.Invoke(f);
 
-        private static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(All(k)));
+        internal static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(All(k)));
 
-        private static void Click(Control within, string text) => within.BeginInvoke((Action)All(within).OfType<Button>().First(b => b.Text == text).PerformClick);
+        internal static void Click(Control within, string text) => within.BeginInvoke((Action)All(within).OfType<Button>().First(b => b.Text == text).PerformClick);
 
         private T Show<T>(Func<T> make) where T : Form => OnUi(() =>
         {
@@ -74,7 +74,7 @@ namespace BTApps.Tests.App
         });
 
         /// <summary>Types the path into the file dialog that opens and presses Open.</summary>
-        private static void Pick(string path)
+        internal static void Pick(string path)
         {
             Form dialog = Wait(() => OpenForms().FirstOrDefault(f => f.GetType().Name == "DialogForm"));
             dialog.Invoke((Action)(() =>

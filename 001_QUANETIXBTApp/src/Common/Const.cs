@@ -10,6 +10,9 @@ namespace QUANETIX.BT.Common
         /// <summary>The bid document's file types (lower case): PDF, or Word converted to PDF.</summary>
         public static readonly string[] tbFileExt = { ".pdf", ".doc", ".docx" };
 
+        /// <summary>What an outline node takes (lower case): PDF, Word, or the priced bill on its node.</summary>
+        public static readonly string[] ExtStr = { ".pdf", ".doc", ".docx", ".18atb" };
+
         public static readonly string[] ExtWordStr = { ".doc", ".docx" };
     }
 }

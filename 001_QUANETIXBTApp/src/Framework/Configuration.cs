@@ -94,4 +94,12 @@ namespace QUANETIX.BT.Framework
         public string PbbfFilePath { get; set; }
         public FileDirectorys PbbfEntity { get; set; }
     }
+
+    /// <summary>What the outline browser hands its document page: the project's folder, the outline's file and the outline.</summary>
+    public class PdfViewData
+    {
+        public string FilePath { get; set; }
+        public string AttachmentPath { get; set; }
+        public FileDirectorys FileDirectorys { get; set; }
+    }
 }
