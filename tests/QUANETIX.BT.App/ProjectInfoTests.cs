@@ -18,6 +18,7 @@ using QUANETIX.BT.Common.mobileAuth.response.sasd;
 using QUANETIX.BT.Framework;
 using Xunit;
 using static BTApps.Tests.App.ProgramTests;
+using ProjectInfoFrm = QUANETIX.BT.App.forms2.ProjectInfoFrm;
 
 namespace BTApps.Tests.App
 {

@@ -17,6 +17,7 @@ using QUANETIX.BT.Framework;
 using Xunit;
 using static BTApps.Tests.App.OpenProjectTests;
 using static BTApps.Tests.App.ProgramTests;
+using PdfViewFrm = QUANETIX.BT.App.forms2.PdfViewFrm;
 
 namespace BTApps.Tests.App
 {
