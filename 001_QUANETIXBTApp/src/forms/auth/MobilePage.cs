@@ -44,10 +44,10 @@ namespace QUANETIX.BT.App.forms.auth
 
         private void OnUi(Action action)
         {
-            if (InvokeRequired)
-                BeginInvoke(action);
-            else
+            if (!InvokeRequired)
                 action();
+            else if (IsHandleCreated && !IsDisposed) // the dialog may have closed meanwhile (signed in by another kind)
+                BeginInvoke(action);
         }
     }
 }
