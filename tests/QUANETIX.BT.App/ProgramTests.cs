@@ -51,7 +51,7 @@ namespace BTApps.Tests.App
         /// <summary>Clicks a button of the message box with this title.</summary>
         internal static void Answer(string title, string button)
         {
-            Form box = Wait(() => OpenForms().FirstOrDefault(f => f.Text == title && f.GetType().Name == "MessageBoxForm"));
+            Form box = Wait(() => OpenForms().FirstOrDefault(f => f.Text == title && f.GetType().Name == "MessageBoxForm" && f.Visible));
             box.Invoke((Action)(() => box.Controls.OfType<Button>().First(b => b.Text == button).PerformClick()));
         }
 

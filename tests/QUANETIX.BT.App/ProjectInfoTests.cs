@@ -80,14 +80,16 @@ namespace BTApps.Tests.App
         /// <summary>Answers the file dialog now open with this path.</summary>
         private static void Choose(string path)
         {
-            Form dialog = Wait(() => OpenForms().FirstOrDefault(f => All(f).OfType<ComboBox>().Any(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown)));
+            Form dialog = Wait(() => OpenForms().FirstOrDefault(f => f.Visible && All(f).OfType<ComboBox>().Any(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown)));
             dialog.Invoke((Action)(() =>
             {
                 All(dialog).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
                 ((Button)dialog.AcceptButton).PerformClick();
             }));
-            Wait(() => OpenForms().Contains(dialog) ? null : dialog);
+            Wait(() => dialog.Visible ? null : dialog);
         }
+
+        private static void Tip(string text) => Wait(() => OpenForms().FirstOrDefault(f => f.Controls.OfType<Label>().Any(l => l.Text == text)));
 
         private static Button Button(Form form, string text) => (Button)form.Invoke((Func<Button>)(() => All(form).OfType<Button>().First(b => b.Text == text)));
 
@@ -102,16 +104,28 @@ namespace BTApps.Tests.App
             Assert.True(SevZipHelper.Zip7zFiles(Directory.GetFiles(packed).ToList(), project));
             File.WriteAllText(excel, "bid");
 
-            main.BeginInvoke((Action)(() => main.OpenProjectFile(project)));
-            AuthFrm auth = WaitForm<AuthFrm>();
-            auth.BeginInvoke((Action)(() =>
+            ConfData conf;
+            var phone = new MobileAuthServer.MobileAuthServer();
+            phone.Start();
+            try
             {
-                auth.Header.SelectedIndex = 3;
-                var ca = (AhcaPage)auth.MainTabControl.TabPages[3].Controls[0];
-                ca.Controls.OfType<TextBox>().Single().Text = "123456";
-                ca.Controls.OfType<Button>().Single().PerformClick();
-            }));
-            ConfData conf = Wait(() => main.ConfData);
+                main.BeginInvoke((Action)(() => main.OpenProjectFile(project)));
+                AuthFrm auth = WaitForm<AuthFrm>();
+                // the first phone page's QR code first: a sign-in page left early shows an error later
+                Wait(() => ((MobilePage)auth.MainTabControl.TabPages[0].Controls[0]).Image);
+                auth.BeginInvoke((Action)(() =>
+                {
+                    auth.Header.SelectedIndex = 3;
+                    var ca = (AhcaPage)auth.MainTabControl.TabPages[3].Controls[0];
+                    ca.Controls.OfType<TextBox>().Single().Text = "123456";
+                    ca.Controls.OfType<Button>().Single().PerformClick();
+                }));
+                conf = Wait(() => main.ConfData);
+            }
+            finally
+            {
+                phone.Stop();
+            }
             string folder = conf.FilePath;
             ProjectInfoFrm page = ShowPage(conf);
 
@@ -135,7 +149,7 @@ namespace BTApps.Tests.App
             Assert.Matches("^[0-9a-f-]{36}\\.xlsx$", stored);
             Assert.Equal(("bid", stored), (File.ReadAllText(Path.Combine(folder, stored)), row.uiTextBox.Text));
 
-            // Mono starts no data file (Access denied), whether an opener is installed or not: the page shows that error
+            // Mono starts no data file (Access denied), opener or not: the page shows that error
             Click(OnUi(() => All(row).OfType<Label>().Single(l => l.Text == "预览")));
             Answer("提示", "OK");
 
@@ -152,15 +166,13 @@ namespace BTApps.Tests.App
             Answer("提示", "OK");
             Assert.Equal("template", File.ReadAllText(template));
             Click(Button(upload, "取消"));
-            Wait(() => OpenForms().Contains(upload) ? null : upload);
+            Wait(() => upload.Visible ? null : upload);
 
             Click(buttons[2]);
             Wait(() => attachment.Value == "" ? "" : null);
             Assert.False(File.Exists(Path.Combine(folder, stored)));
             Assert.Equal("", row.uiTextBox.Text);
         }
-
-        private static void Tip(string text) => Wait(() => OpenForms().FirstOrDefault(f => f.Controls.OfType<Label>().Any(l => l.Text == text)));
 
         [Fact]
         public void BidderName_EachSignInKindReadsItsOwnLogin_AndStaysOpenWithoutOne()
@@ -222,8 +234,9 @@ namespace BTApps.Tests.App
             Choose(text);
             Click(Button(upload, "确定"));
             Tip("请导入excel文件！");
-            Assert.True(OpenForms().Contains(upload) && !upload.IsOK);
+            Assert.True(upload.Visible && !upload.IsOK);
             Click(Button(upload, "取消"));
+            Wait(() => upload.Visible ? null : upload);
         }
     }
 
