@@ -31,6 +31,8 @@ namespace BTApps.Tests.App
         private readonly string dir = TestFiles.NewDir();
         private readonly Thread program;
         private readonly MainFrm main;
+        /// <summary>The phone sign-in stand-in, for a test that opens the sign-in; it runs until the program has ended.</summary>
+        private MobileAuthServer.MobileAuthServer phone;
 
         public ProjectInfoTests()
         {
@@ -40,7 +42,11 @@ namespace BTApps.Tests.App
             main = WaitForm<MainFrm>();
         }
 
-        public void Dispose() => Close(program);
+        public void Dispose()
+        {
+            try { Close(program); }
+            finally { phone?.Stop(); }
+        }
 
         /// <summary>Tender items, bidder items (the name, a number, a text) and the 唱标附件 with its template.</summary>
         private static Configuration NewConfiguration(string template = "唱标模板.xlsx")
@@ -104,28 +110,20 @@ namespace BTApps.Tests.App
             Assert.True(SevZipHelper.Zip7zFiles(Directory.GetFiles(packed).ToList(), project));
             File.WriteAllText(excel, "bid");
 
-            ConfData conf;
-            var phone = new MobileAuthServer.MobileAuthServer();
+            phone = new MobileAuthServer.MobileAuthServer();
             phone.Start();
-            try
+            main.BeginInvoke((Action)(() => main.OpenProjectFile(project)));
+            AuthFrm auth = WaitForm<AuthFrm>();
+            // the first phone page's QR code first: a sign-in page left early shows an error later
+            Wait(() => ((MobilePage)auth.MainTabControl.TabPages[0].Controls[0]).Image);
+            auth.BeginInvoke((Action)(() =>
             {
-                main.BeginInvoke((Action)(() => main.OpenProjectFile(project)));
-                AuthFrm auth = WaitForm<AuthFrm>();
-                // the first phone page's QR code first: a sign-in page left early shows an error later
-                Wait(() => ((MobilePage)auth.MainTabControl.TabPages[0].Controls[0]).Image);
-                auth.BeginInvoke((Action)(() =>
-                {
-                    auth.Header.SelectedIndex = 3;
-                    var ca = (AhcaPage)auth.MainTabControl.TabPages[3].Controls[0];
-                    ca.Controls.OfType<TextBox>().Single().Text = "123456";
-                    ca.Controls.OfType<Button>().Single().PerformClick();
-                }));
-                conf = Wait(() => main.ConfData);
-            }
-            finally
-            {
-                phone.Stop();
-            }
+                auth.Header.SelectedIndex = 3;
+                var ca = (AhcaPage)auth.MainTabControl.TabPages[3].Controls[0];
+                ca.Controls.OfType<TextBox>().Single().Text = "123456";
+                ca.Controls.OfType<Button>().Single().PerformClick();
+            }));
+            ConfData conf = Wait(() => main.ConfData);
             string folder = conf.FilePath;
             ProjectInfoFrm page = ShowPage(conf);
 
