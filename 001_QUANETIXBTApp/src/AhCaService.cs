@@ -418,7 +418,7 @@ namespace QUANETIX.BT.App
                 // files.Count is recorded as the number of pieces. This happens before TbFile.xml
                 // is appended to files further down.
                 FileModel fileModel = new FileModel(tfile, encrytStr, signCert, files.Count, "", serviceIdentifier, uuid);
-                fileModel.authType = Common.EnumUtil.GetDescription(authTpyeEnum, true);
+                fileModel.authType = Common.EnumUtil.GetDescription(GlobalHelper.AuthTpye, true);
                 fileModel.BidSectionNo = zbsl;
                 fileModel.OrgCode = certificateO;
                 fileModel.OrgName = certificateName;

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using QUANETIX.BT.App.forms;
+using QUANETIX.BT.App.forms2;
 using QUANETIX.BT.Common;
 using QUANETIX.BT.Framework;
 using QUANETIX.UI;
@@ -32,6 +33,7 @@ namespace QUANETIX.BT.App
         private readonly string _historyFileName = Path.Combine(PathHelper.AppDir, "History.xml");
         private readonly History _history;
         private HistoryFrm _historyFrm;
+        private InfoFrm _infoFrm;
         private string _projectFile;
 
         public MainFrm()
@@ -101,7 +103,8 @@ namespace QUANETIX.BT.App
         /// Loads the project unpacked in folder (from the project file of the card opened,
         /// fileName its name): the configuration, the 评标办法 outline and the project's state in
         /// GlobalHelper. The project open until then was packed back into its file before that
-        /// file was unpacked.
+        /// file was unpacked. The bid wizard for it then takes the place of the recent projects
+        /// (of the wizard of the project open until then).
         /// </summary>
         public void OpenProject(string folder, string fileName)
         {
@@ -119,6 +122,16 @@ namespace QUANETIX.BT.App
             _projectFile = HistoryControl.OpeningPath;
             lblProject.Text = "当前项目：" + (GlobalHelper.GetZbValueByToken("ZB_PRJ_XMMC") ?? fileName);
             timerBackup.Start();
+            if (_infoFrm != null)
+            {
+                Controls.Remove(_infoFrm);
+                _infoFrm.Dispose();
+            }
+            _infoFrm = new InfoFrm(confData, this) { Dock = DockStyle.Fill };
+            Controls.Add(_infoFrm);
+            _infoFrm.BringToFront();
+            _historyFrm.Visible = false;
+            _infoFrm.Show();
         }
 
         /// <summary>Writes the open project's configuration and packs its folder back into its project file.</summary>

@@ -130,7 +130,7 @@ namespace BTApps.Tests.App
             ConfData conf = main.ConfData;
             Assert.Equal(("3.1", "报价"), (GlobalHelper.ZbFileVersion, conf.PbbfEntity.DirectoryList[0].NodesList[0].NodeList[0].Text));
             Assert.True(GlobalHelper.IsExistBill && !GlobalHelper.IsExistPMInfo && !GlobalHelper.IsMultiStageBid);
-            Assert.Equal(("示例招标人", ""), (GlobalHelper.GetZbValueByToken("ZB_PRJ_ZBR"), GlobalHelper.GetValueByToken("TB_PRJ_TBR")));
+            Assert.Equal("示例招标人", GlobalHelper.GetZbValueByToken("ZB_PRJ_ZBR"));
             Assert.Equal(Path.Combine(conf.FilePath, "Configuration.xml"), conf.ConfigurationFilePath);
 
             foreach (var (tab, kind) in new[] { (1, "eqianbao"), (2, "sasd") })

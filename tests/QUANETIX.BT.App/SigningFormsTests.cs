@@ -50,7 +50,7 @@ namespace BTApps.Tests.App
             finally { phone.Stop(); }
         }
 
-        private void PhoneLogin(int tab, string kind)
+        internal static void PhoneLogin(MainFrm main, int tab, string kind)
         {
             AuthFrm auth = OpenCard(main);
             var page = Page<MobilePage>(auth, tab);
@@ -75,36 +75,42 @@ namespace BTApps.Tests.App
             return WaitForm<T>();
         }
 
-        private static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(All(k)));
+        internal static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(All(k)));
 
-        private static void Click(Form form, string text) => form.BeginInvoke((Action)(() => All(form).OfType<Button>().First(b => b.Text == text && b.Visible).PerformClick()));
+        internal static void Click(Form form, string text) => form.BeginInvoke((Action)(() => All(form).OfType<Button>().First(b => b.Text == text && b.Visible).PerformClick()));
 
-        private static void Tool(Form form, string text) => form.BeginInvoke((Action)(() =>
+        internal static void Tool(Form form, string text) => form.BeginInvoke((Action)(() =>
             All(form).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).First(i => i.Text == text).PerformClick()));
 
         /// <summary>A click on the first page shown.</summary>
-        private static void ClickPage(Form form) => form.BeginInvoke((Action)(() =>
+        internal static void ClickPage(Form form) => form.BeginInvoke((Action)(() =>
         {
             PdfRenderer renderer = All(form).OfType<PdfRenderer>().Single();
             typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(renderer, new object[] { new MouseEventArgs(MouseButtons.Left, 1, renderer.ClientSize.Width / 2, 120, 0) });
         }));
 
-        /// <summary>Answers the save dialog with the saved path and waits for the form to close with OK.</summary>
-        private void Save()
+        /// <summary>Answers the save dialog with the path.</summary>
+        internal static void SaveAs(string path)
         {
             Form dialog = Wait(() => OpenForms().FirstOrDefault(f => f.Text == "保存投标文件"));
             dialog.Invoke((Action)(() =>
             {
-                All(dialog).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = saved;
+                All(dialog).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
                 ((Button)dialog.AcceptButton).PerformClick();
             }));
+        }
+
+        /// <summary>Answers the save dialog with the saved path and waits for the form to close with OK.</summary>
+        private void Save()
+        {
+            SaveAs(saved);
             Assert.Equal("OK", Wait(() => result?.ToString()));
             Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(saved), "01.WJMTBWJ")));
             Assert.True(File.Exists(Path.Combine(main.ConfData.FilePath, "01.JMTBWJ")));
         }
 
         /// <summary>The saved package unpacked: its files by name.</summary>
-        private Dictionary<string, string> Package()
+        internal static Dictionary<string, string> Package(string saved)
         {
             string dir = TestFiles.NewDir();
             Assert.True(SevZipHelper.Un7Z(saved, dir));
@@ -112,7 +118,7 @@ namespace BTApps.Tests.App
         }
 
         /// <summary>The bid PDF signed into the project's folder has an image (the seal) on its first page.</summary>
-        private void Sealed()
+        internal static void Sealed(MainFrm main)
         {
             var reader = new PdfReader(Path.Combine(main.ConfData.FilePath, GlobalHelper.TbFileName));
             PdfDictionary images = reader.GetPageN(1).GetAsDict(PdfName.Resources).GetAsDict(PdfName.Xobject);
@@ -151,9 +157,9 @@ namespace BTApps.Tests.App
                     Tip("CA口令错误！");
             }
             Save();
-            Sealed();
+            Sealed(main);
 
-            Dictionary<string, string> files = Package();
+            Dictionary<string, string> files = Package(saved);
             Assert.Equal(new[] { "0.JMTBWJ", "TbFile.xml", "key.key" }, files.Keys.OrderBy(k => k, StringComparer.Ordinal));
             AhcaKey ca = AhcaKey.Open();
             Assert.True(ca.Login("123456"));
@@ -171,7 +177,7 @@ namespace BTApps.Tests.App
         [Fact]
         public void AxbForm_PlacesTheSealSignedOnThePhone_AndThePhoneProtectsTheKey()
         {
-            PhoneLogin(0, "axb");
+            PhoneLogin(main, 0, "axb");
             var form = Open((pdf, dir, conf) => new AxbFrm(pdf, dir, conf));
             Click(form, "签章");
             var seal = WaitForm<SealFrm>();
@@ -185,14 +191,14 @@ namespace BTApps.Tests.App
             WaitForm<MobileFrm4Jmf>();
             Scan("axb-encrypt");
             Save();
-            Sealed();
-            Assert.Equal(3, Package().Count);
+            Sealed(main);
+            Assert.Equal(3, Package(saved).Count);
         }
 
         [Fact]
         public void EsignForm_SealsWithTheAddInsTool_AndBuildsFromTheToolAdded()
         {
-            PhoneLogin(1, "eqianbao");
+            PhoneLogin(main, 1, "eqianbao");
             var form = Open((pdf, dir, conf) => new EsignFrm(pdf, dir, conf));
             Tool(form, "扫码签章");
             ClickPage(form);
@@ -200,13 +206,13 @@ namespace BTApps.Tests.App
             WaitForm<MobileFrm4Jmf>();
             Scan("eqianbao-encrypt");
             Save();
-            Sealed();
+            Sealed(main);
         }
 
         [Fact]
         public void SasdForm_TakesASealWhoseCertificateHasItsNumber()
         {
-            PhoneLogin(2, "sasd");
+            PhoneLogin(main, 2, "sasd");
             var form = Open((pdf, dir, conf) => new SasdFrm(pdf, dir, conf));
             Tool(form, "盖章");
             ClickPage(form);
@@ -214,7 +220,7 @@ namespace BTApps.Tests.App
             WaitForm<MobileFrm4Jmf>();
             Scan("sasd-encrypt");
             Save();
-            Sealed();
+            Sealed(main);
         }
     }
 }

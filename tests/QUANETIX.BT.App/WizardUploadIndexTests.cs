@@ -191,6 +191,7 @@ namespace BTApps.Tests.App
                 .Select(r => string.Join("|", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value))).ToArray()));
             Assert.Equal(new[] { "页码索引|其他-其他|结束页码不能大于投标文件总页数（6页）" }, rows);
             Click(check, "取消");
+            Wait(() => OpenForms().Contains(check) ? null : check);
         }
     }
 

@@ -27,6 +27,16 @@ namespace QUANETIX.BT.Common
                 return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
         }
 
+        /// <summary>The object as XML text (XmlSerializer).</summary>
+        public static string Serializer<T>(T obj)
+        {
+            using (var writer = new StringWriter())
+            {
+                new XmlSerializer(typeof(T)).Serialize(writer, obj);
+                return writer.ToString();
+            }
+        }
+
         /// <summary>Writes the object to the file, replacing it; false when that fails.</summary>
         public static bool SerializerFile<T>(this T obj, string path)
         {
