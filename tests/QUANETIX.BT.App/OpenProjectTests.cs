@@ -80,7 +80,11 @@ namespace BTApps.Tests.App
 
         private AuthFrm OpenCard() => OpenCard(main);
 
-        internal static AuthFrm OpenCard(MainFrm main) => Open(main, () => main.Controls.OfType<HistoryFrm>().Single().Controls.OfType<HistoryControl>().Single().Open());
+        internal static AuthFrm OpenCard(MainFrm main) // once the window has shown its card
+        {
+            HistoryControl card = Wait(() => (HistoryControl)main.Invoke((Func<HistoryControl>)(() => main.Controls.OfType<HistoryFrm>().SingleOrDefault()?.Controls.OfType<HistoryControl>().SingleOrDefault())));
+            return Open(main, card.Open);
+        }
 
         internal static T Page<T>(AuthFrm auth, int tab) where T : Control =>
             (T)auth.Invoke((Func<T>)(() =>
@@ -91,8 +95,9 @@ namespace BTApps.Tests.App
 
         internal static void Scan(string kind)
         {
+            // the phone's task is asked for once its window shows: scan until there is one
             using (var client = new WebClient { Encoding = Encoding.UTF8 })
-                Assert.Contains("\"success\":true", client.UploadString("http://127.0.0.1:18091/scan", "{\"kind\":\"" + kind + "\",\"account\":\"acc-" + kind + "\",\"name\":\"示例投标有限公司\",\"code\":\"91340100MA2T000001\"}"));
+                Wait(() => client.UploadString("http://127.0.0.1:18091/scan", "{\"kind\":\"" + kind + "\",\"account\":\"acc-" + kind + "\",\"name\":\"示例投标有限公司\",\"code\":\"91340100MA2T000001\"}") is string r && r.Contains("\"success\":true") ? r : null);
         }
 
         internal static void Closed(Form form) => Wait(() => OpenForms().Contains(form) ? null : form);

@@ -69,7 +69,7 @@ namespace BTApps.Tests.App
                 for (int i = 0; i < 50 && OpenForms().Contains(form); i++)
                     Thread.Sleep(100);
             }
-            Assert.True(program.Join(10000), "the program did not end");
+            Assert.True(program.Join(10000), "the program did not end; open: " + string.Join(", ", OpenForms().Select(f => f.GetType().Name + " " + f.Text)));
         }
 
         private static string[] WriteHistory(int count)

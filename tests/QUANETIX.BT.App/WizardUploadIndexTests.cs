@@ -100,7 +100,7 @@ namespace BTApps.Tests.App
 
         private string InFolder(string token) => Path.Combine(conf.FilePath, Attached(token));
 
-        private string Saved(string token) => XmlHelper.DeserializeByPath<Configuration>(conf.ConfigurationFilePath).Attachments.AttachmentList.Single(a => a.Token == token).Value;
+        private string Saved(string token) => XmlHelper.DeserializeByPath<Configuration>(conf.ConfigurationFilePath)?.Attachments.AttachmentList.Single(a => a.Token == token).Value; // null while the file is being written
 
         [Fact]
         public void UploadPage_ImportsTheBidAsPdfOrWord_TheBill_AndThePmFileAfterTheGuide_EachRecorded_AndDeletes()
