@@ -89,7 +89,8 @@ namespace BTApps.Tests.App
         internal static T Page<T>(AuthFrm auth, int tab) where T : Control =>
             (T)auth.Invoke((Func<T>)(() =>
             {
-                auth.Header.SelectedIndex = tab;
+                if (auth.Header.SelectedIndex != tab) // selected again, the tab would ask for a second QR code
+                    auth.Header.SelectedIndex = tab;
                 return (T)auth.MainTabControl.TabPages[tab].Controls[0];
             }));
 

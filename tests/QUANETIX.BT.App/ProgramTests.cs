@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -44,6 +45,15 @@ namespace BTApps.Tests.App
                     return found;
             }
             throw new TimeoutException();
+        }
+
+        internal static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(All(k)));
+
+        /// <summary>Clicks the button of this text once it can be clicked (PerformClick does nothing on a hidden or disabled one).</summary>
+        internal static void Click(Control within, string text)
+        {
+            Button button = Wait(() => (Button)within.Invoke((Func<Button>)(() => All(within).OfType<Button>().FirstOrDefault(b => b.Text == text && b.CanSelect))));
+            within.BeginInvoke((Action)button.PerformClick);
         }
 
         internal static T WaitForm<T>() where T : Form => Wait(() => OpenForms().OfType<T>().FirstOrDefault());

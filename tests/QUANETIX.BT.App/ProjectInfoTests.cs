@@ -66,8 +66,6 @@ namespace BTApps.Tests.App
 
         private void OnUi(Action a) => main.Invoke(a);
 
-        private static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(All(k)));
-
         /// <summary>The page for the project, hosted in a window as the wizard's panel hosts it.</summary>
         private ProjectInfoFrm ShowPage(ConfData conf) => OnUi(() =>
         {

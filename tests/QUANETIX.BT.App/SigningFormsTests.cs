@@ -75,10 +75,6 @@ namespace BTApps.Tests.App
             return WaitForm<T>();
         }
 
-        internal static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(All(k)));
-
-        internal static void Click(Form form, string text) => form.BeginInvoke((Action)(() => All(form).OfType<Button>().First(b => b.Text == text && b.Visible).PerformClick()));
-
         internal static void Tool(Form form, string text) => form.BeginInvoke((Action)(() =>
             All(form).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).First(i => i.Text == text).PerformClick()));
 

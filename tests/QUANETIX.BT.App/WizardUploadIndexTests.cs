@@ -58,10 +58,6 @@ namespace BTApps.Tests.App
 
         private T OnUi<T>(Func<T> f) => (T)main.Invoke(f);
 
-        internal static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(All(k)));
-
-        internal static void Click(Control within, string text) => within.BeginInvoke((Action)All(within).OfType<Button>().First(b => b.Text == text).PerformClick);
-
         private T Show<T>(Func<T> make) where T : Form => OnUi(() =>
         {
             T page = make();
