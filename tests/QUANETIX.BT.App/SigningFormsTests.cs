@@ -179,8 +179,8 @@ namespace BTApps.Tests.App
             var seal = WaitForm<SealFrm>();
             Click(seal, "确定");
             Closed(seal);
-            ClickPage(form);
-            var qr = WaitForm<MobileFrm>();
+            // the seal is readied after the dialog's loop has returned: a click before it places nothing
+            var qr = Wait(() => { ClickPage(form); return OpenForms().OfType<MobileFrm>().FirstOrDefault(); });
             Scan("axb-sign");
             Closed(qr);
             Click(form, "生成投标文件");
