@@ -101,7 +101,8 @@ namespace BTApps.Tests.App
                 Wait(() => client.UploadString("http://127.0.0.1:18091/scan", "{\"kind\":\"" + kind + "\",\"account\":\"acc-" + kind + "\",\"name\":\"示例投标有限公司\",\"code\":\"91340100MA2T000001\"}") is string r && r.Contains("\"success\":true") ? r : null);
         }
 
-        internal static void Closed(Form form) => Wait(() => OpenForms().Contains(form) ? null : form);
+        /// <summary>Once the window is gone and, for a dialog, its loop has returned (Mono destroys its handle then).</summary>
+        internal static void Closed(Form form) => Wait(() => OpenForms().Contains(form) || form.IsHandleCreated ? null : form);
 
         internal static void Tip(string text) => Wait(() => OpenForms().FirstOrDefault(f => f.Controls.OfType<Label>().Any(l => l.Text == text)));
 

@@ -70,13 +70,13 @@ namespace BTApps.Tests.App
 
         internal static void Close(Thread program)
         {
-            // newest first, each gone before the next: a window closed while a dialog's loop still
-            // unwinds leaves the program's loop running
+            // newest first, each gone (a dialog's loop returned, Mono then destroys its handle) before
+            // the next: a window closed while a dialog's loop still unwinds leaves the program's loop running
             foreach (Form form in Enumerable.Reverse(OpenForms()).Where(f => f.TopLevel && f.IsHandleCreated))
             {
                 try { form.Invoke((Action)form.Close); }
                 catch (InvalidOperationException) { continue; } // gone meanwhile
-                for (int i = 0; i < 50 && OpenForms().Contains(form); i++)
+                for (int i = 0; i < 50 && (OpenForms().Contains(form) || form.IsHandleCreated); i++)
                     Thread.Sleep(100);
             }
             Assert.True(program.Join(10000), "the program did not end; open: " + string.Join(", ", OpenForms().Select(f => f.GetType().Name + " " + f.Text)));

@@ -88,7 +88,7 @@ namespace BTApps.Tests.App
             PdfViewFrm2 viewer = WaitForm<PdfViewFrm2>();
             int pages = (int)viewer.Invoke((Func<object>)(() => All(viewer).OfType<PDFViewerControl>().Single().pdfViewer.Document?.PageCount));
             viewer.Invoke((Action)viewer.Close);
-            Wait(() => OpenForms().Contains(notice) ? null : notice);
+            OpenProjectTests.Closed(notice);
             return pages;
         }
 
@@ -187,7 +187,7 @@ namespace BTApps.Tests.App
                 .Select(r => string.Join("|", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value))).ToArray()));
             Assert.Equal(new[] { "页码索引|其他-其他|结束页码不能大于投标文件总页数（6页）" }, rows);
             Click(check, "取消");
-            Wait(() => OpenForms().Contains(check) ? null : check);
+            OpenProjectTests.Closed(check);
         }
     }
 
