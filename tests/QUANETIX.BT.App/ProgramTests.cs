@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -111,15 +112,21 @@ namespace BTApps.Tests.App
                 Assert.Equal(Enumerable.Range(1, 10).Select(n => n.ToString()), cards.Select(c => c.Number));
                 Assert.Equal(new[] { "项目11", "招标人11" }, new[] { cards[0].uiLinkLabelProjectName.Text, cards[0].Zbr });
                 Assert.Equal("项目2", cards[9].uiLinkLabelProjectName.Text);
-
-                Thread second = Start();
-                Answer("提示", "OK");
-                Assert.True(second.Join(10000));
-                Assert.Single(OpenForms().OfType<MainFrm>());
             }
             finally
             {
                 Close(program);
+            }
+
+            // the second start meets the mutex held here as a running one holds it: a second
+            // program's message box would disable the first one's windows from its own thread
+            using (var running = new Mutex(true, Process.GetCurrentProcess().ProcessName))
+            {
+                Thread second = Start();
+                Answer("提示", "OK");
+                Assert.True(second.Join(10000));
+                Assert.Empty(OpenForms().OfType<MainFrm>());
+                running.ReleaseMutex();
             }
         }
 
