@@ -57,6 +57,10 @@ namespace BTApps.Tests.App
             within.BeginInvoke((Action)button.PerformClick);
         }
 
+        /// <summary>The problems the check window lists, a row each as 项目|名称|问题.</summary>
+        internal static string[] CheckRows(CheckFrm check) => (string[])check.Invoke((Func<string[]>)(() => check.grid.Rows.Cast<DataGridViewRow>()
+            .Select(r => string.Join("|", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value))).ToArray()));
+
         internal static T WaitForm<T>() where T : Form => Wait(() => OpenForms().OfType<T>().FirstOrDefault());
 
         /// <summary>Clicks a button of the message box with this title.</summary>

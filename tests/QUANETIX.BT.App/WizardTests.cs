@@ -72,9 +72,6 @@ namespace BTApps.Tests.App
 
         private void Next() => Click(Wizard, "下一步");
 
-        private static string[] Rows(Form form) => (string[])form.Invoke((Func<string[]>)(() => All(form).OfType<DataGridView>().Single().Rows.Cast<DataGridViewRow>()
-            .Select(r => string.Join("|", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value))).ToArray()));
-
         private void Attach(string token, string file, int pages)
         {
             ConfData conf = main.ConfData;
@@ -146,7 +143,7 @@ namespace BTApps.Tests.App
             StepControl bar = Wizard.stepControl;
             main.BeginInvoke((Action)(() => typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bar, new object[] { new MouseEventArgs(MouseButtons.Left, 1, bar.Width * 5 / 8, 20, 0) })));
             CheckFrm check = WaitForm<CheckFrm>();
-            Assert.Equal(new[] { "项目信息|投标报价|必填项，当前值为空", "项目信息|工期|只允许输入数字", "项目信息|备注|不可超过2000字符", "项目信息|唱标附件|请上传唱标附件" }, Rows(check));
+            Assert.Equal(new[] { "项目信息|投标报价|必填项，当前值为空", "项目信息|工期|只允许输入数字", "项目信息|备注|不可超过2000字符", "项目信息|唱标附件|请上传唱标附件" }, CheckRows(check));
             Click(check, "取消");
             Closed(check);
             GlobalHelper.TbItems.RemoveRange(1, 3);
@@ -164,7 +161,7 @@ namespace BTApps.Tests.App
             BidEvaFrm index = Step<BidEvaFrm>();
             Next();
             check = WaitForm<CheckFrm>();
-            Assert.Equal(new[] { "评标办法索引|商务标评审-报价|id不存在，请重新导入.zbwj文件进行制作!", "评标办法索引|其他-其他|" + CommonBusiness.CheckPageIndex(false, "", "", 4).Item2 }, Rows(check));
+            Assert.Equal(new[] { "评标办法索引|商务标评审-报价|id不存在，请重新导入.zbwj文件进行制作!", "评标办法索引|其他-其他|" + CommonBusiness.CheckPageIndex(false, "", "", 4).Item2 }, CheckRows(check));
             Click(check, "确定");
             Tip("请输入正确的页码索引！");
 

@@ -183,9 +183,7 @@ namespace BTApps.Tests.App
 
             Click(page, "一键保存");
             CheckFrm check = WaitForm<CheckFrm>();
-            string[] rows = (string[])check.Invoke((Func<string[]>)(() => All(check).OfType<DataGridView>().Single().Rows.Cast<DataGridViewRow>()
-                .Select(r => string.Join("|", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value))).ToArray()));
-            Assert.Equal(new[] { "页码索引|其他-其他|结束页码不能大于投标文件总页数（6页）" }, rows);
+            Assert.Equal(new[] { "页码索引|其他-其他|结束页码不能大于投标文件总页数（6页）" }, CheckRows(check));
             Click(check, "取消");
             OpenProjectTests.Closed(check);
         }

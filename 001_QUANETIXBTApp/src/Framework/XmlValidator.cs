@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Xml.Serialization;
 
 namespace QUANETIX.BT.Framework
 {
@@ -12,9 +10,8 @@ namespace QUANETIX.BT.Framework
         {
             try
             {
-                using (var reader = new StringReader(xml))
-                    if (new XmlSerializer(typeof(Configuration)).Deserialize(reader) is Configuration)
-                        return Tuple.Create(true, string.Empty);
+                if (Common.XmlHelper.Deserialize<Configuration>(xml) is Configuration)
+                    return Tuple.Create(true, string.Empty);
                 return Tuple.Create(false, "配置为空");
             }
             catch (Exception ex)
