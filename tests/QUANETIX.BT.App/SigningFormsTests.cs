@@ -121,6 +121,16 @@ namespace BTApps.Tests.App
             Assert.Contains(images.Keys, k => PdfName.Image.Equals(((PdfDictionary)PdfReader.GetPdfObject(images.Get(k))).Get(PdfName.Subtype)));
         }
 
+        /// <summary>The seals of the form's user that are signed.</summary>
+        private static int Signed(AxbFrm form) => (int)form.Invoke((Func<int>)(() =>
+        {
+            var control = All(form).OfType<AxHWTHRPOSTILLib.AxHWThrPostil>().Single();
+            int signed = 0;
+            for (string note = control.GetNextNote(control.GetCurrUserID(), 0, ""); note != ""; note = control.GetNextNote(control.GetCurrUserID(), 0, note))
+                signed += control.GetValueEx(note, 38, "", 0, "") == "2" ? 1 : 0;
+            return signed;
+        }));
+
         [Fact]
         public void CaKeyForm_RefusesNoSealAndAWrongPin_ThenItsPackageDecryptsBackWithTheKey()
         {
@@ -183,6 +193,13 @@ namespace BTApps.Tests.App
             var qr = Wait(() => { ClickPage(form); return OpenForms().OfType<MobileFrm>().FirstOrDefault(); });
             Scan("axb-sign");
             Closed(qr);
+            // a 骑缝章 next: the phone that signed signs it unasked, closing the first seal's dialog again
+            Click(form, "签章");
+            seal = WaitForm<SealFrm>();
+            seal.Invoke((Action)(() => All(seal).OfType<ComboBox>().ElementAt(1).SelectedIndex = 1));
+            Click(seal, "确定");
+            Closed(seal);
+            Wait(() => { ClickPage(form); return Signed(form) == 2 ? "" : null; });
             Click(form, "生成投标文件");
             WaitForm<MobileFrm4Jmf>();
             Scan("axb-encrypt");

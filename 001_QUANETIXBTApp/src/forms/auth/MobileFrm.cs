@@ -30,6 +30,8 @@ namespace QUANETIX.BT.App.forms.auth
 
         public new void Close()
         {
+            if (!IsHandleCreated) // closed already: a later seal that the phone signs unasked
+                return;
             if (InvokeRequired)
                 BeginInvoke((Action)base.Close);
             else
