@@ -181,6 +181,64 @@ namespace BTApps.Tests.App
             }
         }
 
+        /// <summary>The phone services with each login poll held 3 s, as behind a slow proxy; the kinds polled.</summary>
+        private class SlowPhone : MobileAuthServer.MobileAuthServer
+        {
+            internal readonly System.Collections.Concurrent.ConcurrentQueue<string> Polls = new System.Collections.Concurrent.ConcurrentQueue<string>();
+
+            protected override void Answer(HttpListenerContext ctx)
+            {
+                string[] path = ctx.Request.Url.AbsolutePath.Split('/');
+                if (path.Last() == "queryLoginTask")
+                {
+                    Polls.Enqueue(path[path.Length - 2]);
+                    Thread.Sleep(3000);
+                }
+                base.Answer(ctx);
+            }
+        }
+
+        [Fact]
+        public void APollHeldWhenItsTabIsLeftOrTheKeySignsIn_StopsQuietly_AndTheSignInGoesOn()
+        {
+            phone.Stop();
+            var slow = new SlowPhone();
+            slow.Start();
+            try
+            {
+                // runs then once a new poll of the kind is held
+                void Held(string kind, Action then)
+                {
+                    int polls = slow.Polls.Count(p => p == kind);
+                    then();
+                    Wait(() => slow.Polls.Count(p => p == kind) > polls ? "" : null);
+                }
+                AuthFrm auth = null;
+                Held("axb", () => auth = OpenCard());
+                foreach (var (tab, kind) in new[] { (1, "eqianbao"), (2, "sasd"), (0, "axb") })
+                    Held(kind, () => Page<MobilePage>(auth, tab));
+                Scan("axb");
+                Closed(auth);
+                ConfData conf = Wait(() => main.ConfData);
+
+                Held("axb", () => auth = OpenCard());
+                var page = Page<AhcaPage>(auth, 3);
+                auth.BeginInvoke((Action)(() =>
+                {
+                    page.Controls.OfType<TextBox>().Single().Text = "123456";
+                    page.Controls.OfType<Button>().Single().PerformClick();
+                }));
+                Closed(auth);
+                Wait(() => main.ConfData != conf ? main.ConfData : null);
+                Thread.Sleep(1000);
+                Assert.DoesNotContain(OpenForms(), f => f.GetType().Name == "MessageBoxForm");
+            }
+            finally
+            {
+                slow.Stop();
+            }
+        }
+
         [Fact]
         public void OpenProject_IsPackedBackIntoItsFile_BeforeItIsOpenedAgain_ByTheBackupTimerAndOnClosing()
         {

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Threading;
 using Newtonsoft.Json;
 
 namespace QUANETIX.BT.Common.mobileAuth
@@ -36,11 +37,23 @@ namespace QUANETIX.BT.Common.mobileAuth
         public T Execute()
         {
             byte[] body = Encoding.UTF8.GetBytes(JSONHelper.EntityToJSON(Body));
-            using (Stream stream = _request.GetRequestStream())
-                stream.Write(body, 0, body.Length);
-            using (var response = _request.GetResponse())
-            using (var reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
-                return JsonConvert.DeserializeObject<T>(reader.ReadToEnd());
+            try
+            {
+                using (Stream stream = _request.GetRequestStream())
+                    stream.Write(body, 0, body.Length);
+                using (var response = _request.GetResponse())
+                using (var reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                    return JsonConvert.DeserializeObject<T>(reader.ReadToEnd());
+            }
+            catch (WebException e) when (e.InnerException is ThreadAbortException)
+            {
+                // Mono wraps the abort of a thread stopped while it waits here (a poller no longer
+                // wanted): the request lets go of its connection and the abort goes on, which ends
+                // the thread quietly
+                _request.Abort();
+                Thread.CurrentThread.Abort();
+                throw;
+            }
         }
     }
 }
