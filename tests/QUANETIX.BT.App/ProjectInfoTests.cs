@@ -269,11 +269,13 @@ namespace BTApps.Tests.App
         }
 
         [Fact]
-        public void OpeningAProject_AddsItsVersionsBidRowOnce_InTheDatabaseBesideTheExe()
+        public void OpeningAProject_ForgetsTheLastProjects解密符_AndAddsItsVersionsBidRowOnce_InTheDatabaseBesideTheExe()
         {
             string folder = TestFiles.NewDir(), version = Guid.NewGuid().ToString();
             new Configuration { Version = version }.SerializerFile(Path.Combine(folder, "Configuration.xml"));
+            (GlobalHelper.IsJmf, GlobalHelper.Jmf) = (true, "Abcd1234");
             GlobalHelper.LoadProject(folder, "p");
+            Assert.Equal((false, ""), (GlobalHelper.IsJmf, GlobalHelper.Jmf));
             GlobalHelper.LoadProject(folder, "p");
             Assert.Equal(1, SQLiteHelper.ExecuteNonQuery("UPDATE bid_file_info SET tbr_name = @tbr_name WHERE version = @version;",
                 new SQLiteParameter("@tbr_name", "示例投标有限公司"), new SQLiteParameter("@version", version)));

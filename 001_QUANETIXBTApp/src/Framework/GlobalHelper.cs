@@ -51,8 +51,9 @@ namespace QUANETIX.BT.Framework
         /// Takes the project unpacked in folder as the open one and answers its configuration
         /// (null when it has none): Configuration1.xml beside the StageInfo.xml of a multi-stage
         /// bid, else Configuration.xml; then its items, flags and the file names it goes by
-        /// (fileName is the project file's name). The local database gets the bid's row of this
-        /// tender version (bid_file_info) when it has none, for the wizard to fill in.
+        /// (fileName is the project file's name); it starts with no 解密符. The local database
+        /// gets the bid's row of this tender version (bid_file_info) when it has none, for the
+        /// wizard to fill in.
         /// </summary>
         public static Configuration LoadProject(string folder, string fileName)
         {
@@ -70,6 +71,8 @@ namespace QUANETIX.BT.Framework
             string tbFile = attachments.Find(a => a.Token == "投标文件PDF")?.Value;
             TbFileName = string.IsNullOrWhiteSpace(tbFile) ? fileName + ".pdf" : tbFile;
             ZbFileVersion = configuration?.Version;
+            IsJmf = false;
+            Jmf = string.Empty;
             try
             {
                 Common.SQLiteHelper.ExecuteNonQuery("INSERT INTO bid_file_info (version) SELECT @version WHERE NOT EXISTS (SELECT 1 FROM bid_file_info WHERE version = @version);",
