@@ -8,6 +8,7 @@ using System.Threading;
 using System.Windows.Forms;
 using BTApps.Tests.BatchSignTool;
 using QUANETIX.BT.App;
+using QUANETIX.BT.App.controls;
 using QUANETIX.BT.App.ExpandablePanel;
 using QUANETIX.BT.App.forms.auth;
 using QUANETIX.BT.App.forms2;
@@ -101,6 +102,13 @@ namespace BTApps.Tests.App
             }));
         }
 
+        /// <summary>A click on the step bar's step.</summary>
+        private void StepBar(int step)
+        {
+            StepControl bar = Wizard.stepControl;
+            main.BeginInvoke((Action)(() => typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bar, new object[] { new MouseEventArgs(MouseButtons.Left, 1, bar.Width * (2 * step - 1) / 8, 20, 0) })));
+        }
+
         private static int Rows(string sql) => SQLiteHelper.ExecuteNonQuery(sql, new SQLiteParameter("@version", "3.1"), new SQLiteParameter("@tbr_name", "示例投标有限公司"));
 
         [Fact]
@@ -136,12 +144,34 @@ namespace BTApps.Tests.App
         }
 
         [Fact]
+        public void AJumpToTheLastStepFromStepOneOrTwo_FirstMergesTheCurrentFilesAndCountsTheirPages()
+        {
+            Step<ProjectInfoFrm>();
+            Changbiao();
+            Attach("投标文件PDF_raw", "bid.pdf", 3);
+            Attach("已标价工程量清单PDF", "bill.pdf", 2);
+            Node point = main.ConfData.PbbfEntity.DirectoryList[0].NodesList[0].NodeList[0];
+            (point.ID, point.StartPage, point.EndPage) = ("1", "1", "5");
+            StepBar(4);
+            Click(WaitForm<SingingFrm>(), "取消");
+
+            Next();
+            UploadFrm upload = Step<UploadFrm>();
+            Click(OnUi(() => All(upload).OfType<UploadControl>().Single(s => s.titleLabel.Text == "投标报价(.18atb)")), "删除");
+            Wait(() => main.ConfData.Configuration.Attachments.AttachmentList.Find(a => a.Token == "投标文件PDF_merge").Value == "" ? "" : null);
+            Attach("已标价工程量清单PDF", "bill2.pdf", 2);
+            StepBar(4);
+            Click(WaitForm<SingingFrm>(), "确定");
+            WaitForm<EsignFrm>();
+        }
+
+        [Fact]
         public void StepChecks_RefuseWhatIsMissing_FromTheButtonAndTheStepBar_ThenCaShareSealsTheLastStep()
         {
             Step<ProjectInfoFrm>();
             GlobalHelper.TbItems.AddRange(new[] { new SummaryItem { Text = "投标报价", Required = "1", Kind = "number", Value = "" }, new SummaryItem { Text = "工期", Kind = "number", Value = "1,000" }, new SummaryItem { Text = "备注", Kind = "string", Value = new string('字', 2001) } });
             StepControl bar = Wizard.stepControl;
-            main.BeginInvoke((Action)(() => typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bar, new object[] { new MouseEventArgs(MouseButtons.Left, 1, bar.Width * 5 / 8, 20, 0) })));
+            StepBar(3);
             CheckFrm check = WaitForm<CheckFrm>();
             Assert.Equal(new[] { "项目信息|投标报价|必填项，当前值为空", "项目信息|工期|只允许输入数字", "项目信息|备注|不可超过2000字符", "项目信息|唱标附件|请上传唱标附件" }, CheckRows(check));
             Click(check, "取消");

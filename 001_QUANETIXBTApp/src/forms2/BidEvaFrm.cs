@@ -78,6 +78,46 @@ namespace QUANETIX.BT.App.forms2
 
         private void BidEvaFrm_Load(object sender, EventArgs e)
         {
+            PreviewPDF(MakeTbFile());
+
+            #region 评分办法索引数据
+
+            // Every directory needs at least one Nodes entry, because the menu loop below reads
+            // NodesList[0]. The added "其他" directory gets one blank child node for that reason.
+            if (_pbbfEntity.DirectoryList.Where(d => d.Text == "其他").FirstOrDefault() == null)
+            {
+                Nodes nodesQT = new Nodes();
+                nodesQT.NodeList.Add(new Node() { Text = "其他" }); //默认增加一个子节点，防止生成文件报错，删除之前的子节点
+                FileDirectory fileDirectoryQT = new FileDirectory()
+                {
+                    Text = "其他",
+                    NodesList = new List<Nodes>() { nodesQT }
+                };
+                _pbbfEntity.DirectoryList.Add(fileDirectoryQT);
+            }
+            // 将标轨数据赋值评分办法匹配窗口
+            Dictionary<FileDirectory, List<Node>> menus = new Dictionary<FileDirectory, List<Node>>();
+            foreach (var d in _pbbfEntity?.DirectoryList)
+            {
+                List<Node> tempList = new List<Node>();
+                foreach (var n in d?.NodesList[0]?.NodeList)
+                {
+                    tempList.Add(n);
+                }
+                menus.Add(d, tempList);
+            }
+            ucNavMenu1.Menus = menus;
+            #endregion
+        }
+
+        /// <summary>
+        /// Makes the bid PDF whose pages the index is set on and answers its token: the merged one
+        /// (made again from the current files when it is missing) when the tender asks for the
+        /// bill or the project manager's information, else the raw one. The wizard also calls it
+        /// when it jumps past this page to step 4.
+        /// </summary>
+        public string MakeTbFile()
+        {
             var showPdfToken = "投标文件PDF_raw";
             if (GlobalHelper.IsExistBill || GlobalHelper.IsExistPMInfo)
             {
@@ -127,37 +167,7 @@ namespace QUANETIX.BT.App.forms2
                 // From here on the preview, and therefore the page count, use the merged file.
                 showPdfToken = "投标文件PDF_merge";
             }
-
-            PreviewPDF(showPdfToken);
-
-            #region 评分办法索引数据
-
-            // Every directory needs at least one Nodes entry, because the menu loop below reads
-            // NodesList[0]. The added "其他" directory gets one blank child node for that reason.
-            if (_pbbfEntity.DirectoryList.Where(d => d.Text == "其他").FirstOrDefault() == null)
-            {
-                Nodes nodesQT = new Nodes();
-                nodesQT.NodeList.Add(new Node() { Text = "其他" }); //默认增加一个子节点，防止生成文件报错，删除之前的子节点
-                FileDirectory fileDirectoryQT = new FileDirectory()
-                {
-                    Text = "其他",
-                    NodesList = new List<Nodes>() { nodesQT }
-                };
-                _pbbfEntity.DirectoryList.Add(fileDirectoryQT);
-            }
-            // 将标轨数据赋值评分办法匹配窗口
-            Dictionary<FileDirectory, List<Node>> menus = new Dictionary<FileDirectory, List<Node>>();
-            foreach (var d in _pbbfEntity?.DirectoryList)
-            {
-                List<Node> tempList = new List<Node>();
-                foreach (var n in d?.NodesList[0]?.NodeList)
-                {
-                    tempList.Add(n);
-                }
-                menus.Add(d, tempList);
-            }
-            ucNavMenu1.Menus = menus;
-            #endregion
+            return showPdfToken;
         }
 
 

@@ -89,7 +89,18 @@ namespace QUANETIX.BT.App.forms2
                             }
                         case 4:
                             {
-                                if (!CheckProjectInfo() || !CheckTbFile() || !CheckBidEva())
+                                if (!CheckProjectInfo() || !CheckTbFile())
+                                {
+                                    return false;
+                                }
+                                // A jump from step 1 or 2 first makes what step 3's page makes:
+                                // the merged PDF from the current files and its page count.
+                                if (currentStepIndex < 3)
+                                {
+                                    using (var form = new BidEvaFrm(_confData))
+                                        tbFileRawPageCount = PDFHelperByITextSharp.GetPageCount(Path.Combine(_confData.FilePath, _attachmentList.Find(a => a.Token == form.MakeTbFile()).Value));
+                                }
+                                if (!CheckBidEva())
                                 {
                                     return false;
                                 }
@@ -179,9 +190,9 @@ namespace QUANETIX.BT.App.forms2
                             btnNext.Enabled = true;
                             var form = new BidEvaFrm(_confData);
                             AddControl(form, stepControl.StepIndex);
-                            // The raw page count comes from the step 3 page after it has loaded.
-                            // It stays -1 until that page has been shown, and CheckBidEva checks
-                            // page ranges against it.
+                            // The raw page count comes from the step 3 page after it has loaded
+                            // (or from the jump to step 4 past it), and CheckBidEva checks page
+                            // ranges against it.
                             this.tbFileRawPageCount = form.tbFileRawPageCount;
                         }
                         break;
