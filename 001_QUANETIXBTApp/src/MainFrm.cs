@@ -34,6 +34,7 @@ namespace QUANETIX.BT.App
         private readonly History _history;
         private HistoryFrm _historyFrm;
         private InfoFrm _infoFrm;
+        private UIForm _outline; // the outline browser, its Tag the ConfData it shows
         private string _projectFile;
 
         public MainFrm()
@@ -153,7 +154,18 @@ namespace QUANETIX.BT.App
                 UIMessageDialog.ShowInfoDialog(this, "请先打开项目!");
                 return;
             }
-            var host = new UIForm { Text = "项目目录", ClientSize = new Size(1200, 700), RectColor = StyleHelper.FormTitleColor, ShowDragStretch = true };
+            // One browser at a time (its pages keep static state): the open one comes to the front,
+            // unless it shows a project opened before this one.
+            if (_outline != null && !_outline.IsDisposed)
+            {
+                if (_outline.Tag == ConfData)
+                {
+                    _outline.Activate();
+                    return;
+                }
+                _outline.Close();
+            }
+            var host = _outline = new UIForm { Text = "项目目录", ClientSize = new Size(1200, 700), RectColor = StyleHelper.FormTitleColor, ShowDragStretch = true, Tag = ConfData };
             var infoFrm2 = new InfoFrm2(ConfData.FilePath, ConfData.Configuration) { TopLevel = false, Dock = DockStyle.Fill };
             host.Controls.Add(infoFrm2);
             infoFrm2.Show();

@@ -55,10 +55,11 @@ namespace BTApps.Tests.App
         /// <summary>Opens the project from its card, signed in by the phone once its QR code is there.</summary>
         private ConfData Open()
         {
+            ConfData before = main.ConfData;
             AuthFrm auth = OpenProjectTests.OpenCard(main);
             Wait(() => ((MobilePage)auth.MainTabControl.TabPages[0].Controls[0]).Image);
             OpenProjectTests.Scan("axb");
-            return Wait(() => main.ConfData);
+            return Wait(() => main.ConfData != before ? main.ConfData : null);
         }
 
         private UINavMenu Browse()
@@ -122,6 +123,16 @@ namespace BTApps.Tests.App
             Assert.False(File.Exists(pdf));
             Assert.Equal("", Saved(conf, "商务标评审", "报价").Value);
             Assert.Contains("商务标评审/报价", Tree(menu));
+
+            // one browser: 项目目录 brings it to the front, and another project opened gets its own
+            Form host = (Form)menu.TopLevelControl;
+            Click(main, "项目目录");
+            main.Invoke((Action)(() => { }));
+            Assert.Same(host, OpenForms().Single(f => f.Text == "项目目录"));
+            Open();
+            menu = Browse();
+            Assert.True(host.IsDisposed);
+            Assert.Same(menu.TopLevelControl, OpenForms().Single(f => f.Text == "项目目录"));
         }
 
         /// <summary>
