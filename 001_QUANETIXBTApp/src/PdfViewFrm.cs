@@ -192,6 +192,8 @@ namespace QUANETIX.BT.App
                             UIMessageDialog.ShowErrorDialog(this, "工程量清单导入失败!", UIStyle.Red);
                             return;
                         }
+                        // 投标报价 shows the bill's total (ProjectInfoFrm locks it while there is a bill)
+                        GlobalHelper.UpdateTbItemsByToken("TB_PRJ_TBBJY", bill.Zj);
                         WaitHelper.SetTip("正在转成PDF，请稍候...");
                         XmlBillHelper.XmlToPdf(bill);
                         // The merged result is written to _importedPdfPath, so the file shown and

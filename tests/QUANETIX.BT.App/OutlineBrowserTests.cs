@@ -140,7 +140,7 @@ namespace BTApps.Tests.App
         /// 其他 section is the last entry; 商务标评审 gets the bill's node, the one node a .18atb goes to.
         /// </summary>
         [Fact]
-        public void Tree_LeavesSectionsBillNodeAndOthers_TheBillImportedAndExportedOnItsNodeOnly()
+        public void Tree_LeavesSectionsBillNodeAndOthers_TheBillImportedOnItsNodeOnly_SettingTheBidPrice_AndExported()
         {
             ConfData conf = Open();
             FileDirectory Section(string text, string evalType, params (string, string)[] nodes) => new FileDirectory
@@ -169,10 +169,12 @@ namespace BTApps.Tests.App
             Answer("错误", "OK");
             Assert.Equal("", Saved(conf, "技术标评审", "施工方案").Value);
 
+            GlobalHelper.TbItems.Add(new SummaryItem { Text = "投标报价", Token = "TB_PRJ_TBBJY", Value = "" });
             page = Select(menu, "商务标评审/已标价工程量清单");
             Click(page, "导入文件");
             Pick(Bill);
             Assert.Equal(2, Wait(() => Pages(page)));
+            Assert.Equal("52600.00", GlobalHelper.GetValueByToken("TB_PRJ_TBBJY"));
             Assert.True(File.Exists(Path.Combine(conf.FilePath, Wait(() => Saved(conf, "商务标评审", "已标价工程量清单")).Value)));
             Assert.Contains("商务标评审/已标价工程量清单√", Tree(menu));
             Click(page, "导出文件");
