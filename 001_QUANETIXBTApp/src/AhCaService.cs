@@ -333,8 +333,8 @@ namespace QUANETIX.BT.App
                 }
 
                 #endregion
-                Common.LogManager.Instance.Warn("加密成功", Common.EnumUtil.GetDescription(authTpyeEnum, true), zbsl, certificateName, Common.OsHelper.GetInternetIp());
-                Common.LogManager.Instance.Info("加密成功", Common.EnumUtil.GetDescription(authTpyeEnum, true), zbsl, certificateName, encrytStr);
+                Common.LogManager.Instance.Warn("加密成功", Common.EnumUtil.GetDescription(GlobalHelper.AuthTpye, true), zbsl, certificateName, Common.OsHelper.GetInternetIp());
+                Common.LogManager.Instance.Info("加密成功", Common.EnumUtil.GetDescription(GlobalHelper.AuthTpye, true), zbsl, certificateName, encrytStr);
                 //投标文件根据size 分包
                 Stopwatch stopwatch = new Stopwatch();
 

@@ -181,7 +181,7 @@ namespace BTApps.Tests.App
         }
 
         [Fact]
-        public void AxbForm_PlacesTheSealSignedOnThePhone_AndThePhoneProtectsTheKey()
+        public void AxbForm_PlacesTwoSealsSignedOnThePhone_ThePhoneProtectsTheKey_AndTheLogNamesTheSignIn()
         {
             PhoneLogin(main, 0, "axb");
             var form = Open((pdf, dir, conf) => new AxbFrm(pdf, dir, conf));
@@ -206,6 +206,9 @@ namespace BTApps.Tests.App
             Save();
             Sealed(main);
             Assert.Equal(3, Package(saved).Count);
+            string[] log = File.ReadAllLines(Path.Combine(PathHelper.AppDir, "log.txt"));
+            Assert.Contains("加密成功 安签宝 01", log.Last(l => l.Contains("加密成功")));
+            Assert.Contains("投标文件已保存 安签宝 01", log.Last(l => l.Contains("投标文件已保存")));
         }
 
         [Fact]

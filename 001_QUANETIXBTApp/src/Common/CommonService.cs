@@ -28,7 +28,7 @@ namespace QUANETIX.BT.Common
                     return;
                 File.Copy(encryptFilePath, dialog.FileName, true);
                 File.Copy(plainFilePath, Path.Combine(Path.GetDirectoryName(dialog.FileName), plainFileName), true);
-                LogManager.Instance.Info("投标文件已保存", EnumUtil.GetDescription(authType, true), bdh, dialog.FileName);
+                LogManager.Instance.Info("投标文件已保存", EnumUtil.GetDescription(GlobalHelper.AuthTpye, true), bdh, dialog.FileName);
             }
             form.DialogResult = DialogResult.OK;
         }
