@@ -7,6 +7,7 @@ using System;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace OfficeControlLib
@@ -56,9 +57,18 @@ namespace OfficeControlLib
             {
                 timer.Dispose();
                 if (editor != null && !editor.HasExited)
-                    editor.Kill();
+                {
+                    // the launcher passes SIGTERM on to Writer (soffice.bin), which a kill would
+                    // leave running; Writer ended so leaves its lock on the file behind
+                    kill(editor.Id, 15);
+                    editor.WaitForExit(10000);
+                    File.Delete(Path.Combine(Path.GetDirectoryName(file), ".~lock." + Path.GetFileName(file) + "#"));
+                }
             }
             base.Dispose(disposing);
         }
+
+        [DllImport("libc")]
+        private static extern int kill(int pid, int signal);
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -133,6 +134,25 @@ namespace BTApps.Tests.App
             menu = Browse();
             Assert.True(host.IsDisposed);
             Assert.Same(menu.TopLevelControl, OpenForms().Single(f => f.Text == "项目目录"));
+        }
+
+        /// <summary>Whether this process's Writer (the Office control stand-in's soffice.bin, on its profile) runs.</summary>
+        private static bool Writer() => Directory.GetDirectories("/proc").Any(d =>
+        {
+            try { return File.ReadAllText(Path.Combine(d, "cmdline")) is string c && c.Contains("soffice.bin") && c.Contains("officecontrol-profile-" + Process.GetCurrentProcess().Id); }
+            catch (IOException) { return false; }
+        });
+
+        [Fact]
+        public void NewWordFile_ItsEditorClosedBeforeWriter_EndsWriterAndItsLock()
+        {
+            ConfData conf = Open();
+            PdfViewFrm page = Select(Browse(), "商务标评审/报价");
+            Click(page, "新建");
+            OfficeFrm editor = WaitForm<OfficeFrm>();
+            Wait(() => Writer() && Directory.GetFiles(conf.FilePath, ".~lock.*").Any() ? "" : null);
+            editor.Invoke((Action)editor.Close);
+            Wait(() => Writer() || Directory.GetFiles(conf.FilePath, ".~lock.*").Any() ? null : "");
         }
 
         /// <summary>
