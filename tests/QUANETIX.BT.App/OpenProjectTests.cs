@@ -112,6 +112,12 @@ namespace BTApps.Tests.App
         {
             AuthFrm auth = OpenCard(main);
             Wait(() => ((MobilePage)auth.MainTabControl.TabPages[0].Controls[0]).Image);
+            EnterPin(auth, pin);
+        }
+
+        /// <summary>The CA key's PIN typed on the sign-in's CA tab and confirmed; once the sign-in is closed.</summary>
+        private static void EnterPin(AuthFrm auth, string pin)
+        {
             var page = Page<AhcaPage>(auth, 3);
             auth.BeginInvoke((Action)(() =>
             {
@@ -222,13 +228,7 @@ namespace BTApps.Tests.App
                 ConfData conf = Wait(() => main.ConfData);
 
                 Held("axb", () => auth = OpenCard());
-                var page = Page<AhcaPage>(auth, 3);
-                auth.BeginInvoke((Action)(() =>
-                {
-                    page.Controls.OfType<TextBox>().Single().Text = "123456";
-                    page.Controls.OfType<Button>().Single().PerformClick();
-                }));
-                Closed(auth);
+                EnterPin(auth, "123456");
                 Wait(() => main.ConfData != conf ? main.ConfData : null);
                 Thread.Sleep(1000);
                 Assert.DoesNotContain(OpenForms(), f => f.GetType().Name == "MessageBoxForm");
