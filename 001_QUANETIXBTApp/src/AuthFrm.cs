@@ -13,6 +13,7 @@ using QUANETIX.UI;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -155,15 +156,19 @@ namespace QUANETIX.BT.App
                     this.Height = 350;
 
                     // The create request runs off the UI thread. Polling starts only after a
-                    // successful create response.
+                    // successful create response, on the UI thread, and only while this tab is
+                    // still the one shown (a tab change or closing meanwhile has stopped the pollers).
                     Task.Run(() =>
                     {
                         CreateLoginTask();
-                        if (createLoginTaskResponse?.success == true)
+                        this.Invoke(new Action(() =>
                         {
-                            this.queryLoginTaskThread = new Thread(new ParameterizedThreadStart(QueryLoginTask));
-                            this.queryLoginTaskThread.Start(createLoginTaskResponse);
-                        }
+                            if (createLoginTaskResponse?.success == true && this.AuthTpye == AuthTpyeEnum.Eqianbao && this.Visible)
+                            {
+                                this.queryLoginTaskThread = new Thread(new ParameterizedThreadStart(QueryLoginTask));
+                                this.queryLoginTaskThread.Start(createLoginTaskResponse);
+                            }
+                        }));
                     });
                     break;
                 case 1004:
@@ -177,11 +182,14 @@ namespace QUANETIX.BT.App
                     Task.Run(() =>
                     {
                         CreateLoginTask4Axb();
-                        if (createLoginTask4AxbResponse?.success == true)
+                        this.Invoke(new Action(() =>
                         {
-                            this.queryLoginTask4AxbThread = new Thread(new ParameterizedThreadStart(QueryLogin4AxbTask));
-                            this.queryLoginTask4AxbThread.Start(createLoginTask4AxbResponse);
-                        }
+                            if (createLoginTask4AxbResponse?.success == true && this.AuthTpye == AuthTpyeEnum.Axb && this.Visible)
+                            {
+                                this.queryLoginTask4AxbThread = new Thread(new ParameterizedThreadStart(QueryLogin4AxbTask));
+                                this.queryLoginTask4AxbThread.Start(createLoginTask4AxbResponse);
+                            }
+                        }));
                     });
                     break;
                 case 1003:
@@ -191,11 +199,14 @@ namespace QUANETIX.BT.App
                     Task.Run(() =>
                     {
                         CreateLoginTask4Sasd();
-                        if (createLoginTask4SasdResponse?.success == true)
+                        this.Invoke(new Action(() =>
                         {
-                            this.queryLoginTask4SasdThread = new Thread(new ParameterizedThreadStart(QueryLogin4SasdTask));
-                            this.queryLoginTask4SasdThread.Start(createLoginTask4SasdResponse);
-                        }
+                            if (createLoginTask4SasdResponse?.success == true && this.AuthTpye == AuthTpyeEnum.sasd && this.Visible)
+                            {
+                                this.queryLoginTask4SasdThread = new Thread(new ParameterizedThreadStart(QueryLogin4SasdTask));
+                                this.queryLoginTask4SasdThread.Start(createLoginTask4SasdResponse);
+                            }
+                        }));
                     });
                     break;
             }
@@ -224,15 +235,19 @@ namespace QUANETIX.BT.App
                 }
                 else
                 {
-                    // On failure the message is shown and the dialog closes with IsOK still false.
-                    UIMessageDialog.ShowInfoDialog(this, createLoginTaskResponse.message, this.Style);
-                    this.Close();
+                    // On failure the message is shown and the dialog closes with IsOK still false,
+                    // both on the dialog's thread (this runs on a worker).
+                    this.Invoke(new Action(() =>
+                    {
+                        UIMessageDialog.ShowInfoDialog(this, createLoginTaskResponse.message, this.Style);
+                        this.Close();
+                    }));
                 }
             }
             catch (Exception ex)
             {
                 WaitHelper.Close();
-                UIMessageDialog.ShowInfoDialog(this, ex.Message.ToString(), this.Style);
+                this.Invoke(new Action(() => UIMessageDialog.ShowInfoDialog(this, ex.Message.ToString(), this.Style)));
             }
         }
 
@@ -249,7 +264,18 @@ namespace QUANETIX.BT.App
             while (queryLoginTaskThread?.IsAlive == true)
             {
                 var request = new QUANETIX.BT.Common.mobileAuth.request.eqianbao.QueryLoginTask(createLoginTaskResponse.result.taskId);
-                var response = request.Build().Execute();
+                QUANETIX.BT.Common.mobileAuth.response.eqianbao.QueryLoginTaskResponse response;
+                try
+                {
+                    response = request.Build().Execute();
+                }
+                catch (WebException ex)
+                {
+                    // A poll that fails (the network, the service) is made again after the pause.
+                    LogManager.Instance.Error($"e签盾-登录：{ex.Message}");
+                    Thread.Sleep(1000);
+                    continue;
+                }
                 if (response.success)
                 {
                     // The result goes into GlobalHelper before TaskCallBack closes the form.
@@ -287,14 +313,17 @@ namespace QUANETIX.BT.App
                 }
                 else
                 {
-                    UIMessageDialog.ShowInfoDialog(this, createLoginTask4AxbResponse.message, this.Style);
-                    this.Close();
+                    this.Invoke(new Action(() =>
+                    {
+                        UIMessageDialog.ShowInfoDialog(this, createLoginTask4AxbResponse.message, this.Style);
+                        this.Close();
+                    }));
                 }
             }
             catch (Exception ex)
             {
                 WaitHelper.Close();
-                UIMessageDialog.ShowInfoDialog(this, ex.Message.ToString(), this.Style);
+                this.Invoke(new Action(() => UIMessageDialog.ShowInfoDialog(this, ex.Message.ToString(), this.Style)));
             }
 
         }
@@ -311,7 +340,18 @@ namespace QUANETIX.BT.App
             {
                 // Axb polls by qcid, e签宝 by taskId, sasd by obvavanUuid.
                 var request = new QUANETIX.BT.Common.mobileAuth.request.axb.QueryLoginTask(createLoginTaskResponse.result.qcid);
-                var response = request.Build().Execute();
+                QUANETIX.BT.Common.mobileAuth.response.axb.QueryLoginTaskResponse response;
+                try
+                {
+                    response = request.Build().Execute();
+                }
+                catch (WebException ex)
+                {
+                    // A poll that fails (the network, the service) is made again after the pause.
+                    LogManager.Instance.Error($"安信标-登录：{ex.Message}");
+                    Thread.Sleep(1000);
+                    continue;
+                }
                 if (response.success)
                 {
                     GlobalHelper.QueryLoginData4Axb = response.result;
@@ -345,14 +385,17 @@ namespace QUANETIX.BT.App
                 }
                 else
                 {
-                    UIMessageDialog.ShowInfoDialog(this, createLoginTask4SasdResponse.message, this.Style);
-                    this.Close();
+                    this.Invoke(new Action(() =>
+                    {
+                        UIMessageDialog.ShowInfoDialog(this, createLoginTask4SasdResponse.message, this.Style);
+                        this.Close();
+                    }));
                 }
             }
             catch (Exception ex)
             {
                 WaitHelper.Close();
-                UIMessageDialog.ShowInfoDialog(this, ex.Message.ToString(), this.Style);
+                this.Invoke(new Action(() => UIMessageDialog.ShowInfoDialog(this, ex.Message.ToString(), this.Style)));
             }
 
         }
@@ -368,7 +411,18 @@ namespace QUANETIX.BT.App
             while (this.queryLoginTask4SasdThread?.IsAlive == true)
             {
                 var request = new QUANETIX.BT.Common.mobileAuth.request.sasd.QueryTask(createLoginTaskResponse.result.obvavanUuid);
-                var response = request.Build().Execute();
+                QUANETIX.BT.Common.mobileAuth.response.sasd.QueryTaskResponse response;
+                try
+                {
+                    response = request.Build().Execute();
+                }
+                catch (WebException ex)
+                {
+                    // A poll that fails (the network, the service) is made again after the pause.
+                    LogManager.Instance.Error($"数安时代-登录：{ex.Message}");
+                    Thread.Sleep(1000);
+                    continue;
+                }
                 // Here success alone is not approval: the result must be present and taskStatus
                 // must be "2". Any other status discards the task and starts a new one, which
                 // shows a new QR code.

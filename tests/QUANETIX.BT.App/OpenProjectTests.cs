@@ -187,10 +187,16 @@ namespace BTApps.Tests.App
             }
         }
 
-        /// <summary>The phone services with each login poll held 3 s, as behind a slow proxy; the kinds polled.</summary>
+        /// <summary>
+        /// The phone services with each login poll held (3 s), as behind a slow proxy, and each login
+        /// task's making (HoldCreate); the first polls Failing answered 502, the kind Refuse's tasks
+        /// refused; the kinds polled.
+        /// </summary>
         private class SlowPhone : MobileAuthServer.MobileAuthServer
         {
             internal readonly System.Collections.Concurrent.ConcurrentQueue<string> Polls = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            internal int Hold = 3000, HoldCreate, Failing;
+            internal string Refuse;
 
             protected override void Answer(HttpListenerContext ctx)
             {
@@ -198,19 +204,78 @@ namespace BTApps.Tests.App
                 if (path.Last() == "queryLoginTask")
                 {
                     Polls.Enqueue(path[path.Length - 2]);
-                    Thread.Sleep(3000);
+                    if (Interlocked.Decrement(ref Failing) >= 0)
+                    {
+                        ctx.Response.StatusCode = 502;
+                        ctx.Response.Close();
+                        return;
+                    }
+                    Thread.Sleep(Hold);
                 }
+                else if (path.Last() == "createLoginTask" && path[path.Length - 2] == Refuse)
+                {
+                    byte[] refused = Encoding.UTF8.GetBytes("{\"success\":false,\"message\":\"服务暂停\"}");
+                    ctx.Response.OutputStream.Write(refused, 0, refused.Length);
+                    ctx.Response.Close();
+                    return;
+                }
+                else if (path.Last() == "createLoginTask")
+                    Thread.Sleep(HoldCreate);
                 base.Answer(ctx);
             }
+        }
+
+        /// <summary>The phone stand-in of the test replaced by this one while the action runs.</summary>
+        private void With(SlowPhone slow, Action action)
+        {
+            phone.Stop();
+            slow.Start();
+            try { action(); }
+            finally { slow.Stop(); }
+        }
+
+        [Fact]
+        public void APollThatFails_IsMadeAgain_AndATaskRefused_ShowsWhy_AndClosesTheSignIn()
+        {
+            var flaky = new SlowPhone { Hold = 0, Failing = 2, Refuse = "eqianbao" };
+            With(flaky, () =>
+            {
+                AuthFrm auth = OpenCard();
+                Wait(() => flaky.Polls.Count > 2 ? "" : null);
+                Scan("axb");
+                Closed(auth);
+                ConfData conf = Wait(() => main.ConfData);
+
+                auth = OpenCard();
+                Page<MobilePage>(auth, 1);
+                Answer("提示", "OK");
+                Closed(auth);
+                Assert.Same(conf, main.ConfData);
+            });
+        }
+
+        [Fact]
+        public void ATabLeftWhileItsTaskIsMade_StartsNoPoller()
+        {
+            var slow = new SlowPhone { Hold = 0, HoldCreate = 2000 };
+            With(slow, () =>
+            {
+                AuthFrm auth = OpenCard();
+                Page<MobilePage>(auth, 1);
+                Wait(() => slow.Polls.Contains("eqianbao") ? "" : null);
+                Thread.Sleep(1500);
+                Assert.DoesNotContain("axb", slow.Polls);
+                Scan("eqianbao");
+                Closed(auth);
+                Wait(() => main.ConfData);
+            });
         }
 
         [Fact]
         public void APollHeldWhenItsTabIsLeftOrTheKeySignsIn_StopsQuietly_AndTheSignInGoesOn()
         {
-            phone.Stop();
             var slow = new SlowPhone();
-            slow.Start();
-            try
+            With(slow, () =>
             {
                 // runs then once a new poll of the kind is held
                 void Held(string kind, Action then)
@@ -232,11 +297,7 @@ namespace BTApps.Tests.App
                 Wait(() => main.ConfData != conf ? main.ConfData : null);
                 Thread.Sleep(1000);
                 Assert.DoesNotContain(OpenForms(), f => f.GetType().Name == "MessageBoxForm");
-            }
-            finally
-            {
-                slow.Stop();
-            }
+            });
         }
 
         [Fact]

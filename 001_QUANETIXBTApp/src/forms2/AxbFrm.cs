@@ -289,7 +289,18 @@ namespace QUANETIX.BT.App.forms2
                 }
                 QueryLoginData? queryLoginData = GlobalHelper.QueryLoginData4Axb;
                 CreateSignQrcodeTask create = new CreateSignQrcodeTask(queryLoginData.token, GlobalHelper.YwUuid4Axb, requestStr);
-                CreateSignQrcodeTaskResponse createSignQrcodeTaskResponse = create.Build().Execute();
+                CreateSignQrcodeTaskResponse createSignQrcodeTaskResponse;
+                try
+                {
+                    createSignQrcodeTaskResponse = create.Build().Execute();
+                }
+                catch (System.Net.WebException ex)
+                {
+                    // A request that fails (the network, the service) is made again on the next pass.
+                    LogManager.Instance.Error($"安信标-签名二维码：{ex.Message}");
+                    Thread.Sleep(timeout);
+                    continue;
+                }
                 if (createSignQrcodeTaskResponse.success)//有手机签版本方案启动
                 {
                     LogManager.Instance.Info($"安信标-签名二维码：{JSONHelper.EntityToJSON(createSignQrcodeTaskResponse)}");
@@ -341,7 +352,17 @@ namespace QUANETIX.BT.App.forms2
         private bool QuerySignQrcode(string qcid)
         {
             QuerySignQrcodeTask query = new QuerySignQrcodeTask(qcid);
-            QuerySignQrcodeTaskResponse querySignQrcodeTaskResponse = query.Build().Execute();
+            QuerySignQrcodeTaskResponse querySignQrcodeTaskResponse;
+            try
+            {
+                querySignQrcodeTaskResponse = query.Build().Execute();
+            }
+            catch (System.Net.WebException ex)
+            {
+                // A query that fails (the network, the service) counts as no result yet.
+                LogManager.Instance.Error($"安信标-签名结果：{ex.Message}");
+                return false;
+            }
             if (querySignQrcodeTaskResponse.success)
             {
                 LogManager.Instance.Info($"安信标-签名结果：{JSONHelper.EntityToJSON(querySignQrcodeTaskResponse)}");
