@@ -500,8 +500,8 @@ namespace QUANETIX.BT.App
         /// <exception cref="Exception"></exception>
         public static void DncryptBidFile(string password, List<string> yjmFiles)
         {
-            // A GUID-named folder keeps concurrent checks apart. Nothing here deletes it
-            // afterwards.
+            // A GUID-named folder keeps concurrent checks apart. It is deleted when the check
+            // ends, passed or failed.
             string _dncryptTempDirectory = Path.Combine(Common.PathHelper.AppTemporaryDir, "" + Guid.NewGuid().ToString() + "_DncryptTemp");
             try
             {
@@ -540,9 +540,10 @@ namespace QUANETIX.BT.App
                         GC.Collect();
                     }
                 });
-                // The merge appends the decrypted pieces, in the order returned here, into one
-                // merge.zip. That file is the original archive that GetDicFiles split.
-                var zipfilelist = Directory.GetFiles(_dncryptTempDirectory, "*.zip");
+                // The merge appends the decrypted pieces, in the order of their numbers (0.zip,
+                // 1.zip, ..., 10.zip), into one merge.zip. That file is the original archive that
+                // GetDicFiles split.
+                var zipfilelist = Directory.GetFiles(_dncryptTempDirectory, "*.zip").OrderBy(f => int.Parse(Path.GetFileNameWithoutExtension(f)));
                 //解决大文件分块加密后在合并会出现内存溢出问题 改住分块合并 每次传值传输不超过100做到，减少内存占用
                 string merge = _dncryptTempDirectory + @"\merge.zip";
                 using (FileStream megerFileStream = new FileStream(merge, FileMode.Create,
@@ -620,6 +621,7 @@ namespace QUANETIX.BT.App
             }
             finally
             {
+                FileHelper.DeleteDir(_dncryptTempDirectory, true);
             }
         }
 

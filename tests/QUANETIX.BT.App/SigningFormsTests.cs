@@ -239,4 +239,29 @@ namespace BTApps.Tests.App
             Sealed(main);
         }
     }
+
+    public class BidPackageCheckTests
+    {
+        /// <summary>The check that the encrypted pieces open again: more than ten pieces (0 to 11), joined in their numbers' order; its folder goes.</summary>
+        [Fact]
+        public void DncryptBidFile_JoinsTwelvePiecesInTheirNumbersOrder_AndLeavesNoFolder()
+        {
+            string dir = TestFiles.NewDir(), bid = Path.Combine(dir, "bid.bin"), archive = Path.Combine(dir, "all.7z");
+            var data = new byte[12000];
+            new Random(1).NextBytes(data);
+            File.WriteAllBytes(bid, data);
+            Assert.True(SevZipHelper.Zip7zFiles(new List<string> { bid }, archive));
+            byte[] whole = File.ReadAllBytes(archive);
+            var pieces = new List<string>();
+            for (int i = 0; i * 1000 < whole.Length; i++)
+            {
+                pieces.Add(Path.Combine(dir, i + ".JMTBWJ"));
+                File.WriteAllBytes(pieces[i], AesEncryptHepler.AESEncrypt(whole.Skip(i * 1000).Take(1000).ToArray(), "0123456789abcde0"));
+            }
+            Assert.True(pieces.Count > 11);
+            string[] folders = Directory.GetDirectories(Directory.CreateDirectory(PathHelper.AppTemporaryDir).FullName);
+            AhCaService.DncryptBidFile("0123456789abcde", pieces);
+            Assert.Equal(folders, Directory.GetDirectories(PathHelper.AppTemporaryDir));
+        }
+    }
 }
