@@ -17,11 +17,10 @@ namespace QUANETIX.BT.App
     public class InfoFrm2 : UIForm
     {
         /// <summary>
-        /// These fields are static, so every new InfoFrm2 overwrites the path and configuration
-        /// used by all open instances.
+        /// The project's folder and configuration this browser shows.
         /// </summary>
-        private static string _filePath = string.Empty;
-        private static Configuration _configuration;
+        private string _filePath = string.Empty;
+        private Configuration _configuration;
         private PdfViewFrm pdfFrm;
 
         public Action<TreeNode, int> doinvokeParent;
@@ -42,6 +41,12 @@ namespace QUANETIX.BT.App
 
         private void uiNavMenu1_MenuItemClick(TreeNode node, NavMenuItem item, int pageIndex)
         {
+            // The project info page shown before is let go, with its subscription; the viewer is kept.
+            foreach (ProjectInfoFrm old in uiPanel1.Controls.OfType<ProjectInfoFrm>().ToList())
+            {
+                doinvokeParent -= old.ParentDataChanged;
+                old.Dispose();
+            }
             uiPanel1.Controls.Clear();
             if ("项目信息".Equals(node.Text))
             {
@@ -83,6 +88,9 @@ namespace QUANETIX.BT.App
             {
                 components.Dispose();
             }
+            // The viewers' event is static: a closed browser leaves it.
+            if (disposing)
+                PdfViewFrm.EventSetTips -= SetNoteTips;
 
             base.Dispose(disposing);
         }
@@ -97,7 +105,12 @@ namespace QUANETIX.BT.App
                 UIMessageDialog.ShowErrorDialog(this, "招标文件打开失败!");
                 return;
             }
-            var attachment = _configuration.Attachments.AttachmentList.Where(m => m.Token == "评标办法").FirstOrDefault();
+            var attachment = _configuration.Attachments?.AttachmentList.Where(m => m.Token == "评标办法").FirstOrDefault();
+            if (string.IsNullOrWhiteSpace(attachment?.Value))
+            {
+                UIMessageDialog.ShowErrorDialog(this, "招标文件打开失败!");
+                return;
+            }
             var path = Path.Combine(_filePath, attachment.Value);
             var dirConfig = XmlHelper.DeserializeByPath<FileDirectorys>(path);
 

@@ -130,10 +130,25 @@ namespace BTApps.Tests.App
             Click(main, "项目目录");
             main.Invoke((Action)(() => { }));
             Assert.Same(host, OpenForms().Single(f => f.Text == "项目目录"));
-            Open();
+            conf = Open();
             menu = Browse();
             Assert.True(host.IsDisposed);
             Assert.Same(menu.TopLevelControl, OpenForms().Single(f => f.Text == "项目目录"));
+            var tips = (Delegate)typeof(PdfViewFrm).GetField("EventSetTips", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Assert.Equal(new object[] { All(menu.TopLevelControl).OfType<InfoFrm2>().Single() }, tips.GetInvocationList().Select(d => d.Target));
+
+            // its project information again: the page shown before goes
+            Select(menu, "商务标评审/报价");
+            menu.Invoke((Action)(() => menu.SelectedNode = menu.Nodes[0]));
+            InfoFrm2 browser = All(menu.TopLevelControl).OfType<InfoFrm2>().Single();
+            Assert.Equal(2, browser.doinvokeParent.GetInvocationList().Length);
+            Assert.Single(OpenForms().OfType<ProjectInfoFrm>());
+
+            // a tender without its 评标办法 shows no outline
+            CloseBrowser(menu);
+            conf.Configuration.Attachments.AttachmentList.RemoveAll(a => a.Token == "评标办法");
+            Click(main, "项目目录");
+            Answer("错误", "OK");
         }
 
         /// <summary>Whether this process's Writer (the Office control stand-in's soffice.bin, on its profile) runs.</summary>
