@@ -187,7 +187,7 @@ namespace BTApps.Tests.App
         }
 
         [Fact]
-        public void Entries_NumbersTakeOnlyDigitsAndDot_AndAreCutAt15_TextsAt2000()
+        public void Entries_NumbersTakeOnlyDigitsAndDot_AndAreCutAt15_TextsAt2000_TabsAndBreaksKeptAsSpaces()
         {
             Dictionary<string, TextBox> boxes = Boxes(ShowPage(new ConfData { FilePath = dir, Configuration = NewConfiguration() }));
             bool Refused(TextBox box, char key) => OnUi(() =>
@@ -205,6 +205,8 @@ namespace BTApps.Tests.App
             Tip("【TB_PRJ_BZ】不可超过2000字符");
             Assert.Equal(("123456789012345", 2000), (GlobalHelper.GetValueByToken("TB_PRJ_TBBJ"), GlobalHelper.GetValueByToken("TB_PRJ_BZ").Length));
             Assert.Equal("123456789012345", boxes["TB_PRJ_TBBJ"].Text);
+            OnUi(() => boxes["TB_PRJ_BZ"].Text = "第一行\r\n第二行\t完");
+            Assert.Equal("第一行  第二行 完", GlobalHelper.GetValueByToken("TB_PRJ_BZ"));
         }
 
         [Fact]

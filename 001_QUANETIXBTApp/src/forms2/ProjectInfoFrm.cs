@@ -232,8 +232,8 @@ namespace QUANETIX.BT.App.forms2
             }
 
             // The value is read back from the box, so the stored value is the truncated text when
-            // a limit was hit.
-            value = uITextBox.Text;
+            // a limit was hit; its tabs and line breaks are stored as spaces too.
+            value = Regex.Replace(uITextBox.Text, @"[^\S ]", " ");
 
             GlobalHelper.UpdateTbItemsByToken(key, value);
         }
