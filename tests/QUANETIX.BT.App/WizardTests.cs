@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
+using Microsoft.Win32;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -166,17 +167,18 @@ namespace BTApps.Tests.App
         }
 
         [Fact]
-        public void StepChecks_RefuseWhatIsMissing_FromTheButtonAndTheStepBar_ThenCaShareSealsTheLastStep()
+        public void StepChecks_RefuseWhatIsMissing_FromTheButtonAndTheStepBar_ThenCaShareSealsTheLastStep_OnceItsClientListens()
         {
             Step<ProjectInfoFrm>();
-            GlobalHelper.TbItems.AddRange(new[] { new SummaryItem { Text = "投标报价", Required = "1", Kind = "number", Value = "" }, new SummaryItem { Text = "工期", Kind = "number", Value = "1,000" }, new SummaryItem { Text = "备注", Kind = "string", Value = new string('字', 2001) } });
+            GlobalHelper.TbItems.AddRange(new[] { new SummaryItem { Text = "投标报价", Required = "1", Kind = "number", Value = "" }, new SummaryItem { Text = "工期", Kind = "number", Value = "1,000" }, new SummaryItem { Text = "备注", Kind = "string", Value = new string('字', 2001) },
+                new SummaryItem { Text = "让利", Kind = "number" }, new SummaryItem { Text = "说明", Kind = "string" } });
             StepControl bar = Wizard.stepControl;
             StepBar(3);
             CheckFrm check = WaitForm<CheckFrm>();
             Assert.Equal(new[] { "项目信息|投标报价|必填项，当前值为空", "项目信息|工期|只允许输入数字", "项目信息|备注|不可超过2000字符", "项目信息|唱标附件|请上传唱标附件" }, CheckRows(check));
             Click(check, "取消");
             Closed(check);
-            GlobalHelper.TbItems.RemoveRange(1, 3);
+            GlobalHelper.TbItems.RemoveRange(1, 5);
             Changbiao();
             Next();
             Step<UploadFrm>();
@@ -197,8 +199,12 @@ namespace BTApps.Tests.App
 
             Ranges(index, "1", "4");
             GlobalHelper.AuthTpye = AuthTpyeEnum.EC_exe;
-            CAShareClient.CAShareClient.Register();
+            using (RegistryKey key = Registry.ClassesRoot.CreateSubKey(@"CAShareDetectInstallTool\shell\open\command"))
+                key.SetValue("", "/bin/true \"%1\""); // a client that never listens
             Next();
+            Click(Step<CAShareForm>(), "签章");
+            Answer("错误", "OK");
+            CAShareClient.CAShareClient.Register();
             Click(Step<CAShareForm>(), "签章");
             Answer("提示", "OK");
             Sealed(main);

@@ -14,7 +14,7 @@ namespace QUANETIX.BT.App.forms2
     /// The wizard's last step for the sign-in CA互认 (EC_exe). 签章 copies the bid PDF (the merged one
     /// when a bill or project-manager information goes with it) into a folder of its own with the
     /// project's name as watermark, hands it to the local CAShare client (forms/cashare, on a
-    /// worker thread: it retries until the client answers) and watches that folder for the sealed
+    /// worker thread: it retries 10 s for the client to answer) and watches that folder for the sealed
     /// file the client writes; the sealed file becomes the project's bid PDF (TbFileName). The
     /// backup timer is paused meanwhile.
     /// </summary>

@@ -135,6 +135,8 @@ namespace QUANETIX.BT.App.forms2
                 // next attempt starts in a new folder.
                 if (!string.IsNullOrWhiteSpace(_encryptTempDirectory)) FileHelper.DeleteDir(_encryptTempDirectory, true);
                 _encryptTempDirectory = string.Empty;
+                // The backups BuildTbFile paused go on.
+                _mainFrm.timerBackup?.Start();
             }
             return valid;
         }
@@ -346,6 +348,11 @@ namespace QUANETIX.BT.App.forms2
                 if (tb.Required == "1" && val.IsNull())
                 {
                     checkList.Add(new CheckData { ProjectName = "项目信息", Name = tb.Text, Type = nullMessage });
+                }
+                else if (val.IsNull())
+                {
+                    // An item that is not required may stay empty.
+                    continue;
                 }
                 else if (tb.Kind == "number")
                 {

@@ -56,8 +56,9 @@ namespace QUANETIX.BT.App.forms.cashare
         /// websocket 调用
         /// </summary>
         /// <param name="msg"></param>
+        /// <param name="retries">attempts left after this one</param>
         /// <returns></returns>
-        public static async Task WebSocket(string msg)
+        public static async Task WebSocket(string msg, int retries = 10)
         {
             try
             {
@@ -79,11 +80,13 @@ namespace QUANETIX.BT.App.forms.cashare
             {
                 // Any exception, such as the client not listening yet, is logged. The method then
                 // waits one second on the calling thread and calls itself again with the same
-                // message, with no attempt limit in this method.
+                // message, until the attempts run out: then the exception goes to the caller.
                 LogManager.Instance.Error("WebSocket", ex?.ToString());//部分流关闭导致异常
                                                                        //还未启动
+                if (retries <= 0)
+                    throw;
                 Thread.Sleep(1000);
-                await Services.WebSocket(msg);
+                await Services.WebSocket(msg, retries - 1);
 
             }
 
