@@ -226,6 +226,57 @@ namespace BTApps.Tests.App
         }
 
         [Fact]
+        public void AxbForm_ASecondSealAskedBeforeTheFirstIsPlaced_IsSignedOnce()
+        {
+            PhoneLogin(main, 0, "axb");
+            var form = Open((pdf, dir, conf) => new AxbFrm(pdf, dir, conf));
+            int SignTasks() => File.ReadAllLines(Path.Combine(PathHelper.AppDir, "log.txt")).Where(l => l.Contains("安信标-签名二维码")).Distinct().Count(); // each program started in this process writes every line again
+            int asked = SignTasks();
+            for (int i = 0; i < 2; i++)
+            {
+                Click(form, "签章");
+                var seal = WaitForm<SealFrm>();
+                Click(seal, "确定");
+                Closed(seal);
+            }
+            var qr = Wait(() => { ClickPage(form); return OpenForms().OfType<MobileFrm>().FirstOrDefault(); });
+            Scan("axb-sign");
+            Closed(qr);
+            System.Threading.Thread.Sleep(2000);
+            Assert.Equal((asked + 1, 1), (SignTasks(), Signed(form)));
+        }
+
+        /// <summary>The CA key's and the phones' forms also show a PDF alone (no project given), a multi-stage bid open or not; e签盾's closes without its add-in.</summary>
+        [Fact]
+        public void Forms_ShowAPdfAlone_DuringAMultiStageBid_AndEsignCloses_WithoutItsAddIn()
+        {
+            string pdf = BatchSignTool.MainFormTests.Pdf(TestFiles.NewDir(), "a.pdf", PageSize.A4);
+            GlobalHelper.IsMultiStageBid = true;
+            try
+            {
+                main.Invoke((Action)(() =>
+                {
+                    new AxbFrm(pdf).Dispose();
+                    new SasdFrm(pdf).Dispose();
+                }));
+            }
+            finally
+            {
+                GlobalHelper.IsMultiStageBid = false;
+            }
+            var esign = (EsignFrm)main.Invoke((Func<EsignFrm>)(() =>
+            {
+                var form = new EsignFrm(pdf);
+                var reader = (AxiStylePDF.AxSPApplication)typeof(EsignFrm).GetField("axSPApplication1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                reader.COMAddins.Clear(); // the add-in not installed
+                form.Show(main);
+                return form;
+            }));
+            esign.Invoke((Action)esign.Close);
+            Closed(esign);
+        }
+
+        [Fact]
         public void SasdForm_TakesASealWhoseCertificateHasItsNumber()
         {
             PhoneLogin(main, 2, "sasd");

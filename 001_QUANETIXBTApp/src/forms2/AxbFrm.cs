@@ -117,7 +117,7 @@ namespace QUANETIX.BT.App.forms2
 
             // Set on a multi-stage bid whose method type is "1". It disables the seal button, and
             // generation then skips the seal check and the save.
-            abFlag = GlobalHelper.IsMultiStageBid && confData.PbbfEntity?.MethodType == "1";
+            abFlag = GlobalHelper.IsMultiStageBid && confData?.PbbfEntity?.MethodType == "1";
         }
 
         protected override CreateParams CreateParams
@@ -250,7 +250,8 @@ namespace QUANETIX.BT.App.forms2
             #endregion
 
             // Each seal request starts its own thread, which waits for the user to place the seal
-            // on the page.
+            // on the page; the one of an earlier request still waiting is stopped.
+            saveSealThread?.Abort();
             saveSealThread = new Thread(SaveSealThread);
             saveSealThread.Start();
         }
@@ -279,8 +280,8 @@ namespace QUANETIX.BT.App.forms2
             // closing.
             while (saveSealThread?.IsAlive == true)
             {
-                //"" -> UI盖了印章
-                string requestStr = axHWPostil.GetValueEx("GET_AIPSIGN_ORIDATA", 3, "", 0, "");
+                //"" -> UI盖了印章 (the control is asked on its own thread, the form's)
+                string requestStr = (string)Invoke(new Func<string>(() => axHWPostil.GetValueEx("GET_AIPSIGN_ORIDATA", 3, "", 0, "")));
                 // An empty string means no seal has been placed yet. Check again every 500 ms.
                 if (string.IsNullOrWhiteSpace(requestStr))
                 {
@@ -367,9 +368,9 @@ namespace QUANETIX.BT.App.forms2
             {
                 LogManager.Instance.Info($"安信标-签名结果：{JSONHelper.EntityToJSON(querySignQrcodeTaskResponse)}");
                 mobileFrm?.Close();
-                // Writes the returned certificate and signature into the control, which finishes
-                // the pending seal.
-                int ret = axHWPostil.SetValueEx($"SET_AIPSIGN_ORIDATA:{querySignQrcodeTaskResponse.result.signCert}", 3, 2, querySignQrcodeTaskResponse.result.signData);
+                // Writes the returned certificate and signature into the control, on its own thread
+                // (the form's), which finishes the pending seal.
+                int ret = (int)Invoke(new Func<int>(() => axHWPostil.SetValueEx($"SET_AIPSIGN_ORIDATA:{querySignQrcodeTaskResponse.result.signCert}", 3, 2, querySignQrcodeTaskResponse.result.signData)));
                 return true;
             }
             return false;

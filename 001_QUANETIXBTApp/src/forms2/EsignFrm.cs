@@ -77,7 +77,7 @@ namespace QUANETIX.BT.App.forms2
             // This flag is fixed at construction. It is true only for a multi-stage bid with
             // method type "1". When true, the seal check is skipped, the scan-to-sign tool gets a
             // different state and EncryptFiles receives it.
-            abFlag = GlobalHelper.IsMultiStageBid && confData.PbbfEntity?.MethodType == "1";
+            abFlag = GlobalHelper.IsMultiStageBid && confData?.PbbfEntity?.MethodType == "1";
         }
 
         private void PdfViewFrm_Load(object sender, EventArgs e)
@@ -293,7 +293,7 @@ namespace QUANETIX.BT.App.forms2
         public void WebPDFClose()
         {
             // 关闭投标文件
-            if (iWebPDFFun.isOpen == 1)
+            if (iWebPDFFun?.isOpen == 1)
                 iWebPDFFun.WebClose();
         }
 
@@ -334,7 +334,7 @@ namespace QUANETIX.BT.App.forms2
         private void SwitchBuildState(string strIndex, bool blEnabled)
         {
             //switch按纽
-            iWebPDFFun.EnableUserTools(strIndex, blEnabled);
+            iWebPDFFun?.EnableUserTools(strIndex, blEnabled);
             uiButtonOk.Enabled = blEnabled ? true : false;
         }
 

@@ -72,7 +72,7 @@ namespace QUANETIX.BT.App.forms2
             _confData = confData;
             // abFlag is true only for a multi-stage bid whose method type is "1". In that mode the
             // stamping toolbar is hidden on load and the OK handler skips the seal check.
-            this.abFlag = GlobalHelper.IsMultiStageBid && confData.PbbfEntity?.MethodType == "1";
+            this.abFlag = GlobalHelper.IsMultiStageBid && confData?.PbbfEntity?.MethodType == "1";
         }
         #region Load
         /// <summary>
@@ -80,7 +80,7 @@ namespace QUANETIX.BT.App.forms2
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private async void SasdFrm_Load(object sender, EventArgs e)
+        private void SasdFrm_Load(object sender, EventArgs e)
         {
             //隐藏按钮
             axTrustStmapPdf1.ShowToolbarBtn("Print-OpenFile-SaveAs-LeftRotate-RightRotate", 0);
@@ -95,8 +95,9 @@ namespace QUANETIX.BT.App.forms2
                 return;
             }
 
-            // Runs off the UI thread. The toolbar change below waits for it to finish.
-            await Task.Run(() => axTrustStmapPdf1.ExitStamp());
+            // Runs on the control's own thread, the form's. The toolbar change below waits for it
+            // to finish.
+            axTrustStmapPdf1.ExitStamp();
 
             if (this.abFlag)
             {
