@@ -138,10 +138,11 @@ namespace QUANETIX.BT.App
 
                 //添加文件系统权限
 				string account = "Administrator";
-				string account1 = "Users";
+				string account1 = Environment.UserName;
 				string right = "F";
 				// Right "F" is granted to both accounts on the chosen path before the file is
-				// checked or handed on.
+				// checked or handed on: the administrator the program runs as and the user who
+				// chose it, not every user of the machine.
 				FileHelper.AddDirectorySecurity(strName, account, right);
 				FileHelper.AddDirectorySecurity(strName, account1, right);
 
