@@ -183,9 +183,11 @@ namespace QUANETIX.BT.App
                 //加载项目
                 _mainFrm.OpenProject(_filePath, _fileName);
             }
-            catch
+            catch (Exception ex)
             {
                 WaitHelper.Close();
+                LogManager.Instance.Error("打开项目失败", ex.ToString());
+                UIMessageDialog.ShowErrorDialog(this, "项目打开失败!", UIStyle.Red);
                 return;
             } 
         }

@@ -49,6 +49,9 @@ namespace QUANETIX.BT.App
             // Bid fields are rebuilt only when the change targets this page's index.
             if (PageIndex==pageIndex)
             {
+                // The fields shown before are let go with their handles.
+                foreach (Control old in tbPanel.Controls.Cast<Control>().ToList())
+                    old.Dispose();
                 tbPanel.Controls.Clear();
                 //投标部分
                 foreach (var item2 in GlobalHelper.TbItems.ToArray().Reverse())

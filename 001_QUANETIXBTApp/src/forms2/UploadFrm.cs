@@ -741,16 +741,16 @@ namespace QUANETIX.BT.App.forms2
                     // Only the first NodesList entry of each directory is reset. Its page range is
                     // emptied so the evaluation index has to be set again after a new bid document
                     // is imported.
-                    foreach (var directory in _pbbfEntity?.DirectoryList)
+                    foreach (var directory in _pbbfEntity?.DirectoryList ?? new List<FileDirectory>())
                     {
-                        foreach (var node in directory?.NodesList?.FirstOrDefault()?.NodeList)
+                        foreach (var node in directory?.NodesList?.FirstOrDefault()?.NodeList ?? new List<Node>())
                         {
                             node.NoPageIndex = false;
                             node.StartPage = "";
                             node.EndPage = "";
                         }
                     }
-                    _pbbfEntity.SerializerFile(_pbbfFilePath);
+                    _pbbfEntity?.SerializerFile(_pbbfFilePath);
                 }
 
                 // This runs for every token, so deleting the bill or the project-manager file also
