@@ -138,6 +138,7 @@ namespace USBListener
                             var d = new { code = -1, message = ex.Message };
                             string info = HttpUtil.SerializeObject(d);
                             writer.WriteLine(info);
+                            writer.Flush();
                             WriteDataToFile(info);
                         }
                         Thread.Sleep(10);

@@ -2,12 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Pipes;
 using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using NetCALib;
 using Newtonsoft.Json;
@@ -67,6 +69,50 @@ namespace BTApps.Tests.USBListener
         };
 
         private static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(All(k)));
+
+        private static void Set(object server, string field, object value) => ServerType.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(server, value);
+
+        /// <summary>The server's pipe thread on a byte-mode pipe (Mono opens no message-mode one): waits
+        /// for a client, then runs the server's own HandleClientCommunication.</summary>
+        private static Thread Serve(object server)
+        {
+            var pipe = new NamedPipeServerStream("TrustUSBNamedPipe", PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.None, 4096, 4096);
+            Set(server, "_server", pipe);
+            Set(server, "_isRunning", true);
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    pipe.WaitForConnection();
+                    ServerType.GetMethod("HandleClientCommunication", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(server, null);
+                }
+                catch { }
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            Set(server, "_serverThread", thread);
+            thread.Start();
+            return thread;
+        }
+
+        /// <summary>A client of that pipe: sends each line, and reads a reply (an indented JSON object).</summary>
+        private static (NamedPipeClientStream pipe, StreamWriter send, Func<JObject> reply) Client()
+        {
+            var pipe = new NamedPipeClientStream(".", "TrustUSBNamedPipe", PipeDirection.InOut);
+            pipe.Connect(5000);
+            var reader = new StreamReader(pipe, Encoding.UTF8);
+            return (pipe, new StreamWriter(pipe) { AutoFlush = true }, () =>
+            {
+                var read = Task.Run(() =>
+                {
+                    var text = new StringBuilder();
+                    string line;
+                    do { line = reader.ReadLine(); text.Append(line); } while (line != null && line != "}");
+                    return text.ToString();
+                });
+                Assert.True(read.Wait(10000), "no reply");
+                return JObject.Parse(read.Result);
+            });
+        }
 
         private static X509Certificate2 KeyCert() => new X509Certificate2(File.ReadAllBytes(Path.Combine(Bin, "NetCAKey", "key.pfx")), "");
 
@@ -164,6 +210,18 @@ namespace BTApps.Tests.USBListener
             var (reply, goOn) = Run(NewServer(), "EXIT")();
             Assert.Equal(0, (int)reply["code"]);
             Assert.False(goOn);
+
+            // over the pipe: a message that fails is answered with its error, and the connection goes on
+            Thread thread = Serve(NewServer());
+            var client = Client();
+            using (client.pipe)
+            {
+                client.send.WriteLine("YSTSign={\"Hash\":");
+                Assert.Equal(-1, (int)client.reply()["code"]);
+                client.send.WriteLine("EXIT");
+                Assert.Equal(0, (int)client.reply()["code"]);
+            }
+            Assert.True(thread.Join(5000));
         }
 
         [Fact]
