@@ -44,7 +44,8 @@ namespace USBListener
             if (!System.IO.File.Exists(_imagePath) || _timeCount > 300)
             {
                 _timer.Stop();
-                this.DialogResult = System.Windows.Forms.DialogResult.OK;
+                // 显示过的二维码图片被删除才是扫码成功；超时或图片未能显示不算
+                this.DialogResult = picBox.Image != null && !System.IO.File.Exists(_imagePath) ? System.Windows.Forms.DialogResult.OK : System.Windows.Forms.DialogResult.Cancel;
                 Close(); // 关闭窗体
                 this.Dispose(); // 释放窗体资源
             }

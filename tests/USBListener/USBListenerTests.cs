@@ -172,6 +172,10 @@ namespace BTApps.Tests.USBListener
             SpinWait.SpinUntil(() => Application.OpenForms.OfType<ImageForm>().Any(f => f.Visible), 10000);
             Assert.Equal(0, (int)Run(server, "QRCode={\"Type\":\"Close\"}")().reply["code"]);
             Assert.Equal(-111, (int)shown().reply["code"]);
+
+            // no image to scan: not a scan
+            string gone = "QRCode=" + JsonConvert.SerializeObject(new { Type = "Show", QRCodePath = png + ".gone", Tip = "scan" });
+            Assert.Equal(-111, (int)Handle(gone, Answer())["code"]);
         }
 
         [Fact]
