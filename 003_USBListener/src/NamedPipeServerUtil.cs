@@ -302,6 +302,11 @@ namespace USBListener
                     _server.Close(); // 直接关闭连接
                     _server = null;
                 }
+                else if (_server != null)
+                {
+                    // 等待连接的线程关闭管道也不返回，连接一次使其返回并结束
+                    using (var client = new NamedPipeClientStream(".", PipeName)) client.Connect(1000);
+                }
             }
             catch (Exception)
             {

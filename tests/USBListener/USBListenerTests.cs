@@ -229,6 +229,17 @@ namespace BTApps.Tests.USBListener
         }
 
         [Fact]
+        public void StopServer_EndsThePipeThreadWaitingForAClient()
+        {
+            object server = NewServer();
+            Thread thread = Serve(server);
+            Thread.Sleep(200);
+            ServerType.GetMethod("StopServer").Invoke(server, null);
+            try { Assert.False(thread.IsAlive); }
+            finally { ((IDisposable)ServerType.GetField("_server", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server))?.Dispose(); }
+        }
+
+        [Fact]
         public void KeyRemoved_ClearsTheSealSlotOnlyWhenNoCertificateIsLeft()
         {
             string keys = TestFiles.NewDir();
