@@ -38,6 +38,8 @@ namespace USBListener
         private Thread _serverThread;
         MainForm _form = null;
         ImageForm _imgForm = null;
+        StreamReader _reader = null;
+        System.Threading.Tasks.Task<string> _nextMessage = null;
 
         /// <summary>
         /// 等待读写文件通知
@@ -69,7 +71,7 @@ namespace USBListener
                         PipeDirection.InOut,
                         1,
                         PipeTransmissionMode.Message,
-                        PipeOptions.None,
+                        PipeOptions.Asynchronous,
                         4096,
                         4096);
 
@@ -96,12 +98,14 @@ namespace USBListener
                 using (var writer = new StreamWriter(_server, Encoding.UTF8))
                 {
                     bool continueConnection = true;
+                    _reader = reader;
 
                     while (continueConnection && _server.IsConnected && _isRunning)
                     {
                         try
                         {
-                            var message = reader.ReadLine();
+                            var nextMessage = Interlocked.Exchange(ref _nextMessage, null); //二维码显示期间读到的消息
+                            var message = nextMessage != null ? nextMessage.Result : reader.ReadLine();
                             //多行读取
                             StringBuilder responseMsg = new StringBuilder();
                             responseMsg.Append(message);
@@ -188,6 +192,18 @@ namespace USBListener
                 {
                     _imgForm = new ImageForm(p.QRCodePath, p.Tip);
                     SetFormTop(_imgForm);
+                    //二维码显示期间继续读取管道，收到关闭二维码的请求时关闭窗体
+                    var form = _imgForm;
+                    form.Shown += (s, e) =>
+                    {
+                        if (_reader == null) return;
+                        _nextMessage = _reader.ReadLineAsync();
+                        _nextMessage.ContinueWith(t =>
+                        {
+                            if (_imgForm == form && t.Result != null && t.Result.StartsWith("QRCode=") && HttpUtil.DeserializeAnonymousType(t.Result.Replace("QRCode=", ""), p).Type != "Show")
+                                form.BeginInvoke(new Action(form.Close));
+                        });
+                    };
 
                     if (_imgForm.ShowDialog() == DialogResult.OK)
                     {

@@ -76,7 +76,7 @@ namespace BTApps.Tests.USBListener
         /// for a client, then runs the server's own HandleClientCommunication.</summary>
         private static Thread Serve(object server)
         {
-            var pipe = new NamedPipeServerStream("TrustUSBNamedPipe", PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.None, 4096, 4096);
+            var pipe = new NamedPipeServerStream("TrustUSBNamedPipe", PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous, 4096, 4096);
             Set(server, "_server", pipe);
             Set(server, "_isRunning", true);
             var thread = new Thread(() =>
@@ -176,6 +176,19 @@ namespace BTApps.Tests.USBListener
             // no image to scan: not a scan
             string gone = "QRCode=" + JsonConvert.SerializeObject(new { Type = "Show", QRCodePath = png + ".gone", Tip = "scan" });
             Assert.Equal(-111, (int)Handle(gone, Answer())["code"]);
+
+            // over the pipe: the close request sent while the window shows closes it
+            Serve(NewServer());
+            var client = Client();
+            using (client.pipe)
+            {
+                client.send.WriteLine(show);
+                SpinWait.SpinUntil(() => Application.OpenForms.OfType<ImageForm>().Any(f => f.Visible), 10000);
+                client.send.WriteLine("QRCode={\"Type\":\"Close\"}");
+                try { Assert.Equal(-111, (int)client.reply()["code"]); }
+                finally { File.Delete(png); }
+                Assert.Equal(0, (int)client.reply()["code"]);
+            }
         }
 
         [Fact]
