@@ -39,6 +39,7 @@ namespace USBListener
             }
             catch (Exception)
             {
+                ca = null; //未就绪的服务不留用
                 throw;
             }
         }
