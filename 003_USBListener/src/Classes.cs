@@ -146,6 +146,7 @@ namespace USBListener
                 webRequest.ContentLength = requestBytes.Length;
                 Stream requestStream = webRequest.GetRequestStream();
                 requestStream.Write(requestBytes, 0, requestBytes.Length);
+                requestStream.Close();
 
                 HttpWebResponse httpWebResponse = (HttpWebResponse)webRequest.GetResponse();
                 StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), Encoding.UTF8);
