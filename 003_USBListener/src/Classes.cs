@@ -148,11 +148,13 @@ namespace USBListener
                 requestStream.Write(requestBytes, 0, requestBytes.Length);
                 requestStream.Close();
 
-                HttpWebResponse httpWebResponse = (HttpWebResponse)webRequest.GetResponse();
-                StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), Encoding.UTF8);
-                returnInfo = streamReader.ReadToEnd();
-                streamReader.Close();
-                httpWebResponse.Close();
+                using (HttpWebResponse httpWebResponse = (HttpWebResponse)webRequest.GetResponse())
+                using (StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), Encoding.UTF8))
+                {
+                    returnInfo = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    httpWebResponse.Close();
+                }
 
             }
             catch (WebException webEx)
