@@ -72,6 +72,7 @@ namespace USBListener
             }
             catch
             {
+                MessageBox.Show(@"二维码图片无法读取");
             }
         }
 
