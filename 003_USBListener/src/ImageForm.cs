@@ -35,6 +35,7 @@ namespace USBListener
                 _timer.Interval = 1000;
                 _timer.Tick += Timer_Tick;
                 _timer.Start();
+                this.Disposed += (s, e) => _timer.Dispose();
             }
         }
 

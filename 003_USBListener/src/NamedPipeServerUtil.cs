@@ -213,6 +213,7 @@ namespace USBListener
                     {
                         returnInfo = HttpUtil.SerializeObject(new { code = -111, message = "用户手动关闭二维码" });
                     }
+                    _imgForm.Dispose(); //释放窗体及其计时器
                     _imgForm = null;
                 }
                 else
