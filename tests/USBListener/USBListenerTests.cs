@@ -188,6 +188,8 @@ namespace BTApps.Tests.USBListener
                 try { Assert.Equal(-111, (int)client.reply()["code"]); }
                 finally { File.Delete(png); }
                 Assert.Equal(0, (int)client.reply()["code"]);
+                client.send.WriteLine("EXIT");
+                client.reply();
             }
         }
 
