@@ -479,7 +479,7 @@ public static class SystemLogger
             StreamWriter writer = new StreamWriter(iniFile, true, Encoding.Default);
             try
             {
-                string newLine = key + val;
+                string newLine = key + "=" + val;
                 writer.WriteLine(newLine);
                 writer.Flush();
                 writer.Close();
@@ -527,7 +527,7 @@ public static class SystemLogger
                 re.Close();
                 
                 StreamWriter writer = new StreamWriter(iniFile, false, Encoding.Default);
-                sb.Append(key + val);
+                sb.Append(key + "=" + val);
                 string toWrite = sb.ToString();
                 writer.WriteLine(toWrite);
 

@@ -69,8 +69,8 @@ namespace BTApps.Tests.CalbeDor
 
             Assert.True(Logger.CreateIniFile(ini, "[seal]", new Dictionary<string, string> { { "a", "b=c" }, { "d", "" } }, false));
             Assert.Equal("b=c", Logger.ReadIniFile(ini, "a"));
-            Logger.WriteIniFile(ini, "a", "=x");
-            Logger.WriteIniFile(ini, "e", "=y");
+            Logger.WriteIniFile(ini, "a", "x");
+            Logger.WriteIniFile(ini, "e", "y");
             Assert.Equal(new[] { "d", "a", "e" }, Logger.ReadIniFile(ini).Keys);
             Assert.Equal("x", Logger.ReadIniFile(ini, "a"));
             Assert.Null(Logger.ReadIniFile(Path.Combine(dir, "none.ini")));
