@@ -471,10 +471,10 @@ public static class SystemLogger
         {
             return;
         }
-        // An empty existing value is treated the same as a missing key, so the new line is simply
-        // appended.
+        // A missing key is simply appended; an existing one, even with an empty value, is rewritten
+        // below.
         string localShieldContent = ReadIniFile(iniFile, key);
-        if (string.IsNullOrEmpty(localShieldContent))
+        if (string.IsNullOrEmpty(localShieldContent) && !Array.Exists(File.ReadAllLines(iniFile, Encoding.Default), l => l.StartsWith(key + "=")))
         {
             StreamWriter writer = new StreamWriter(iniFile, true, Encoding.Default);
             try

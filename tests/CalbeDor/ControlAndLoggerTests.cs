@@ -73,6 +73,8 @@ namespace BTApps.Tests.CalbeDor
             Logger.WriteIniFile(ini, "e", "y");
             Assert.Equal(new[] { "d", "a", "e" }, Logger.ReadIniFile(ini).Keys);
             Assert.Equal("x", Logger.ReadIniFile(ini, "a"));
+            Logger.WriteIniFile(ini, "d", "z");
+            Assert.Equal("z", Logger.ReadIniFile(ini, "d"));
             Assert.Null(Logger.ReadIniFile(Path.Combine(dir, "none.ini")));
 
             string cwd = Environment.CurrentDirectory;
