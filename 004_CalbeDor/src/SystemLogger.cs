@@ -550,7 +550,7 @@ public static class SystemLogger
             MemoryStream ms1 = new MemoryStream(File.ReadAllBytes(pathXml));
             XmlDocument xml = new XmlDocument();
             xml.Load(ms1);
-            XmlNode node = xml.SelectSingleNode("/ConfigData/TELTEVAN/RemoteUpdateUrl");
+            XmlNode node = xml.SelectSingleNode("/ConfigData/TELTEVAN/Title");
             // A missing node gives "", and so does any read or parse failure via the catch.
             string title = node == null ? "" : node.InnerText;
             return title;

@@ -80,7 +80,7 @@ namespace BTApps.Tests.CalbeDor
             string cwd = Environment.CurrentDirectory;
             Directory.CreateDirectory(Path.Combine(dir, "config"));
             File.WriteAllText(Path.Combine(dir, "config", "ToolConfig.xml"),
-                "<ConfigData><TELTEVAN><RemoteUpdateUrl>印章工具</RemoteUpdateUrl></TELTEVAN></ConfigData>");
+                "<ConfigData><TELTEVAN><RemoteUpdateUrl>http://127.0.0.1:18090/update</RemoteUpdateUrl><Title>印章工具</Title></TELTEVAN></ConfigData>");
             try
             {
                 Environment.CurrentDirectory = dir;
