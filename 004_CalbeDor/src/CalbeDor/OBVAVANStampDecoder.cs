@@ -69,7 +69,7 @@ namespace CalbeDor
 			{
 				string content = Encoding.UTF8.GetString(data);
 				string[] sealSeparators = new string[1] { "#!$$!#" };
-				string[] sealParts = content.Split(sealSeparators, 6, StringSplitOptions.RemoveEmptyEntries);
+				string[] sealParts = content.Split(sealSeparators, StringSplitOptions.RemoveEmptyEntries);
 				for (int i = 0; i < sealParts.Length; i++)
 				{
 					try
