@@ -35,26 +35,28 @@ namespace CalbeDor
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public OBVAVANStamp ReadGMSeal(byte[] data)
 		{
+			int start = _stampList.Count;
 			Decode_GMSeal(data);
 			OBVAVANStamp result = null;
-			if (_stampList.Count > 0)
+			if (_stampList.Count > start)
 			{
-				result = _stampList[0];
+				result = _stampList[start];
 			}
-			_stampList.Clear();
+			_stampList.RemoveRange(start, _stampList.Count - start);
 			return result;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public OBVAVANStamp ReadGBSeal(byte[] data)
 		{
+			int start = _stampList.Count;
 			Decode_GBSeal(data);
 			OBVAVANStamp result = null;
-			if (_stampList.Count > 0)
+			if (_stampList.Count > start)
 			{
-				result = _stampList[0];
+				result = _stampList[start];
 			}
-			_stampList.Clear();
+			_stampList.RemoveRange(start, _stampList.Count - start);
 			return result;
 		}
 
