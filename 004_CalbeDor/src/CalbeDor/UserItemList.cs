@@ -94,6 +94,7 @@ namespace CalbeDor
         {
             this.Controls.Remove(item);
             ListItem.Remove(item);
+            LayoutItems();
         }
 
         /// <summary>
@@ -121,6 +122,7 @@ namespace CalbeDor
                 // throw.
                 ListItem.RemoveAt(pos);
             }
+            LayoutItems();
         }
 
         /// <summary>
