@@ -471,15 +471,15 @@ public static class SystemLogger
         {
             return;
         }
-        // An empty existing value is treated the same as a missing key, so the new line is simply
-        // appended.
+        // A missing key is simply appended; an existing one, even with an empty value, is rewritten
+        // below.
         string localShieldContent = ReadIniFile(iniFile, key);
-        if (string.IsNullOrEmpty(localShieldContent))
+        if (string.IsNullOrEmpty(localShieldContent) && !Array.Exists(File.ReadAllLines(iniFile, Encoding.Default), l => l.StartsWith(key + "=")))
         {
             StreamWriter writer = new StreamWriter(iniFile, true, Encoding.Default);
             try
             {
-                string newLine = key + val;
+                string newLine = key + "=" + val;
                 writer.WriteLine(newLine);
                 writer.Flush();
                 writer.Close();
@@ -527,7 +527,7 @@ public static class SystemLogger
                 re.Close();
                 
                 StreamWriter writer = new StreamWriter(iniFile, false, Encoding.Default);
-                sb.Append(key + val);
+                sb.Append(key + "=" + val);
                 string toWrite = sb.ToString();
                 writer.WriteLine(toWrite);
 
@@ -550,7 +550,7 @@ public static class SystemLogger
             MemoryStream ms1 = new MemoryStream(File.ReadAllBytes(pathXml));
             XmlDocument xml = new XmlDocument();
             xml.Load(ms1);
-            XmlNode node = xml.SelectSingleNode("/ConfigData/TELTEVAN/RemoteUpdateUrl");
+            XmlNode node = xml.SelectSingleNode("/ConfigData/TELTEVAN/Title");
             // A missing node gives "", and so does any read or parse failure via the catch.
             string title = node == null ? "" : node.InnerText;
             return title;

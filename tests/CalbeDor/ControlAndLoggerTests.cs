@@ -69,16 +69,18 @@ namespace BTApps.Tests.CalbeDor
 
             Assert.True(Logger.CreateIniFile(ini, "[seal]", new Dictionary<string, string> { { "a", "b=c" }, { "d", "" } }, false));
             Assert.Equal("b=c", Logger.ReadIniFile(ini, "a"));
-            Logger.WriteIniFile(ini, "a", "=x");
-            Logger.WriteIniFile(ini, "e", "=y");
+            Logger.WriteIniFile(ini, "a", "x");
+            Logger.WriteIniFile(ini, "e", "y");
             Assert.Equal(new[] { "d", "a", "e" }, Logger.ReadIniFile(ini).Keys);
             Assert.Equal("x", Logger.ReadIniFile(ini, "a"));
+            Logger.WriteIniFile(ini, "d", "z");
+            Assert.Equal("z", Logger.ReadIniFile(ini, "d"));
             Assert.Null(Logger.ReadIniFile(Path.Combine(dir, "none.ini")));
 
             string cwd = Environment.CurrentDirectory;
             Directory.CreateDirectory(Path.Combine(dir, "config"));
             File.WriteAllText(Path.Combine(dir, "config", "ToolConfig.xml"),
-                "<ConfigData><TELTEVAN><RemoteUpdateUrl>印章工具</RemoteUpdateUrl></TELTEVAN></ConfigData>");
+                "<ConfigData><TELTEVAN><RemoteUpdateUrl>http://127.0.0.1:18090/update</RemoteUpdateUrl><Title>印章工具</Title></TELTEVAN></ConfigData>");
             try
             {
                 Environment.CurrentDirectory = dir;
