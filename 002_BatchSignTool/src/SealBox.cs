@@ -147,7 +147,7 @@ namespace BatchSignTool
                     // 0xa1 is WM_NCLBUTTONDOWN and 2 is HTCAPTION, so Windows treats the press as
                     // a title-bar grab and moves the control itself; releasing capture first lets
                     // that message start the drag.
-                    IntPtr v_intptr = PostMessage((sender as Control).Handle, 0xa1, (IntPtr)2, (IntPtr)(((e.X) << 16) | e.Y));
+                    IntPtr v_intptr = PostMessage((sender as Control).Handle, 0xa1, (IntPtr)2, (IntPtr)(((e.Y) << 16) | e.X));
                 }
                 else if (e.Button == MouseButtons.Right)//右键菜单，删除选中印章
                 {
