@@ -43,13 +43,17 @@ namespace WordToOFDClient
         {
             try
             {
-                //Just opening the file as open/create
+                //Just opening the file
                 using (FileStream curFile =
-                   new FileStream(filename, FileMode.OpenOrCreate, FileAccess.ReadWrite))
+                   new FileStream(filename, FileMode.Open, FileAccess.ReadWrite))
                 {
                     curFile.Close();
                     return false; //file is not locked
                 }
+            }
+            catch (FileNotFoundException)
+            {
+                return false; //no such file, so not locked
             }
             catch (Exception ex)
             {
