@@ -23,11 +23,10 @@ namespace QUANETIX.BT.App.forms2
         /// </summary>
         ConfData _confData;
         /// <summary>
-        /// These fields are static, so all instances share them. Opening another SasdFrm overwrites
-        /// these paths, and any FormClosed resets them.
+        /// This form's PDF and encryption folder; its FormClosed resets them.
         /// </summary>
-        private static string _pdfPath = string.Empty;
-        private static string _encryptTempDirectory = string.Empty;
+        private string _pdfPath = string.Empty;
+        private string _encryptTempDirectory = string.Empty;
         private readonly bool abFlag;
         [DllImport("kernel32.dll", EntryPoint = "SetProcessWorkingSetSize")]
         public static extern int SetProcessWorkingSetSize(IntPtr process, int minSize, int maxSize);
