@@ -188,6 +188,7 @@ namespace QUANETIX.BT.App
                         //生成.18atb=>PDF
                         var bill = XmlHelper.DeserializeByPath<JingJiBiao>(cachePath);
                         if (bill == null) {
+                            _importedPdfPath = oldPdfPath;
                             WaitHelper.Close();
                             UIMessageDialog.ShowErrorDialog(this, "工程量清单导入失败!", UIStyle.Red);
                             return;
@@ -219,6 +220,8 @@ namespace QUANETIX.BT.App
             catch (Exception ex)
             {
                 LogManager.Instance.Error(new string[] { ex.ToString() });
+                // The node keeps the files it had.
+                _importedPdfPath = oldPdfPath;
                 WaitHelper.Close();
                 UIMessageDialog.ShowErrorDialog(this, ex.Message, UIStyle.Red);
             }
