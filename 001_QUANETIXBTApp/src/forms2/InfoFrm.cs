@@ -358,15 +358,15 @@ namespace QUANETIX.BT.App.forms2
                 {
                     // A comma is rejected outright even though float.TryParse accepts thousand
                     // separators. For example, "1,000" fails, while "1000.5" and "1e3" pass.
-                    if (!val.Contains(",") && float.TryParse(val, out float num))
+                    if (!val.Contains(",") && float.TryParse(val, out float num) && val.Length <= 15)
                     {
                         continue;
                     }
-                    checkList.Add(new CheckData { ProjectName = "项目信息", Name = tb.Text, Type = "只允许输入数字" });
+                    if (val.Contains(",") || !float.TryParse(val, out num))
+                        checkList.Add(new CheckData { ProjectName = "项目信息", Name = tb.Text, Type = "只允许输入数字" });
                     ///数字类型不应超过15位
                     var numMaxLength = 15;
-                    // This is reached only after the parse failed, because valid numbers continue
-                    // above.
+                    // This is reached by a number that is none, and by one over the limit.
                     if (val.Length > numMaxLength)
                     {
                         checkList.Add(new CheckData { ProjectName = "项目信息", Name = tb.Text, Type = $"不可超过{numMaxLength}位" });
