@@ -27,7 +27,7 @@ namespace QUANETIX.BT.App.forms.cashare
                     // The client is located through its registered URL protocol handler. If the
                     // key is missing, key is null and the catch turns that into the "not
                     // installed" error.
-                    RegistryKey key = Registry.ClassesRoot.OpenSubKey(domains + "\\shell\\open\\command", false);
+                    using RegistryKey key = Registry.ClassesRoot.OpenSubKey(domains + "\\shell\\open\\command", false);
                     // Removes the quoted "%1" placeholder from the command line, leaving only the
                     // executable path.
                     var exepatch = key.GetValue("").ToString().Replace("\"%1\"", "").Trim();
@@ -40,6 +40,8 @@ namespace QUANETIX.BT.App.forms.cashare
                     p.StartInfo.Arguments = "CAShareDetectInstallTool://websocket?flag=0";//参数
                     p.StartInfo.FileName = exepatch;
                     p.Start();
+                    // its output is read (and let go) as it comes, so a full pipe never stops it
+                    p.BeginOutputReadLine();
                 }
             }
             catch (Exception ex)
@@ -62,7 +64,7 @@ namespace QUANETIX.BT.App.forms.cashare
         {
             try
             {
-                ClientWebSocket _webSocket = new ClientWebSocket();
+                using ClientWebSocket _webSocket = new ClientWebSocket();
                 CancellationToken _cancellation = new CancellationToken();
                 string url = "ws://127.0.0.1:12345";
                 Console.WriteLine(_webSocket.State);
