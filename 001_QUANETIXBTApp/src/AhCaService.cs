@@ -35,7 +35,7 @@ namespace QUANETIX.BT.App
         {
             // The returned Item2 is the password typed in the dialog. EncryptFiles needs it later
             // to decrypt the CA round-trip value.
-            var jmfForm = new PasswordFrm4Jmf();
+            using var jmfForm = new PasswordFrm4Jmf();
             try
             {
                 // certPem is cleared first so a failed or cancelled login cannot leave an older
@@ -92,7 +92,7 @@ namespace QUANETIX.BT.App
         public static bool Init(out AuthTpyeEnum authTpye, Form form, int entry = 0,bool isHfzx=false)
         {
             var flag = false;
-            var authForm = new AuthFrm(isHfzx);
+            using var authForm = new AuthFrm(isHfzx);
             authForm.ShowDialog(form);// CA鉴权
             if (authForm.IsOK)
             {

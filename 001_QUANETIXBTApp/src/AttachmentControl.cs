@@ -120,6 +120,10 @@ namespace QUANETIX.BT.App
 
                         saveFileDialog.Dispose();
                     }
+                    else
+                    {
+                        saveFileDialog.Dispose();
+                    }
 
                     break;
             }
@@ -127,7 +131,7 @@ namespace QUANETIX.BT.App
 
         private void Upload(object sender, EventArgs e)
         {
-            OpenFileDialog fileDialog = new OpenFileDialog();
+            using OpenFileDialog fileDialog = new OpenFileDialog();
             fileDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
             fileDialog.Multiselect = false;
             // The title reuses the upload tooltip, which is blank when item.Tips is blank.
@@ -192,6 +196,10 @@ namespace QUANETIX.BT.App
                 string saveFilePath = saveFileDialog.FileName;
                 AttachmentHandle?.Invoke(this, e, AttachmentEventEnum.DOWNLOAD, saveFilePath);
 
+                saveFileDialog.Dispose();
+            }
+            else
+            {
                 saveFileDialog.Dispose();
             }
         }

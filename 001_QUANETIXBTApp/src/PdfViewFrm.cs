@@ -129,7 +129,7 @@ namespace QUANETIX.BT.App
             var oldWordPath = _importedWordPath;
             try
             {
-                var open = new OpenFileDialog()
+                using var open = new OpenFileDialog()
                 {
                     Filter = isExistBill ? "工程量清单(*.18atb;)|*.18atb;" : "导入文件(*.pdf;*.PDF;*.doc;*.docx;)|*.pdf;*.PDF;*.doc;*.docx;",
                     Title = "请选择文件"

@@ -208,7 +208,7 @@ namespace QUANETIX.BT.App.forms2
             }
             // The image is decoded only to read its pixel size, which goes into the BMPDATA entry
             // with the raw base64 data.
-            Image sealImg = Util.SaveDataUriAsImageFile($@"data:image/{seal.imgFormat};base64,{seal.sealData}");
+            using Image sealImg = Util.SaveDataUriAsImageFile($@"data:image/{seal.imgFormat};base64,{seal.sealData}");
             int width = sealImg.Width;
             int height = sealImg.Height;
             string kztm = Util.GetAppSettingsValueByKey("djId");

@@ -257,7 +257,7 @@ namespace QUANETIX.BT.App.forms2
             // Backups are paused while the signing dialogs are open and resumed at the end.
             _mainFrm.timerBackup?.Stop();
             var authTpye = GlobalHelper.AuthTpye;
-            var form = new SingingFrm();
+            using var form = new SingingFrm();
             form.ShowDialog(this);
             // Nothing is built unless the signing prompt reports IsOK.
             if (form.IsOK)

@@ -210,7 +210,7 @@ namespace QUANETIX.BT.App.forms2
 
                     // For Word input, the dialog is given the temporary conversion, which exists
                     // until the finally block runs.
-                    MessageDialog onTopmost = new MessageDialog("系统提示", "去确认", fileToCompressed, "");
+                    using MessageDialog onTopmost = new MessageDialog("系统提示", "去确认", fileToCompressed, "");
                     onTopmost.ShowDialog(this);
                 }
             }
