@@ -13,7 +13,6 @@ using QUANETIX.UI;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -264,19 +263,8 @@ namespace QUANETIX.BT.App
             while (queryLoginTaskThread?.IsAlive == true)
             {
                 var request = new QUANETIX.BT.Common.mobileAuth.request.eqianbao.QueryLoginTask(createLoginTaskResponse.result.taskId);
-                QUANETIX.BT.Common.mobileAuth.response.eqianbao.QueryLoginTaskResponse response;
-                try
-                {
-                    response = request.Build().Execute();
-                }
-                catch (WebException ex)
-                {
-                    // A poll that fails (the network, the service) is made again after the pause.
-                    LogManager.Instance.Error($"e签盾-登录：{ex.Message}");
-                    Thread.Sleep(1000);
-                    continue;
-                }
-                if (response.success)
+                var response = request.Build().Poll("e签盾-登录");
+                if (response?.success == true) // null: the poll failed, asked again after the pause
                 {
                     // The result goes into GlobalHelper before TaskCallBack closes the form.
                     GlobalHelper.QueryLoginTaskData = response.result;
@@ -340,19 +328,8 @@ namespace QUANETIX.BT.App
             {
                 // Axb polls by qcid, e签宝 by taskId, sasd by obvavanUuid.
                 var request = new QUANETIX.BT.Common.mobileAuth.request.axb.QueryLoginTask(createLoginTaskResponse.result.qcid);
-                QUANETIX.BT.Common.mobileAuth.response.axb.QueryLoginTaskResponse response;
-                try
-                {
-                    response = request.Build().Execute();
-                }
-                catch (WebException ex)
-                {
-                    // A poll that fails (the network, the service) is made again after the pause.
-                    LogManager.Instance.Error($"安信标-登录：{ex.Message}");
-                    Thread.Sleep(1000);
-                    continue;
-                }
-                if (response.success)
+                var response = request.Build().Poll("安信标-登录");
+                if (response?.success == true) // null: the poll failed, asked again after the pause
                 {
                     GlobalHelper.QueryLoginData4Axb = response.result;
                     LogManager.Instance.Info($"安信标-登录：{JSONHelper.EntityToJSON(response)}");
@@ -411,22 +388,11 @@ namespace QUANETIX.BT.App
             while (this.queryLoginTask4SasdThread?.IsAlive == true)
             {
                 var request = new QUANETIX.BT.Common.mobileAuth.request.sasd.QueryTask(createLoginTaskResponse.result.obvavanUuid);
-                QUANETIX.BT.Common.mobileAuth.response.sasd.QueryTaskResponse response;
-                try
-                {
-                    response = request.Build().Execute();
-                }
-                catch (WebException ex)
-                {
-                    // A poll that fails (the network, the service) is made again after the pause.
-                    LogManager.Instance.Error($"数安时代-登录：{ex.Message}");
-                    Thread.Sleep(1000);
-                    continue;
-                }
+                var response = request.Build().Poll("数安时代-登录");
                 // Here success alone is not approval: the result must be present and taskStatus
                 // must be "2". Any other status discards the task and starts a new one, which
                 // shows a new QR code.
-                if (response.success&&response.result!=null)
+                if (response?.success == true && response.result != null)
                 {
                     LogManager.Instance.Info($"数安时代-登录：{JSONHelper.EntityToJSON(response)}");
                     // 验证通过，登录成功

@@ -131,6 +131,20 @@ namespace BTApps.Tests.App
             return signed;
         }));
 
+        /// <summary>签章 on 安签宝's form: its dialog's choice made and confirmed, once the dialog's loop has returned (the seal is readied then).</summary>
+        private static void AskSeal(AxbFrm form, Action<SealFrm> choose = null)
+        {
+            Click(form, "签章");
+            var seal = WaitForm<SealFrm>();
+            if (choose != null)
+                seal.Invoke((Action)(() => choose(seal)));
+            Click(seal, "确定");
+            Closed(seal);
+        }
+
+        /// <summary>The seal readied placed by a click on the page (a click before it is readied places nothing); the phone's QR code it asks for.</summary>
+        private static MobileFrm PlaceSeal(AxbFrm form) => Wait(() => { ClickPage(form); return OpenForms().OfType<MobileFrm>().FirstOrDefault(); });
+
         [Fact]
         public void CaKeyForm_RefusesNoSealAndAWrongPin_ThenItsPackageDecryptsBackWithTheKey()
         {
@@ -185,20 +199,12 @@ namespace BTApps.Tests.App
         {
             PhoneLogin(main, 0, "axb");
             var form = Open((pdf, dir, conf) => new AxbFrm(pdf, dir, conf));
-            Click(form, "签章");
-            var seal = WaitForm<SealFrm>();
-            Click(seal, "确定");
-            Closed(seal);
-            // the seal is readied after the dialog's loop has returned: a click before it places nothing
-            var qr = Wait(() => { ClickPage(form); return OpenForms().OfType<MobileFrm>().FirstOrDefault(); });
+            AskSeal(form);
+            var qr = PlaceSeal(form);
             Scan("axb-sign");
             Closed(qr);
             // a 骑缝章 next: the phone that signed signs it unasked, closing the first seal's dialog again
-            Click(form, "签章");
-            seal = WaitForm<SealFrm>();
-            seal.Invoke((Action)(() => All(seal).OfType<ComboBox>().ElementAt(1).SelectedIndex = 1));
-            Click(seal, "确定");
-            Closed(seal);
+            AskSeal(form, seal => All(seal).OfType<ComboBox>().ElementAt(1).SelectedIndex = 1);
             Wait(() => { ClickPage(form); return Signed(form) == 2 ? "" : null; });
             Click(form, "生成投标文件");
             WaitForm<MobileFrm4Jmf>();
@@ -232,14 +238,9 @@ namespace BTApps.Tests.App
             var form = Open((pdf, dir, conf) => new AxbFrm(pdf, dir, conf));
             int SignTasks() => File.ReadAllLines(Path.Combine(PathHelper.AppDir, "log.txt")).Where(l => l.Contains("安信标-签名二维码")).Distinct().Count(); // each program started in this process writes every line again
             int asked = SignTasks();
-            for (int i = 0; i < 2; i++)
-            {
-                Click(form, "签章");
-                var seal = WaitForm<SealFrm>();
-                Click(seal, "确定");
-                Closed(seal);
-            }
-            var qr = Wait(() => { ClickPage(form); return OpenForms().OfType<MobileFrm>().FirstOrDefault(); });
+            AskSeal(form);
+            AskSeal(form);
+            var qr = PlaceSeal(form);
             Scan("axb-sign");
             Closed(qr);
             System.Threading.Thread.Sleep(2000);

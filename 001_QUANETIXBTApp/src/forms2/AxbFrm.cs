@@ -290,19 +290,9 @@ namespace QUANETIX.BT.App.forms2
                 }
                 QueryLoginData? queryLoginData = GlobalHelper.QueryLoginData4Axb;
                 CreateSignQrcodeTask create = new CreateSignQrcodeTask(queryLoginData.token, GlobalHelper.YwUuid4Axb, requestStr);
-                CreateSignQrcodeTaskResponse createSignQrcodeTaskResponse;
-                try
-                {
-                    createSignQrcodeTaskResponse = create.Build().Execute();
-                }
-                catch (System.Net.WebException ex)
-                {
-                    // A request that fails (the network, the service) is made again on the next pass.
-                    LogManager.Instance.Error($"安信标-签名二维码：{ex.Message}");
-                    Thread.Sleep(timeout);
-                    continue;
-                }
-                if (createSignQrcodeTaskResponse.success)//有手机签版本方案启动
+                // null when the request fails (the network, the service): made again on the next pass
+                CreateSignQrcodeTaskResponse createSignQrcodeTaskResponse = create.Build().Poll("安信标-签名二维码");
+                if (createSignQrcodeTaskResponse?.success == true)//有手机签版本方案启动
                 {
                     LogManager.Instance.Info($"安信标-签名二维码：{JSONHelper.EntityToJSON(createSignQrcodeTaskResponse)}");
                     CreateSignQrcodeData createSignQrcodeData = createSignQrcodeTaskResponse.result;
@@ -353,18 +343,9 @@ namespace QUANETIX.BT.App.forms2
         private bool QuerySignQrcode(string qcid)
         {
             QuerySignQrcodeTask query = new QuerySignQrcodeTask(qcid);
-            QuerySignQrcodeTaskResponse querySignQrcodeTaskResponse;
-            try
-            {
-                querySignQrcodeTaskResponse = query.Build().Execute();
-            }
-            catch (System.Net.WebException ex)
-            {
-                // A query that fails (the network, the service) counts as no result yet.
-                LogManager.Instance.Error($"安信标-签名结果：{ex.Message}");
-                return false;
-            }
-            if (querySignQrcodeTaskResponse.success)
+            // null when the query fails (the network, the service): no result yet
+            QuerySignQrcodeTaskResponse querySignQrcodeTaskResponse = query.Build().Poll("安信标-签名结果");
+            if (querySignQrcodeTaskResponse?.success == true)
             {
                 LogManager.Instance.Info($"安信标-签名结果：{JSONHelper.EntityToJSON(querySignQrcodeTaskResponse)}");
                 mobileFrm?.Close();

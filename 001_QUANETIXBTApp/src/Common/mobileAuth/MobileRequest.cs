@@ -55,5 +55,22 @@ namespace QUANETIX.BT.Common.mobileAuth
                 throw;
             }
         }
+
+        /// <summary>
+        /// Execute for a poller: null when the request fails (the network, the service), logged
+        /// under name; the poller asks again on its next pass.
+        /// </summary>
+        public T Poll(string name)
+        {
+            try
+            {
+                return Execute();
+            }
+            catch (WebException ex)
+            {
+                LogManager.Instance.Error($"{name}：{ex.Message}");
+                return default(T);
+            }
+        }
     }
 }
