@@ -358,14 +358,15 @@ namespace QUANETIX.BT.App.forms2
                 {
                     // A comma is rejected outright even though float.TryParse accepts thousand
                     // separators. For example, "1,000" fails, while "1000.5" and "1e3" pass.
-                    if (!val.Contains(",") && float.TryParse(val, out float num) && val.Length <= 15)
+                    ///数字类型不应超过15位
+                    var numMaxLength = 15;
+                    bool isNumber = !val.Contains(",") && float.TryParse(val, out float num);
+                    if (isNumber && val.Length <= numMaxLength)
                     {
                         continue;
                     }
-                    if (val.Contains(",") || !float.TryParse(val, out num))
+                    if (!isNumber)
                         checkList.Add(new CheckData { ProjectName = "项目信息", Name = tb.Text, Type = "只允许输入数字" });
-                    ///数字类型不应超过15位
-                    var numMaxLength = 15;
                     // This is reached by a number that is none, and by one over the limit.
                     if (val.Length > numMaxLength)
                     {
