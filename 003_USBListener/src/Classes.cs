@@ -165,6 +165,7 @@ namespace USBListener
             catch (Exception ex)
             {
                 Log("PostHttp" + ex.Message);
+                throw ex;
             }
             return returnInfo;
         }
