@@ -1,16 +1,4 @@
-// Named by usings in forms2/InfoFrm.cs; 001 uses no type from them.
-namespace QUANETIX.BT.App.PdfHZ
-{
-}
-
-namespace QUANETIX.BT.App.PdfShow
-{
-}
-
-namespace QUANETIX.BT.App.utils
-{
-}
-
+// Named by a using in forms2/InfoFrm.cs; 001 uses no type from it.
 namespace QUANETIX.BT.Licensing
 {
 }

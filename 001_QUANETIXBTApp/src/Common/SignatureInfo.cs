@@ -40,8 +40,3 @@ namespace QUANETIX.BT.Common
         public string RawData { get; set; }
     }
 }
-
-// namespaces the e签盾 signing form imports, of which it uses nothing here
-namespace QUANETIX.BT.Common.ByttbIfts { }
-namespace QUANETIX.BT.Common.Entities { }
-namespace QUANETIX.BT.Common.StyleDialog { }

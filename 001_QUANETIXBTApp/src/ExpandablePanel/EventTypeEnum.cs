@@ -2,8 +2,6 @@ using QUANETIX.BT.Common;
 using System.Windows.Forms;
 using QUANETIX.BT.Framework;
 using QUANETIX.UI;
-using QUANETIX.UI.MainFrame;
-using static QUANETIX.BT.App.forms.PDFBrowserForm;
 using QUANETIX.BT.App.forms.cashare;
 
 namespace QUANETIX.BT.App.ExpandablePanel

@@ -29,8 +29,3 @@ namespace QUANETIX.UI
         None = 0
     }
 }
-
-// Named by a using in ExpandablePanel/EventTypeEnum.cs; 001 uses no type from it.
-namespace QUANETIX.UI.MainFrame
-{
-}

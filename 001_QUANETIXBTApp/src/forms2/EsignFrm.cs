@@ -1,9 +1,6 @@
 using QUANETIX.BT.Common;
-using QUANETIX.BT.Common.ByttbIfts;
-using QUANETIX.BT.Common.Entities;
 using QUANETIX.BT.Common.mobileAuth;
 using QUANETIX.BT.Common.mobileAuth.response.eqianbao;
-using QUANETIX.BT.Common.StyleDialog;
 using QUANETIX.BT.Framework;
 using QUANETIX.UI;
 using System;
