@@ -100,7 +100,7 @@ namespace QUANETIX.BT.App
                 // identity is proved later by the dialogs in EncryptFiles.
                 switch (authForm.AuthTpye)
                 {
-                    case AuthTpyeEnum.Ca: //CA
+                    case AuthTpyeEnum.Ahca: //CA
                         var password = authForm.Password;
                         flag = InitAhCa(authForm, password, entry);
                         break;
@@ -235,7 +235,7 @@ namespace QUANETIX.BT.App
                 switch (authTpyeEnum)
                 {
                     //CA鉴权
-                    case AuthTpyeEnum.Ca:
+                    case AuthTpyeEnum.Ahca:
                         // Init returns the CA login password in Item2. It is needed right below to
                         // decrypt the round-trip value.
                         var result = Init(form);

@@ -81,7 +81,7 @@ namespace QUANETIX.BT.App
             mobilePage = new MobilePage(AuthTpyeEnum.Eqianbao);
             this.AddPage(mobilePage, 1002);
             //数信签
-            mobile4SasdPage = new MobilePage(AuthTpyeEnum.sasd);
+            mobile4SasdPage = new MobilePage(AuthTpyeEnum.Sasd);
             this.AddPage(mobile4SasdPage, 1003); 
             //CA锁
             AhcaPage pageAhca = new AhcaPage(this);
@@ -117,7 +117,7 @@ namespace QUANETIX.BT.App
                     break;
                 case AuthTpyeEnum.Axb:
                     break;
-                case AuthTpyeEnum.sasd:
+                case AuthTpyeEnum.Sasd:
                     break;
                 case AuthTpyeEnum.None:
                     break;
@@ -192,7 +192,7 @@ namespace QUANETIX.BT.App
                     });
                     break;
                 case 1003:
-                    this.AuthTpye = AuthTpyeEnum.sasd;
+                    this.AuthTpye = AuthTpyeEnum.Sasd;
                     this.Height = 350;
 
                     Task.Run(() =>
@@ -200,7 +200,7 @@ namespace QUANETIX.BT.App
                         CreateLoginTask4Sasd();
                         this.Invoke(new Action(() =>
                         {
-                            if (createLoginTask4SasdResponse?.success == true && this.AuthTpye == AuthTpyeEnum.sasd && this.Visible)
+                            if (createLoginTask4SasdResponse?.success == true && this.AuthTpye == AuthTpyeEnum.Sasd && this.Visible)
                             {
                                 this.queryLoginTask4SasdThread = new Thread(new ParameterizedThreadStart(QueryLogin4SasdTask));
                                 this.queryLoginTask4SasdThread.Start(createLoginTask4SasdResponse);

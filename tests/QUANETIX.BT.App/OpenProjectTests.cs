@@ -157,7 +157,7 @@ namespace BTApps.Tests.App
                 conf = main.ConfData;
             }
             Assert.Equal(("示例投标有限公司", "acc-eqianbao"), (GlobalHelper.QueryLoginTaskData.orgName, GlobalHelper.QueryLoginTaskData.ouid));
-            Assert.Equal(("2", "acc-sasd", AuthTpyeEnum.sasd), (GlobalHelper.QueryLoginTaskData4ASasd.taskStatus, GlobalHelper.QueryLoginTaskData4ASasd.accountId, GlobalHelper.AuthTpye));
+            Assert.Equal(("2", "acc-sasd", AuthTpyeEnum.Sasd), (GlobalHelper.QueryLoginTaskData4ASasd.taskStatus, GlobalHelper.QueryLoginTaskData4ASasd.accountId, GlobalHelper.AuthTpye));
         }
 
         [Fact]
@@ -169,7 +169,7 @@ namespace BTApps.Tests.App
 
             CaLogin(main, "123456");
             ConfData conf = Wait(() => main.ConfData);
-            Assert.Equal(("374", AuthTpyeEnum.Ca), (AhCaService.GetCertificateOU(), GlobalHelper.AuthTpye));
+            Assert.Equal(("374", AuthTpyeEnum.Ahca), (AhCaService.GetCertificateOU(), GlobalHelper.AuthTpye));
 
             string key = AhcaKey.KeyPath, other = TestFiles.NewDir();
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "QUANETIX.BT.App", "ahcakey999", "cert.pem"), Path.Combine(other, "cert.pem"));
@@ -334,11 +334,11 @@ namespace BTApps.Tests.App
         {
             var kinds = new[]
             {
-                new[] { AuthTpyeEnum.Ahca, AuthTpyeEnum.Ca, AuthTpyeEnum.CAPwd, AuthTpyeEnum.PdfView, AuthTpyeEnum.DDNY_CaSign },
-                new[] { AuthTpyeEnum.Axb, AuthTpyeEnum.JDCA, AuthTpyeEnum.JT_OCX_AXB, AuthTpyeEnum.eqianbao },
-                new[] { AuthTpyeEnum.Eqianbao, AuthTpyeEnum.ESign, AuthTpyeEnum.DDNY_LoginAccount, AuthTpyeEnum.Zwb, AuthTpyeEnum.固定值 },
-                new[] { AuthTpyeEnum.sasd, AuthTpyeEnum.Sasd, AuthTpyeEnum.SASD, AuthTpyeEnum.smack, AuthTpyeEnum.JT_OCX_A_SASD },
-                new[] { AuthTpyeEnum.None }, new[] { AuthTpyeEnum.SasdMiniPro }, new[] { AuthTpyeEnum.EC_exe, AuthTpyeEnum.JT_OCX_CA_SHARE }
+                new[] { AuthTpyeEnum.Ahca },
+                new[] { AuthTpyeEnum.Axb, AuthTpyeEnum.eqianbao },
+                new[] { AuthTpyeEnum.Eqianbao, AuthTpyeEnum.Zwb },
+                new[] { AuthTpyeEnum.Sasd },
+                new[] { AuthTpyeEnum.None }, new[] { AuthTpyeEnum.SasdMiniPro }, new[] { AuthTpyeEnum.EC_exe }
             };
             Assert.All(kinds, names => Assert.Single(names.Distinct()));
             Assert.Equal(kinds.Length, kinds.Select(names => names[0]).Distinct().Count());

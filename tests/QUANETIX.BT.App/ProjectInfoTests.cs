@@ -177,7 +177,7 @@ namespace BTApps.Tests.App
             GlobalHelper.QueryLoginTaskData = new EqbLoginData { orgName = "e签盾公司" };
             GlobalHelper.QueryLoginData4Axb = new QueryLoginData { entName = "安签宝公司" };
             GlobalHelper.QueryLoginTaskData4ASasd = new SasdLoginData { companyName = "数信签公司" };
-            foreach (var (kind, name) in new[] { (AuthTpyeEnum.Eqianbao, "e签盾公司"), (AuthTpyeEnum.Axb, "安签宝公司"), (AuthTpyeEnum.sasd, "数信签公司"), (AuthTpyeEnum.EC_exe, "") })
+            foreach (var (kind, name) in new[] { (AuthTpyeEnum.Eqianbao, "e签盾公司"), (AuthTpyeEnum.Axb, "安签宝公司"), (AuthTpyeEnum.Sasd, "数信签公司"), (AuthTpyeEnum.EC_exe, "") })
             {
                 GlobalHelper.AuthTpye = kind;
                 TextBox box = Boxes(ShowPage(new ConfData { FilePath = dir, Configuration = NewConfiguration() }))["TB_PRJ_TBR"];

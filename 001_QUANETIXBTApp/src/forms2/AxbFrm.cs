@@ -426,10 +426,10 @@ namespace QUANETIX.BT.App.forms2
                 tempFile = IO.Path.Combine(PathHelper.AppTempCopeDir, encryptFileName);
                 tempFileWithoutPassWord = IO.Path.Combine(PathHelper.AppTempCopeDir, encryptFileWithoutPassWord);
                 LogManager.Instance.Info(new string[] { "---------------------已加密的投标文件 生成开始---------------------" });
-                tuple = AhCaService.EncryptFiles(this, _confData.FilePath, AuthTpyeEnum.固定值, _encryptTempDirectory, tempFile, new Signs(), abFlag: false);
+                tuple = AhCaService.EncryptFiles(this, _confData.FilePath, AuthTpyeEnum.Zwb, _encryptTempDirectory, tempFile, new Signs(), abFlag: false);
                 if (!tuple.Item1) return;
                 LogManager.Instance.Info(new string[] { "---------------------已加密的投标文件 生成结束---------------------" });
-                CommonService.SaveTbFile(this, AuthTpyeEnum.固定值, _confData, bdh!, encryptFileName, tempFile, encryptFileWithoutPassWord, tempFileWithoutPassWord, tuple);
+                CommonService.SaveTbFile(this, AuthTpyeEnum.Zwb, _confData, bdh!, encryptFileName, tempFile, encryptFileWithoutPassWord, tempFileWithoutPassWord, tuple);
                 #endregion
 
                 // Closing runs FormClosed, which deletes the encrypt temp directory.

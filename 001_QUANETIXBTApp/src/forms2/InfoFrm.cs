@@ -291,16 +291,16 @@ namespace QUANETIX.BT.App.forms2
                 UIForm bidForm = null;
                 switch (authTpye)
                 {
-                    case AuthTpyeEnum.PdfView:
+                    case AuthTpyeEnum.Ahca:
                         bidForm = new PdfViewFrm(zbwjEncryptFile, _encryptTempDirectory, _confData);
                         break;
-                    case AuthTpyeEnum.ESign:
+                    case AuthTpyeEnum.Eqianbao:
                         bidForm = new EsignFrm(zbwjEncryptFile, _encryptTempDirectory, _confData);
                         break;
-                    case AuthTpyeEnum.JDCA:
+                    case AuthTpyeEnum.Axb:
                         bidForm = new AxbFrm(zbwjEncryptFile, _encryptTempDirectory, _confData);
                         break;
-                    case AuthTpyeEnum.smack:
+                    case AuthTpyeEnum.Sasd:
                         bidForm = new SasdFrm(zbwjEncryptFile, _encryptTempDirectory, _confData);
                         break;
                 }

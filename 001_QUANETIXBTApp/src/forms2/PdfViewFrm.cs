@@ -151,7 +151,7 @@ namespace QUANETIX.BT.App.forms2
                 tempFolder3 = Path.Combine(PathHelper.AppTempCopeDir, confFileName);
 
                 LogManager.Instance.Info("---------------------已加密的投标文件 生成开始---------------------");
-                signRt = AhCaService.EncryptFiles(this, _confData.FilePath, AuthTpyeEnum.CAPwd, _encryptTempDirectory, tempFolder, new Signs(), false);
+                signRt = AhCaService.EncryptFiles(this, _confData.FilePath, AuthTpyeEnum.Ahca, _encryptTempDirectory, tempFolder, new Signs(), false);
 
                 LogManager.Instance.Info("---------------------已加密的投标文件 生成结束---------------------");
                 // On an encryption failure nothing is stored; finally still removes both temp
@@ -159,7 +159,7 @@ namespace QUANETIX.BT.App.forms2
                 if (!signRt.Item1)
                     return;
 
-                CommonService.SaveTbFile(this, AuthTpyeEnum.CAPwd, _confData, bdh, encryptFileName, tempFolder, confFileName, tempFolder3, signRt);
+                CommonService.SaveTbFile(this, AuthTpyeEnum.Ahca, _confData, bdh, encryptFileName, tempFolder, confFileName, tempFolder3, signRt);
 
                 Close();
             }

@@ -70,27 +70,27 @@ namespace QUANETIX.BT.App.forms2
                 var tbrmc = string.Empty;
                 switch (GlobalHelper.AuthTpye)
                 {
-                    case AuthTpyeEnum.DDNY_CaSign:
+                    case AuthTpyeEnum.Ahca:
                         {
                             tbrmc = AhCaService.GetCertificateName();
                         }
                         break;
-                    case AuthTpyeEnum.DDNY_LoginAccount:
+                    case AuthTpyeEnum.Eqianbao:
                         {
                             tbrmc = GlobalHelper.QueryLoginTaskData?.orgName;
                         }
                         break;
-                    case AuthTpyeEnum.JT_OCX_AXB:
+                    case AuthTpyeEnum.Axb:
                         {
                             tbrmc = GlobalHelper.QueryLoginData4Axb?.entName;
                         }
                         break;
-                    case AuthTpyeEnum.JT_OCX_A_SASD:
+                    case AuthTpyeEnum.Sasd:
                         {
                             tbrmc = GlobalHelper.QueryLoginTaskData4ASasd?.companyName;
                         }
                         break;
-                    case AuthTpyeEnum.JT_OCX_CA_SHARE:
+                    case AuthTpyeEnum.EC_exe:
                         {
                             tbrmc = GlobalHelper.QueryLoginData4CaShare?.orgName;
                         }
@@ -249,7 +249,7 @@ namespace QUANETIX.BT.App.forms2
 
                 switch (eventType)
                 {
-                    case AttachmentEventEnum.Import:
+                    case AttachmentEventEnum.UPLOAD:
                         {
                             #region 上传
 
@@ -278,7 +278,7 @@ namespace QUANETIX.BT.App.forms2
                             #endregion
                         }
                         break;
-                    case AttachmentEventEnum.Down:
+                    case AttachmentEventEnum.DOWNLOAD:
                         {
                             #region 下载
                             // Download and open do nothing when no file is recorded or it is
@@ -302,7 +302,7 @@ namespace QUANETIX.BT.App.forms2
                             #endregion
                         }
                         break;
-                    case AttachmentEventEnum.DownMb:
+                    case AttachmentEventEnum.DOWNLOAD_TEMPLATE:
                         {
                             #region 下载（模板）
                             if (!isExistTemplate)
@@ -318,7 +318,7 @@ namespace QUANETIX.BT.App.forms2
                             #endregion
                         }
                         break;
-                    case AttachmentEventEnum.Del:
+                    case AttachmentEventEnum.DEL:
                         {
                             #region 删除附件
                             FileHelper.DeleteFile(Path.Combine(_filePath, cbfjAttachment.Value));
@@ -330,7 +330,7 @@ namespace QUANETIX.BT.App.forms2
                             #endregion
                         }
                         break;
-                    case AttachmentEventEnum.Open:
+                    case AttachmentEventEnum.PREVIEW:
                         {
                             #region 打开
 

@@ -177,12 +177,12 @@ namespace QUANETIX.BT.App.forms2
                 zbsFileGzybsSjcmfPath = Path.Combine(PathHelper.AppTempCopeDir, zbsWj);
 
                 LogManager.Instance.Info("---------------------已加密的投标文件 生成开始---------------------");
-                fileQdFiles = AhCaService.EncryptFiles(this, _confData.FilePath, AuthTpyeEnum.SASD, _encryptTempDirectory, zbsFilePath, new Signs(), false);
+                fileQdFiles = AhCaService.EncryptFiles(this, _confData.FilePath, AuthTpyeEnum.Sasd, _encryptTempDirectory, zbsFilePath, new Signs(), false);
                 LogManager.Instance.Info("---------------------已加密的投标文件 生成结束---------------------");
                 if (!fileQdFiles.Item1/*加密失败*/)
                     return;
 
-                CommonService.SaveTbFile(this, AuthTpyeEnum.SASD, _confData, zbsxs, zbsFileName, zbsFilePath, zbsWj, zbsFileGzybsSjcmfPath, fileQdFiles);
+                CommonService.SaveTbFile(this, AuthTpyeEnum.Sasd, _confData, zbsxs, zbsFileName, zbsFilePath, zbsWj, zbsFileGzybsSjcmfPath, fileQdFiles);
                 this.Close();
             }
             catch (OutOfMemoryException ex)
