@@ -77,7 +77,7 @@ namespace QUANETIX.BT.App.forms2
             scanSignatureBtn.Style = QUANETIX.UI.UIStyle.Custom;
             scanSignatureBtn.TabIndex = 9;
             scanSignatureBtn.Text = "签章";
-            scanSignatureBtn.Click += signatureBtn_Click;
+            scanSignatureBtn.Click += scanSignatureBtn_Click;
             // 
             // generateBtn
             // 

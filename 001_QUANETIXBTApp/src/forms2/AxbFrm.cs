@@ -92,9 +92,9 @@ namespace QUANETIX.BT.App.forms2
                 };
                 tableLayoutPanel1.Controls.Add(aip, 0, 1);
                 axHWPostil = aip.AxPostil;
-                axHWPostil.NotifyAfterAction += new AxHWTHRPOSTILLib._DHWThrPostilEvents_NotifyAfterActionEventHandler(axHWThrPostil1_NotifyAfterAction);
-                axHWPostil.NotifyAsyncCall += new AxHWTHRPOSTILLib._DHWThrPostilEvents_NotifyAsyncCallEventHandler(axHWThrPostil1_NotifyAsyncCall);
-                axHWPostil.NotifyBeforeAction += new AxHWTHRPOSTILLib._DHWThrPostilEvents_NotifyBeforeActionEventHandler(axHWThrPostil1_NotifyBeforeAction);
+                axHWPostil.NotifyAfterAction += new AxHWTHRPOSTILLib._DHWThrPostilEvents_NotifyAfterActionEventHandler(axHWPostil_NotifyAfterAction);
+                axHWPostil.NotifyAsyncCall += new AxHWTHRPOSTILLib._DHWThrPostilEvents_NotifyAsyncCallEventHandler(axHWPostil_NotifyAsyncCall);
+                axHWPostil.NotifyBeforeAction += new AxHWTHRPOSTILLib._DHWThrPostilEvents_NotifyBeforeActionEventHandler(axHWPostil_NotifyBeforeAction);
                 _pdfPath = pdfPath;
                 aip.OpenLocalFile(_pdfPath);
             }
@@ -158,7 +158,7 @@ namespace QUANETIX.BT.App.forms2
             }
         }
 
-        private void signatureBtn_Click(object sender, EventArgs e)
+        private void scanSignatureBtn_Click(object sender, EventArgs e)
         {
             // CurrPage plus one becomes the start page handed to the seal dialog and to AddSeal.
             int startPage = axHWPostil.CurrPage + 1;
@@ -256,17 +256,17 @@ namespace QUANETIX.BT.App.forms2
             saveSealThread.Start();
         }
 
-        private void axHWThrPostil1_NotifyAsyncCall(object sender, AxHWTHRPOSTILLib._DHWThrPostilEvents_NotifyAsyncCallEvent e)
+        private void axHWPostil_NotifyAsyncCall(object sender, AxHWTHRPOSTILLib._DHWThrPostilEvents_NotifyAsyncCallEvent e)
         {
             Console.WriteLine("NotifyAsyncCall:" + e.lCallID.ToString());
         }
 
-        private void axHWThrPostil1_NotifyBeforeAction(object sender, AxHWTHRPOSTILLib._DHWThrPostilEvents_NotifyBeforeActionEvent e)
+        private void axHWPostil_NotifyBeforeAction(object sender, AxHWTHRPOSTILLib._DHWThrPostilEvents_NotifyBeforeActionEvent e)
         {
             Console.WriteLine("NotifyBeforeAction:" + e.lActionType.ToString());
         }
 
-        private void axHWThrPostil1_NotifyAfterAction(object sender, AxHWTHRPOSTILLib._DHWThrPostilEvents_NotifyAfterActionEvent e)
+        private void axHWPostil_NotifyAfterAction(object sender, AxHWTHRPOSTILLib._DHWThrPostilEvents_NotifyAfterActionEvent e)
         {
             Console.WriteLine("NotifyAfterAction:" + e.lActionType.ToString());
         }
@@ -308,7 +308,7 @@ namespace QUANETIX.BT.App.forms2
                         // Only one result poller may run. Any earlier one is aborted before the
                         // new one starts.
                         querySealResultThread?.Abort();
-                        querySealResultThread = new Thread(QuerySignQrcodeTask);
+                        querySealResultThread = new Thread(QuerySealResultThread);
                         querySealResultThread.Start(createSignQrcodeData.qcid);
 
                         mobileFrm = new QUANETIX.BT.App.forms.auth.MobileFrm(5, createSignQrcodeData.image, createSignQrcodeData.scanMode);
@@ -324,7 +324,7 @@ namespace QUANETIX.BT.App.forms2
         /// <summary>
         /// 查询印章线程
         /// </summary>
-        private void QuerySignQrcodeTask(object qcid)
+        private void QuerySealResultThread(object qcid)
         {
             while (querySealResultThread?.IsAlive == true)
             {

@@ -77,7 +77,7 @@ namespace QUANETIX.BT.App.forms2
             abFlag = GlobalHelper.IsMultiStageBid && confData?.PbbfEntity?.MethodType == "1";
         }
 
-        private void PdfViewFrm_Load(object sender, EventArgs e)
+        private void EsignFrm_Load(object sender, EventArgs e)
         {
 
             // If no add-in has this ProgId, iWebPDFFun stays null and the whole toolbar and open
@@ -464,7 +464,7 @@ namespace QUANETIX.BT.App.forms2
             this.Text = "签章页面";
             this.TitleForeColor = System.Drawing.Color.FromArgb(59, 59, 59);
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.EsignFrm_FormClosed);
-            this.Load += new System.EventHandler(this.PdfViewFrm_Load);
+            this.Load += new System.EventHandler(this.EsignFrm_Load);
             this.uiPanel2.ResumeLayout(false);
             this.uiPanel1.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.axSPApplication1)).EndInit();

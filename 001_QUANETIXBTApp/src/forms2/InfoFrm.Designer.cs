@@ -144,7 +144,7 @@ namespace QUANETIX.BT.App.forms2
         "生成投标文件"};
             this.stepControl.StepWidth = 35;
             this.stepControl.TabIndex = 0;
-            this.stepControl.IndexChecked += new System.EventHandler(this.stepControl1_IndexChecked);
+            this.stepControl.IndexChecked += new System.EventHandler(this.stepControl_IndexChecked);
             this.stepControl.IndexChangeBefore += new QUANETIX.BT.App.forms2.StepControl.IndexChangeBeforeHandle(this.stepControl_IndexChangeBefore);
             // 
             // InfoFrm

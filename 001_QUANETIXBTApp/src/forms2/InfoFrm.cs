@@ -138,7 +138,7 @@ namespace QUANETIX.BT.App.forms2
             return valid;
         }
 
-        private void stepControl1_IndexChecked(object sender, EventArgs e)
+        private void stepControl_IndexChecked(object sender, EventArgs e)
         {
             try
             {

@@ -123,7 +123,7 @@ namespace QUANETIX.BT.App.forms2
             this.Style = QUANETIX.UI.UIStyle.Custom;
             this.Text = "签章页面";
             this.TitleForeColor = System.Drawing.Color.FromArgb(59, 59, 59);
-            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.PdfViewFrm2_FormClosed);
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.PdfViewFrm_FormClosed);
             this.Load += new System.EventHandler(this.PdfViewFrm_Load);
             this.uiPanel2.ResumeLayout(false);
             this.uiPanel1.ResumeLayout(false);

@@ -205,7 +205,7 @@ namespace QUANETIX.BT.App.forms2
             }
         }
 
-        private void PdfViewFrm2_FormClosed(object sender, FormClosedEventArgs e)
+        private void PdfViewFrm_FormClosed(object sender, FormClosedEventArgs e)
         {
             // The encryption temp directory is removed only when the form closes, not after each
             // OK.

@@ -143,7 +143,7 @@ namespace QUANETIX.BT.App.forms2
 
             if (item.Kind == "number")
             {
-                editControl.uiTextBox.KeyPress += txtVale_KeyPress;
+                editControl.uiTextBox.KeyPress += uiTextBox_KeyPress;
             }
 
             string toolTipContent = item.Text;
@@ -182,7 +182,7 @@ namespace QUANETIX.BT.App.forms2
             UIMessageTip.Show(msg);
         }
 
-        private void txtVale_KeyPress(object sender, KeyPressEventArgs e)
+        private void uiTextBox_KeyPress(object sender, KeyPressEventArgs e)
         {
             // Only digits, backspace (char 8) and '.' get through. Pasted text does not raise
             // KeyPress, so the length limit in TextChangedEvent still applies to it.

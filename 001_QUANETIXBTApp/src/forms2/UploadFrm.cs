@@ -354,7 +354,7 @@ namespace QUANETIX.BT.App.forms2
         /// <summary>
         /// 大文件时通过外部压缩程序压缩PDF
         /// </summary>
-        private void CompressedPDF2(string input, string output)
+        private void CompressedPDFByExe(string input, string output)
         {
             FileInfo fileInfo = new FileInfo(input);
             double fileLength = fileInfo.Length.ToFileFormat(FileHelper.FileSizeUnit.MB);
