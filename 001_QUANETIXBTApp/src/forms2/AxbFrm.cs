@@ -65,7 +65,7 @@ namespace QUANETIX.BT.App.forms2
         /// <summary>
         /// 轮询间隔
         /// </summary>
-        private int timeout = 1000;
+        private int pollInterval = 1000;
 
         /// <summary>
         /// 是否为安徽的A角标
@@ -214,16 +214,16 @@ namespace QUANETIX.BT.App.forms2
             string kztm = Util.GetAppSettingsValueByKey("djId");
             string password = Util.GetAppSettingsValueByKey("djPwd");
             /* 签章 */
-            int value = axHWPostil.SetValue("SET_JAVA_SIGNMODE", "1");
+            axHWPostil.SetValue("SET_JAVA_SIGNMODE", "1");
             //设置临时标识格式 不计入文件数据
-            int value2 = axHWPostil.SetValue("SET_TEMPFLAG_MODE_ADD", "65536");
+            axHWPostil.SetValue("SET_TEMPFLAG_MODE_ADD", "65536");
             //设置自定义信息
-            int value3 = axHWPostil.SetValue("SET_ADDITIN_INFO", $"{kztm}||{password}||32768");
+            axHWPostil.SetValue("SET_ADDITIN_INFO", $"{kztm}||{password}||32768");
             //设置印章信息
             axHWPostil.SetValue("SET_JMJSERVER_GMCERTDATA", queryImgCertData.signCert);
             // The signing certificate is set before Login and the seal list after it. Keep that
             // order when adding settings.
-            int login = axHWPostil.Login("", 1, 65535, "CLOUDCERT", "");
+            axHWPostil.Login("", 1, 65535, "CLOUDCERT", "");
             
             axHWPostil.SetValue("SET_PRESTORE_SEALDATA", $"SEALLIST:{sealTypeID}-001||{seal.sealName}||BMPDATA:{width},{height},{seal.sealData};");
             axHWPostil.SetValue("DEL_FORCETYPE_VALUE", "32768");
@@ -317,7 +317,7 @@ namespace QUANETIX.BT.App.forms2
                         mobileFrm.ShowDialog(this);
                     }
                 }
-                Thread.Sleep(timeout);
+                Thread.Sleep(pollInterval);
             }
         }
 
@@ -336,7 +336,7 @@ namespace QUANETIX.BT.App.forms2
                     saveSealThread?.Abort();
                     querySealResultThread?.Abort();
                 }
-                Thread.Sleep(timeout);
+                Thread.Sleep(pollInterval);
             }
         }
 
@@ -351,7 +351,7 @@ namespace QUANETIX.BT.App.forms2
                 mobileFrm?.Close();
                 // Writes the returned certificate and signature into the control, on its own thread
                 // (the form's), which finishes the pending seal.
-                int ret = (int)Invoke(new Func<int>(() => axHWPostil.SetValueEx($"SET_AIPSIGN_ORIDATA:{querySignQrcodeTaskResponse.result.signCert}", 3, 2, querySignQrcodeTaskResponse.result.signData)));
+                Invoke(new Func<int>(() => axHWPostil.SetValueEx($"SET_AIPSIGN_ORIDATA:{querySignQrcodeTaskResponse.result.signCert}", 3, 2, querySignQrcodeTaskResponse.result.signData)));
                 return true;
             }
             return false;
@@ -375,12 +375,12 @@ namespace QUANETIX.BT.App.forms2
                 {
                     #region 验章步骤
                     bool signFlag = false;
-                    string currentUserDisplayName = axHWPostil.GetCurrUserID();
+                    string currentUserId = axHWPostil.GetCurrUserID();
                     string nodeKey = string.Empty;
                     // Walks the current user's notes. The first note with type "251" and text "2"
                     // counts as the seal. If none is found, generation stops before anything is
                     // saved.
-                    nodeKey = axHWPostil.GetNextNote(currentUserDisplayName, 0, nodeKey);
+                    nodeKey = axHWPostil.GetNextNote(currentUserId, 0, nodeKey);
 
                     while (StringExtend.IsNotNull(nodeKey))
                     {
@@ -392,7 +392,7 @@ namespace QUANETIX.BT.App.forms2
                             LogManager.Instance.Warn($"安签宝签章校验成功,{GlobalHelper.TbFileName},{GlobalHelper.QueryLoginData4Axb.entName},{noteText}");
                             break;
                         }
-                        nodeKey = axHWPostil.GetNextNote(currentUserDisplayName, 0, nodeKey);
+                        nodeKey = axHWPostil.GetNextNote(currentUserId, 0, nodeKey);
                     }
                     if (!signFlag)
                     {
@@ -440,13 +440,13 @@ namespace QUANETIX.BT.App.forms2
             {
                 WaitHelper.Close();
                 UIMessageDialog.ShowErrorDialog(this, "内存溢出", UIStyle.Red);
-                LogManager.Instance.Info(new string[] { $"{ex}" }); ;
+                LogManager.Instance.Info(new string[] { $"{ex}" });
             }
             catch (Exception ex)
             {
                 WaitHelper.Close();
                 UIMessageDialog.ShowErrorDialog(this, ex.Message, UIStyle.Red);
-                LogManager.Instance.Info(new string[] { $"{ex}" }); ;
+                LogManager.Instance.Info(new string[] { $"{ex}" });
             }
             finally
             {

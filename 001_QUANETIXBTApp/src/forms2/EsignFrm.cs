@@ -43,8 +43,8 @@ namespace QUANETIX.BT.App.forms2
         /// <param name="confData"></param>
         public EsignFrm(string pdfPath, string encryptTempDirectory = "", ConfData confData = null)
         {
-            string ip = Path.Combine(Const.AppDir, "plugins", "iSignature", "Installer.exe");
-            string install = $"签章驱动加载失败！\n请安装：\n{ ip }";
+            string installerPath = Path.Combine(Const.AppDir, "plugins", "iSignature", "Installer.exe");
+            string install = $"签章驱动加载失败！\n请安装：\n{ installerPath }";
 
             // The PDF control is created here. A COM or missing-file failure is rethrown as a
             // plain Exception whose message points to the installer, and the original error only
@@ -157,8 +157,8 @@ namespace QUANETIX.BT.App.forms2
             // including the early returns.
             SwitchBuildState("100000", false);
 
-            string encryptSourceFile = string.Empty;
-            string tbCypherResFile = string.Empty;
+            string encryptFilePath = string.Empty;
+            string plainFilePath = string.Empty;
 
             Tuple<bool, List<string>> res = new Tuple<bool, List<string>>(false, new List<string>());
 
@@ -213,21 +213,21 @@ namespace QUANETIX.BT.App.forms2
                 File.Copy(_pdfPath, Path.Combine(_confData.FilePath, GlobalHelper.TbFileName), true);
 
 
-                var projCode = GlobalHelper.GetZbValueByToken("ZB_PRJ_BDH");
+                var bdh = GlobalHelper.GetZbValueByToken("ZB_PRJ_BDH");
 
-                var jmtbFileName = projCode + ".JMTBWJ";
+                var jmtbFileName = bdh + ".JMTBWJ";
 
-                var wjmtbFileName = projCode + ".WJMTBWJ";
+                var wjmtbFileName = bdh + ".WJMTBWJ";
 
                 //投标文件加密
-                encryptSourceFile = System.IO.Path.Combine(PathHelper.AppTempCopeDir, jmtbFileName);
+                encryptFilePath = System.IO.Path.Combine(PathHelper.AppTempCopeDir, jmtbFileName);
 
-                tbCypherResFile = System.IO.Path.Combine(PathHelper.AppTempCopeDir, wjmtbFileName);
+                plainFilePath = System.IO.Path.Combine(PathHelper.AppTempCopeDir, wjmtbFileName);
 
                 LogManager.Instance.Info("---------------------已加密的投标文件 生成开始---------------------");
 
                 res = AhCaService.EncryptFiles(this, _confData.FilePath, AuthTpyeEnum.eqianbao, _encryptTempDirectory,
-                    encryptSourceFile, new Signs(), abFlag);
+                    encryptFilePath, new Signs(), abFlag);
 
                 // On an encryption failure the form stays open. The finally block still clears the
                 // temp files and re-enables the build buttons.
@@ -237,13 +237,13 @@ namespace QUANETIX.BT.App.forms2
                 LogManager.Instance.Info("---------------------已加密的投标文件 生成结束---------------------");
 
                 //保存为签章文件
-                CommonService.SaveTbFile(this, AuthTpyeEnum.eqianbao, _confData, projCode,
-                    jmtbFileName, encryptSourceFile, wjmtbFileName, tbCypherResFile, res);
+                CommonService.SaveTbFile(this, AuthTpyeEnum.eqianbao, _confData, bdh,
+                    jmtbFileName, encryptFilePath, wjmtbFileName, plainFilePath, res);
 
                 //关闭文件
                 this.WebPDFClose();
 
-                this?.Close();
+                this.Close();
             }
             catch (OutOfMemoryException ex)
             {
@@ -261,8 +261,8 @@ namespace QUANETIX.BT.App.forms2
             {
                 // Both package files are deleted whether the build succeeded or failed, so
                 // SaveTbFile must finish with them before this block runs.
-                FileHelper.DeleteFile(encryptSourceFile);
-                FileHelper.DeleteFile(tbCypherResFile);
+                FileHelper.DeleteFile(encryptFilePath);
+                FileHelper.DeleteFile(plainFilePath);
 
                 Application.DoEvents();
 
@@ -332,7 +332,7 @@ namespace QUANETIX.BT.App.forms2
         {
             //switch按纽
             iWebPDFFun?.EnableUserTools(strIndex, blEnabled);
-            uiButtonOk.Enabled = blEnabled ? true : false;
+            uiButtonOk.Enabled = blEnabled;
         }
 
         protected override CreateParams CreateParams

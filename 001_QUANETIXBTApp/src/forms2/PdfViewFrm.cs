@@ -92,32 +92,32 @@ namespace QUANETIX.BT.App.forms2
             // Disabled to block re-entry while the package is built; finally re-enables it on
             // every path, including the early returns.
             this.uiButtonOk.Enabled = false;
-            string tempFolder = string.Empty;
-            string tempFolder3 = string.Empty;
-            var signRt = new Tuple<bool, System.Collections.Generic.List<string>>(false, new System.Collections.Generic.List<string>());
+            string encryptFilePath = string.Empty;
+            string plainFilePath = string.Empty;
+            var encryptResult = new Tuple<bool, System.Collections.Generic.List<string>>(false, new System.Collections.Generic.List<string>());
             try
             {
                 if (!this.abFlag)
                 {
-                    bool flag = false;
+                    bool signFlag = false;
                     string currentUserId = axHWTDPostil1.GetCurrUserID();
-                    string text = string.Empty;
+                    string nodeKey = string.Empty;
                     // Walk the current user's notes, starting from an empty name, until no next
                     // note is returned; the first note matching both property codes counts as the
                     // company seal.
-                    text = axHWTDPostil1.GetNextNote(currentUserId, 0, text);
-                    while (text.IsNotNull())
+                    nodeKey = axHWTDPostil1.GetNextNote(currentUserId, 0, nodeKey);
+                    while (nodeKey.IsNotNull())
                     {
-                        string valueEx = axHWTDPostil1.GetValueEx(text, 12, "", 0, "");
-                        string valueEx2 = axHWTDPostil1.GetValueEx(text, 38, "", 0, "");
-                        if ("251".Equals(valueEx) && "2".Equals(valueEx2))
+                        string noteType = axHWTDPostil1.GetValueEx(nodeKey, 12, "", 0, "");
+                        string noteText = axHWTDPostil1.GetValueEx(nodeKey, 38, "", 0, "");
+                        if ("251".Equals(noteType) && "2".Equals(noteText))
                         {
-                            flag = true;
+                            signFlag = true;
                             break;
                         }
-                        text = axHWTDPostil1.GetNextNote(currentUserId, 0, text);
+                        nodeKey = axHWTDPostil1.GetNextNote(currentUserId, 0, nodeKey);
                     }
-                    if (!flag)
+                    if (!signFlag)
                     {
                         UIMessageDialog.ShowInfoDialog(this, "未检测到公章！", this.Style);
                         return;
@@ -144,22 +144,22 @@ namespace QUANETIX.BT.App.forms2
                 string bdh = GlobalHelper.GetZbValueByToken("ZB_PRJ_BDH");//标段号
                 // With a section number of "01", the names are "01.JMTBWJ" (encrypted) and
                 // "01.WJMTBWJ" (unencrypted).
-                string encryptFileName = $"{bdh}{".JMTBWJ"}";
-                string confFileName = $"{bdh}{".WJMTBWJ"}";
+                string encryptFileName = $"{bdh}.JMTBWJ";
+                string plainFileName = $"{bdh}.WJMTBWJ";
 
-                tempFolder = Path.Combine(PathHelper.AppTempCopeDir, encryptFileName);
-                tempFolder3 = Path.Combine(PathHelper.AppTempCopeDir, confFileName);
+                encryptFilePath = Path.Combine(PathHelper.AppTempCopeDir, encryptFileName);
+                plainFilePath = Path.Combine(PathHelper.AppTempCopeDir, plainFileName);
 
                 LogManager.Instance.Info("---------------------已加密的投标文件 生成开始---------------------");
-                signRt = AhCaService.EncryptFiles(this, _confData.FilePath, AuthTpyeEnum.Ahca, _encryptTempDirectory, tempFolder, new Signs(), false);
+                encryptResult = AhCaService.EncryptFiles(this, _confData.FilePath, AuthTpyeEnum.Ahca, _encryptTempDirectory, encryptFilePath, new Signs(), false);
 
                 LogManager.Instance.Info("---------------------已加密的投标文件 生成结束---------------------");
                 // On an encryption failure nothing is stored; finally still removes both temp
                 // files.
-                if (!signRt.Item1)
+                if (!encryptResult.Item1)
                     return;
 
-                CommonService.SaveTbFile(this, AuthTpyeEnum.Ahca, _confData, bdh, encryptFileName, tempFolder, confFileName, tempFolder3, signRt);
+                CommonService.SaveTbFile(this, AuthTpyeEnum.Ahca, _confData, bdh, encryptFileName, encryptFilePath, plainFileName, plainFilePath, encryptResult);
 
                 Close();
             }
@@ -177,8 +177,8 @@ namespace QUANETIX.BT.App.forms2
             }
             finally
             {
-                FileHelper.DeleteFile(tempFolder);
-                FileHelper.DeleteFile(tempFolder3);
+                FileHelper.DeleteFile(encryptFilePath);
+                FileHelper.DeleteFile(plainFilePath);
                 // Clicks queued while the UI thread was busy are handled here while the button is
                 // still disabled, so they are ignored.
                 Application.DoEvents();

@@ -40,8 +40,8 @@ namespace QUANETIX.BT.App.forms2
         public SasdFrm(string pdfPath, string encryptTempDirectory = "", ConfData confData = null)
         {
             RectColor = StyleHelper.FormTitleColor;
-            string tdapDll = System.IO.Path.Combine(Const.AppDir, "plugins", "TrustReader.exe");
-            string msgError = $"签章驱动加载失败！\n请安装：\n{tdapDll}";
+            string installerPath = System.IO.Path.Combine(Const.AppDir, "plugins", "TrustReader.exe");
+            string msgError = $"签章驱动加载失败！\n请安装：\n{installerPath}";
             try
             {
                 // COM or file-not-found errors here mean the stamping control could not load. They
@@ -121,9 +121,9 @@ namespace QUANETIX.BT.App.forms2
             // Disabled to block a second click during the run. The finally block re-enables it on
             // every path.
             uiButtonOk.Enabled = false;
-            string zbsFilePath = string.Empty;
-            string zbsFileGzybsSjcmfPath = string.Empty;
-            Tuple<bool, List<string>> fileQdFiles = new Tuple<bool, List<string>>(false, new List<string>());
+            string encryptFilePath = string.Empty;
+            string plainFilePath = string.Empty;
+            Tuple<bool, List<string>> encryptResult = new Tuple<bool, List<string>>(false, new List<string>());
             try
             {
                 //投标文件签章
@@ -139,10 +139,10 @@ namespace QUANETIX.BT.App.forms2
                     if (docSignNumber > 0)
                     {
                         string signInfo = axTrustStmapPdf1.GetSignatureInfo("");
-                        SignatureInfo sI = JsonConvert.DeserializeObject<SignatureInfo>(signInfo);
-                        if (sI != null && sI.ResCode == 0 && sI?.listVerify.Count != 0)
+                        SignatureInfo signatureInfo = JsonConvert.DeserializeObject<SignatureInfo>(signInfo);
+                        if (signatureInfo != null && signatureInfo.ResCode == 0 && signatureInfo?.listVerify.Count != 0)
                         {
-                            foreach (VerifyInfo item in sI.listVerify)
+                            foreach (VerifyInfo item in signatureInfo.listVerify)
                             {
                                 string rawData = item?.CertInfo?.RawData;
                                 certNo = ParseCertificate(rawData);
@@ -167,22 +167,22 @@ namespace QUANETIX.BT.App.forms2
                 // EncryptFiles packs next, so this copy must come first.
                 File.Copy(_pdfPath, System.IO.Path.Combine(_confData.FilePath, GlobalHelper.TbFileName), true);
 
-                string zbsxs = GlobalHelper.GetZbValueByToken("ZB_PRJ_BDH");
+                string bdh = GlobalHelper.GetZbValueByToken("ZB_PRJ_BDH");
                 // If ZB_PRJ_BDH is "A01", the files are A01.JMTBWJ and A01.WJMTBWJ under
                 // AppTempCopeDir.
-                string zbsFileName = $"{zbsxs}.JMTBWJ";
-                string zbsWj = $"{zbsxs}.WJMTBWJ";
+                string encryptFileName = $"{bdh}.JMTBWJ";
+                string plainFileName = $"{bdh}.WJMTBWJ";
 
-                zbsFilePath = Path.Combine(PathHelper.AppTempCopeDir, zbsFileName);
-                zbsFileGzybsSjcmfPath = Path.Combine(PathHelper.AppTempCopeDir, zbsWj);
+                encryptFilePath = Path.Combine(PathHelper.AppTempCopeDir, encryptFileName);
+                plainFilePath = Path.Combine(PathHelper.AppTempCopeDir, plainFileName);
 
                 LogManager.Instance.Info("---------------------已加密的投标文件 生成开始---------------------");
-                fileQdFiles = AhCaService.EncryptFiles(this, _confData.FilePath, AuthTpyeEnum.Sasd, _encryptTempDirectory, zbsFilePath, new Signs(), false);
+                encryptResult = AhCaService.EncryptFiles(this, _confData.FilePath, AuthTpyeEnum.Sasd, _encryptTempDirectory, encryptFilePath, new Signs(), false);
                 LogManager.Instance.Info("---------------------已加密的投标文件 生成结束---------------------");
-                if (!fileQdFiles.Item1/*加密失败*/)
+                if (!encryptResult.Item1/*加密失败*/)
                     return;
 
-                CommonService.SaveTbFile(this, AuthTpyeEnum.Sasd, _confData, zbsxs, zbsFileName, zbsFilePath, zbsWj, zbsFileGzybsSjcmfPath, fileQdFiles);
+                CommonService.SaveTbFile(this, AuthTpyeEnum.Sasd, _confData, bdh, encryptFileName, encryptFilePath, plainFileName, plainFilePath, encryptResult);
                 this.Close();
             }
             catch (OutOfMemoryException ex)
@@ -201,8 +201,8 @@ namespace QUANETIX.BT.App.forms2
             {
                 // Both package files are deleted on every path: success, failure, early return or
                 // exception. Whatever SaveTbFile needs from them must be done before it returns.
-                FileHelper.DeleteFile(zbsFilePath);
-                FileHelper.DeleteFile(zbsFileGzybsSjcmfPath);
+                FileHelper.DeleteFile(encryptFilePath);
+                FileHelper.DeleteFile(plainFilePath);
                 Application.DoEvents();
                 uiButtonOk.Enabled = true;
             }
