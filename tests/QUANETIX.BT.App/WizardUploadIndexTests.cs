@@ -162,7 +162,7 @@ namespace BTApps.Tests.App
 
             BidEvaFrm page = Show(() => new BidEvaFrm(conf));
             Assert.True(File.Exists(InFolder("投标文件PDF_merge")));
-            Assert.Equal(6, page.tbFileRawPageCount);
+            Assert.Equal(6, page.tbFilePageCount);
             UcParentPanel[] items = OnUi(() => All(page).OfType<UcParentPanel>().ToArray());
             Assert.Equal(new[] { "商务标评审", "其他" }, items.Select(i => i.Title));
             UcSubPanel price = items[0].SubPanels.Cast<UcSubPanel>().Single(), other = items[1].SubPanels.Cast<UcSubPanel>().Single();

@@ -58,9 +58,9 @@ namespace QUANETIX.BT.App.forms2
         private int pdfViewerType;
 
         /// <summary>
-        /// TZB原始文件页数
+        /// TZB文件页数
         /// </summary>
-        public int tbFileRawPageCount = -1;
+        public int tbFilePageCount = -1;
 
         #endregion
 
@@ -122,46 +122,46 @@ namespace QUANETIX.BT.App.forms2
             if (GlobalHelper.IsExistBill || GlobalHelper.IsExistPMInfo)
             {
                 // 预览合并文件
-                string mergeTZB_ATM = _attachmentList?.Find(m => m.Token == "投标文件PDF_merge")?.Value; //合并投标文件
+                string mergeFileName = _attachmentList?.Find(m => m.Token == "投标文件PDF_merge")?.Value; //合并投标文件
                 // The merged file is rebuilt when no name is recorded or the recorded file is
                 // gone. Otherwise the existing merged file is reused.
-                if (string.IsNullOrWhiteSpace(mergeTZB_ATM) || !File.Exists(Path.Combine(_filePath, mergeTZB_ATM)))
+                if (string.IsNullOrWhiteSpace(mergeFileName) || !File.Exists(Path.Combine(_filePath, mergeFileName)))
                 {
                     string raw = _attachmentList.Find(a => a.Token == "投标文件PDF_raw")?.Value;//未合并前的投标文件
-                    string zppath = Path.Combine(_confData.FilePath, raw);
+                    string rawPath = Path.Combine(_confData.FilePath, raw);
 
                     // The bid file must stay first in this list so its pages keep their own
                     // numbers in the merged file. Manager information and the priced bill are
                     // appended after it, and only when their files exist.
                     List<Mark> marks = new List<Mark>()
                     {
-                        new Mark(){ Title="投标文件",FilePath = zppath },
+                        new Mark(){ Title="投标文件",FilePath = rawPath },
                     };
 
                     //匹配项目经理信息
-                    string reqURL = _attachmentList.Find(a => a.Token == "项目经理信息")?.Value; //项目经理信息
-                    if (!string.IsNullOrWhiteSpace(reqURL))
+                    string pmInfoFileName = _attachmentList.Find(a => a.Token == "项目经理信息")?.Value; //项目经理信息
+                    if (!string.IsNullOrWhiteSpace(pmInfoFileName))
                     {
-                        string reqPath = Path.Combine(_confData.FilePath, reqURL);
-                        if (File.Exists(reqPath))
+                        string pmInfoPath = Path.Combine(_confData.FilePath, pmInfoFileName);
+                        if (File.Exists(pmInfoPath))
                         {
-                            marks.Add(new Mark() { Title = "项目经理信息", FilePath = reqPath });
+                            marks.Add(new Mark() { Title = "项目经理信息", FilePath = pmInfoPath });
                         }
                     }
-                    string priceListPath = _attachmentList.Find(a => a.Token == "已标价工程量清单PDF")?.Value; //已标价工程量清单PDF
-                    if (!string.IsNullOrWhiteSpace(priceListPath))
+                    string priceListFileName = _attachmentList.Find(a => a.Token == "已标价工程量清单PDF")?.Value; //已标价工程量清单PDF
+                    if (!string.IsNullOrWhiteSpace(priceListFileName))
                     {
-                        string tempPriceList = Path.Combine(_confData.FilePath, priceListPath);
-                        if (File.Exists(tempPriceList))
+                        string priceListFullPath = Path.Combine(_confData.FilePath, priceListFileName);
+                        if (File.Exists(priceListFullPath))
                         {
-                            marks.Add(new Mark() { Title = "投标报价", FilePath = tempPriceList });
+                            marks.Add(new Mark() { Title = "投标报价", FilePath = priceListFullPath });
                         }
                     }
 
                     // Each rebuild gets a new GUID name, so an existing file is never overwritten.
                     // SaveAttachment then records the name in the configuration XML.
                     var mergePdfName = Guid.NewGuid().ToString() + ".pdf";
-                    QUANETIX.BT.Common.PDFHelperByITextSharp.MergePdf(marks, Path.Combine(_filePath, mergePdfName));
+                    PDFHelperByITextSharp.MergePdf(marks, Path.Combine(_filePath, mergePdfName));
                     SaveAttachment(mergePdfName, "投标文件PDF_merge");
                 }
                 // From here on the preview, and therefore the page count, use the merged file.
@@ -188,7 +188,7 @@ namespace QUANETIX.BT.App.forms2
             //评分办法索引事件，点击按钮进行文件预览跳页
             if (EventTypeEnum.PageIndexCheckedChanged != eventType && EventTypeEnum.PageTextChanged != eventType)
             {
-                var tupleCheckPageIndex = CommonBusiness.CheckPageIndex(panelInfo.NoPageIndex, panelInfo.StartPage, panelInfo.EndPage, tbFileRawPageCount);
+                var tupleCheckPageIndex = CommonBusiness.CheckPageIndex(panelInfo.NoPageIndex, panelInfo.StartPage, panelInfo.EndPage, tbFilePageCount);
                 if (!tupleCheckPageIndex.Item1)
                 {
                     UIMessageDialog.ShowErrorDialog(this, tupleCheckPageIndex.Item2, UI.UIStyle.Red);
@@ -234,7 +234,7 @@ namespace QUANETIX.BT.App.forms2
                         // The page count comes from whichever file is shown. With a merged file it
                         // includes the appended pages, and every page-range check uses this count.
                         // It stays -1 when no file could be opened.
-                        tbFileRawPageCount = PDFHelperByITextSharp.GetPageCount(tzbPath);
+                        tbFilePageCount = PDFHelperByITextSharp.GetPageCount(tzbPath);
                         OpenPDFViewer(tzbPath);
                     }
                 }
@@ -318,7 +318,7 @@ namespace QUANETIX.BT.App.forms2
             // A file with fewer than 5000 pages and under 200 MB goes to pdfViewer1. A file at or
             // above either limit goes to pdfViewer2. For example, 4999 pages at 199 MB uses viewer
             // 1, and 5000 pages uses viewer 2.
-            if (tbFileRawPageCount < 5000 && length < 200)
+            if (tbFilePageCount < 5000 && length < 200)
             {
                 pdfViewer1 = new PDFViewerControl();
                 pdfViewer1.BackColor = Color.White;
@@ -367,27 +367,27 @@ namespace QUANETIX.BT.App.forms2
             {
                 //评审项
                 string reviewItemName = ((UcParentPanel)c).Title;
-                string reviewItemValue = ((UcParentPanel)c).ID;
+                string reviewItemID = ((UcParentPanel)c).ID;
 
                 // Parent panels with a blank title are skipped, along with all their sub panels.
                 if (string.IsNullOrWhiteSpace(reviewItemName)) continue;
 
-                foreach (var s in ((QUANETIX.BT.App.ExpandablePanel.UcParentPanel)c).SubPanels)
+                foreach (var s in ((UcParentPanel)c).SubPanels)
                 {
                     //评分点
                     string indicatorName = ((UcSubPanel)s).Title;
-                    string indicatorValue = ((UcSubPanel)s).ID;
+                    string indicatorID = ((UcSubPanel)s).ID;
 
                     if (string.IsNullOrWhiteSpace(indicatorName)) continue;
 
-                    string startPageName = ((UcSubPanel)s).ucPanel1.txtStartPage.Text;
-                    string endPageName = ((UcSubPanel)s).ucPanel1.txtEndPage.Text;
+                    string startPage = ((UcSubPanel)s).ucPanel1.txtStartPage.Text;
+                    string endPage = ((UcSubPanel)s).ucPanel1.txtEndPage.Text;
                     bool isNoPageIndex = ((UcSubPanel)s).ucPanel1.chkPageIndex.Checked;
 
                     // An item that fails the check is listed and skipped, so its stored values are
                     // left as they were. Valid items are written, and each write also saves the
                     // file.
-                    var tupleCheckPageIndex = CommonBusiness.CheckPageIndex(isNoPageIndex, startPageName, endPageName, tbFileRawPageCount);
+                    var tupleCheckPageIndex = CommonBusiness.CheckPageIndex(isNoPageIndex, startPage, endPage, tbFilePageCount);
                     if (!tupleCheckPageIndex.Item1)
                     {
                         // The entry name is "review item-scoring point", which lets the report
@@ -396,7 +396,7 @@ namespace QUANETIX.BT.App.forms2
                         continue;
                     }
 
-                    UpdatePgbfAttachment(reviewItemName, reviewItemValue, indicatorName, indicatorValue, isNoPageIndex, startPageName, endPageName);
+                    UpdatePgbfAttachment(reviewItemName, reviewItemID, indicatorName, indicatorID, isNoPageIndex, startPage, endPage);
                 }
             }
             //进行保存

@@ -26,7 +26,7 @@ namespace QUANETIX.BT.App.forms2
         private readonly List<Attachment> _attachmentList;
         FileDirectorys _pbbfEntity;
 
-        private int tbFileRawPageCount = -1;
+        private int tbFilePageCount = -1;
         private static MainFrm _mainFrm;
 
         public InfoFrm(ConfData confData, MainFrm mainFrm = null)
@@ -95,7 +95,7 @@ namespace QUANETIX.BT.App.forms2
                                 if (currentStepIndex < 3)
                                 {
                                     using (var form = new BidEvaFrm(_confData))
-                                        tbFileRawPageCount = PDFHelperByITextSharp.GetPageCount(Path.Combine(_confData.FilePath, _attachmentList.Find(a => a.Token == form.MakeTbFile()).Value));
+                                        tbFilePageCount = PDFHelperByITextSharp.GetPageCount(Path.Combine(_confData.FilePath, _attachmentList.Find(a => a.Token == form.MakeTbFile()).Value));
                                 }
                                 if (!CheckBidEva())
                                 {
@@ -179,8 +179,8 @@ namespace QUANETIX.BT.App.forms2
                             SaveOtherInfo();
                             btnLast.Enabled = true;
                             btnNext.Enabled = true;
-                            var from = new UploadFrm(_confData);
-                            AddControl(from, stepControl.StepIndex);
+                            var form = new UploadFrm(_confData);
+                            AddControl(form, stepControl.StepIndex);
                         }
                         break;
                     case 3:
@@ -189,10 +189,10 @@ namespace QUANETIX.BT.App.forms2
                             btnNext.Enabled = true;
                             var form = new BidEvaFrm(_confData);
                             AddControl(form, stepControl.StepIndex);
-                            // The raw page count comes from the step 3 page after it has loaded
+                            // The page count comes from the step 3 page after it has loaded
                             // (or from the jump to step 4 past it), and CheckBidEva checks page
                             // ranges against it.
-                            this.tbFileRawPageCount = form.tbFileRawPageCount;
+                            this.tbFilePageCount = form.tbFilePageCount;
                         }
                         break;
                     case 4:
@@ -285,23 +285,23 @@ namespace QUANETIX.BT.App.forms2
                 {
                     throw new Exception($"唱标项或者评分办法索引保存失败！");
                 }
-                var zbwjEncryptFile = Path.Combine(_encryptTempDirectory, GlobalHelper.TbFileName);
-                var waterMarkResult = PDFHelperByITextSharp.SetWaterMark(zbwjEncryptFile, GlobalHelper.GetZbValueByToken("ZB_PRJ_XMMC"));
+                var tbwjEncryptFile = Path.Combine(_encryptTempDirectory, GlobalHelper.TbFileName);
+                var waterMarkResult = PDFHelperByITextSharp.SetWaterMark(tbwjEncryptFile, GlobalHelper.GetZbValueByToken("ZB_PRJ_XMMC"));
                 if (!waterMarkResult.Item1) { throw new Exception(waterMarkResult.Item2); }
                 UIForm bidForm = null;
                 switch (authTpye)
                 {
                     case AuthTpyeEnum.Ahca:
-                        bidForm = new PdfViewFrm(zbwjEncryptFile, _encryptTempDirectory, _confData);
+                        bidForm = new PdfViewFrm(tbwjEncryptFile, _encryptTempDirectory, _confData);
                         break;
                     case AuthTpyeEnum.Eqianbao:
-                        bidForm = new EsignFrm(zbwjEncryptFile, _encryptTempDirectory, _confData);
+                        bidForm = new EsignFrm(tbwjEncryptFile, _encryptTempDirectory, _confData);
                         break;
                     case AuthTpyeEnum.Axb:
-                        bidForm = new AxbFrm(zbwjEncryptFile, _encryptTempDirectory, _confData);
+                        bidForm = new AxbFrm(tbwjEncryptFile, _encryptTempDirectory, _confData);
                         break;
                     case AuthTpyeEnum.Sasd:
-                        bidForm = new SasdFrm(zbwjEncryptFile, _encryptTempDirectory, _confData);
+                        bidForm = new SasdFrm(tbwjEncryptFile, _encryptTempDirectory, _confData);
                         break;
                 }
                 bidForm.WindowState = FormWindowState.Maximized;
@@ -309,8 +309,7 @@ namespace QUANETIX.BT.App.forms2
                 // The wait dialog is closed just before the modal window opens, so it does not
                 // stay over the signing window.
                 WaitHelper.Close();
-                var r = bidForm.ShowDialog(this);
-                if (r == DialogResult.OK)
+                if (bidForm.ShowDialog(this) == DialogResult.OK)
                 {
                     // For multi-stage bids the success message appears only after StageForm
                     // returns OK. For single-stage bids no message is shown here.
@@ -355,9 +354,9 @@ namespace QUANETIX.BT.App.forms2
                 {
                     // A comma is rejected outright even though float.TryParse accepts thousand
                     // separators. For example, "1,000" fails, while "1000.5" and "1e3" pass.
-                    ///数字类型不应超过15位
+                    //数字类型不应超过15位
                     var numMaxLength = 15;
-                    bool isNumber = !val.Contains(",") && float.TryParse(val, out float num);
+                    bool isNumber = !val.Contains(",") && float.TryParse(val, out _);
                     if (isNumber && val.Length <= numMaxLength)
                     {
                         continue;
@@ -393,8 +392,8 @@ namespace QUANETIX.BT.App.forms2
             // the user sees field errors first.
             if (checkList.Count == 0)
             {
-                var configJson = XmlHelper.Serializer(_configuration); //校验配置文件
-                var vData = XmlValidator.ValidateXml(configJson);
+                var configXml = XmlHelper.Serializer(_configuration); //校验配置文件
+                var vData = XmlValidator.ValidateXml(configXml);
                 if (!vData.Item1)
                 {
                     UIMessageDialog.ShowErrorDialog(this, "校验失败，请检查唱标项内容", UIStyle.Red);
@@ -427,8 +426,8 @@ namespace QUANETIX.BT.App.forms2
 
             if (GlobalHelper.IsExistPMInfo)
             {
-                var xxcpmFile = _attachmentList?.Find(m => m.Token == "项目经理信息")?.Value;
-                if (string.IsNullOrWhiteSpace(xxcpmFile) || !File.Exists(Path.Combine(_confData.FilePath, xxcpmFile)))
+                var pmInfoFile = _attachmentList?.Find(m => m.Token == "项目经理信息")?.Value;
+                if (string.IsNullOrWhiteSpace(pmInfoFile) || !File.Exists(Path.Combine(_confData.FilePath, pmInfoFile)))
                 {
                     throw new Exception($"未导入项目经理信息！");
                 }
@@ -469,7 +468,7 @@ namespace QUANETIX.BT.App.forms2
                             break;
                         }
                     }
-                    var pageIndexResult = CommonBusiness.CheckPageIndex(childItem.NoPageIndex, childItem.StartPage, childItem.EndPage, tbFileRawPageCount);
+                    var pageIndexResult = CommonBusiness.CheckPageIndex(childItem.NoPageIndex, childItem.StartPage, childItem.EndPage, tbFilePageCount);
                     if (!pageIndexResult.Item1)
                     {
                         checkList.Add(new CheckData { ProjectName = projectName, Name = $"{item.Text}-{childItem.Text}", Type = pageIndexResult.Item2 });
@@ -498,22 +497,21 @@ namespace QUANETIX.BT.App.forms2
         /// </summary>
         public bool CopyToEncryptTempDirectory()
         {
-            var zbwjEncryptName = GlobalHelper.TbFileName;
+            var tbwjEncryptName = GlobalHelper.TbFileName;
             // The "投标文件PDF" entry is pointed at TbFileName, or added if absent. This happens
             // before the configuration is saved, so the saved copy carries it.
-            var rawPdfAttachment = _attachmentList.Where(a => a.Token == "投标文件PDF").FirstOrDefault();
-            if (rawPdfAttachment == null)
+            var tbPdfAttachment = _attachmentList.Where(a => a.Token == "投标文件PDF").FirstOrDefault();
+            if (tbPdfAttachment == null)
             {
-                _attachmentList.Add(new Attachment { DisplayName = "TzbAttachment", Value = zbwjEncryptName, Token = "投标文件PDF" });
+                _attachmentList.Add(new Attachment { DisplayName = "TzbAttachment", Value = tbwjEncryptName, Token = "投标文件PDF" });
             }
             else
             {
-                rawPdfAttachment.Value = zbwjEncryptName;
+                tbPdfAttachment.Value = tbwjEncryptName;
             }
             // The scoring index is saved before anything is copied, and a failed save aborts the
             // build.
-            var isSavePean = XmlHelper.SerializerFile<FileDirectorys>(_pbbfEntity, _pbbfFilePath);
-            if (!isSavePean)
+            if (!XmlHelper.SerializerFile<FileDirectorys>(_pbbfEntity, _pbbfFilePath))
             {
                 return false;
             }
@@ -534,14 +532,14 @@ namespace QUANETIX.BT.App.forms2
                 {
                     if (!GlobalHelper.IsExistBill && !GlobalHelper.IsExistPMInfo)
                     {
-                        File.Copy(filePath, Path.Combine(_encryptTempDirectory, zbwjEncryptName), true);
+                        File.Copy(filePath, Path.Combine(_encryptTempDirectory, tbwjEncryptName), true);
                     }
                 }
                 else if (tb.Token == "投标文件PDF_merge")
                 {
                     if (GlobalHelper.IsExistBill || GlobalHelper.IsExistPMInfo)
                     {
-                        File.Copy(filePath, Path.Combine(_encryptTempDirectory, zbwjEncryptName), true);
+                        File.Copy(filePath, Path.Combine(_encryptTempDirectory, tbwjEncryptName), true);
                     }
                 }
                 else
@@ -560,13 +558,12 @@ namespace QUANETIX.BT.App.forms2
             }
             // The configuration is saved last so that it includes the attachment change above. It
             // is then copied under ConfigurationFileName.
-            var filePath2 = _confData.ConfigurationFilePath;
-            var isSaveFile = XmlHelper.SerializerFile(_configuration, filePath2);
-            if (!isSaveFile)
+            var configurationFilePath = _confData.ConfigurationFilePath;
+            if (!XmlHelper.SerializerFile(_configuration, configurationFilePath))
             {
                 return false;
             }
-            File.Copy(filePath2, Path.Combine(_encryptTempDirectory, GlobalHelper.ConfigurationFileName), true);
+            File.Copy(configurationFilePath, Path.Combine(_encryptTempDirectory, GlobalHelper.ConfigurationFileName), true);
             return true;
         }
 

@@ -169,12 +169,12 @@ namespace QUANETIX.BT.App.forms2
                     // Starts empty. It becomes the stored PDF for PDF input, or the temporary Word
                     // conversion, which the finally block deletes only after the dialog below has
                     // closed.
-                    string fileToCompressed = wordToPdfPath;
+                    string pdfToConfirm = wordToPdfPath;
                     // fileExt is lower-cased, so ".PDF" also takes this branch.
                     if (".pdf" == fileExt)
                     {
                         CompressedPDF(filePath, _importedPdfPath);
-                        fileToCompressed = _importedPdfPath;
+                        pdfToConfirm = _importedPdfPath;
                     }
 
                     if (Const.ExtWordStr.Contains(fileExt))
@@ -196,7 +196,7 @@ namespace QUANETIX.BT.App.forms2
 
                         CompressedPDF(wordToPdfPath, _importedPdfPath);
 
-                        fileToCompressed = wordToPdfPath;
+                        pdfToConfirm = wordToPdfPath;
 
                     }
 
@@ -210,7 +210,7 @@ namespace QUANETIX.BT.App.forms2
 
                     // For Word input, the dialog is given the temporary conversion, which exists
                     // until the finally block runs.
-                    using MessageDialog onTopmost = new MessageDialog("系统提示", "去确认", fileToCompressed, "");
+                    using MessageDialog onTopmost = new MessageDialog("系统提示", "去确认", pdfToConfirm, "");
                     onTopmost.ShowDialog(this);
                 }
             }
@@ -370,10 +370,10 @@ namespace QUANETIX.BT.App.forms2
                     // finally block.
                     KillProcess();
 
-                    string str = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CompressPDF.exe");
+                    string exePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CompressPDF.exe");
                     // Both paths are quoted so paths with spaces reach the compressor as single
                     // arguments.
-                    ProcessStartInfo start = new ProcessStartInfo(str, $"\"{input}\" \"{output}\"");
+                    ProcessStartInfo start = new ProcessStartInfo(exePath, $"\"{input}\" \"{output}\"");
                     start.Verb = "runas";
                     process.StartInfo = start;
                     process?.Start();
