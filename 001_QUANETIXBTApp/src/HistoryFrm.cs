@@ -83,9 +83,8 @@ namespace QUANETIX.BT.App
 		/// <param name="e"></param>
 		private void DeleteHistoryEvent(object sender, EventArgs e)
         {
-            var caption = "是否删除该历史记录！";
             // e is null when the caller has already asked (a card whose file is missing)
-            if (e == null || UIMessageDialog.ShowAskDialog(this, caption, UIStyle.Blue))
+            if (e == null || UIMessageDialog.ShowAskDialog(this, "是否删除该历史记录！", UIStyle.Blue))
             {
                 try
                 {
@@ -103,18 +102,17 @@ namespace QUANETIX.BT.App
 
                     // Every control on the page is cast to HistoryControl, so only cards may be
                     // added here. Deleting card 3 of 5 renumbers cards 4 and 5 to 3 and 4.
-                    foreach (var item in this.Controls)
+                    foreach (HistoryControl card in this.Controls)
                     {
-                        HistoryControl hc2 = (HistoryControl)item;
-                        if (hc2.Number.ToInt() > hc.Number.ToInt())
+                        if (card.Number.ToInt() > hc.Number.ToInt())
                         {
-                            hc2.Number = (hc2.Number.ToInt() - 1).ToString();
+                            card.Number = (card.Number.ToInt() - 1).ToString();
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    LogManager.Instance.Error("历史记录删除错误", ex.Message.ToString());
+                    LogManager.Instance.Error("历史记录删除错误", ex.Message);
                 }
             }
         }
@@ -133,8 +131,7 @@ namespace QUANETIX.BT.App
                 string path = hc.Path;
                 if (!File.Exists(path))
                 {
-                    var caption = "文件不存在，是否删除该记录？";
-                    if (UIMessageDialog.ShowAskDialog(this, caption, UIStyle.Blue))
+                    if (UIMessageDialog.ShowAskDialog(this, "文件不存在，是否删除该记录？", UIStyle.Blue))
                     {
                         DeleteHistoryEvent(hc, null);
                     }

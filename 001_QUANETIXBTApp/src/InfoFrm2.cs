@@ -141,7 +141,7 @@ namespace QUANETIX.BT.App
                     nodes.Add(child);
                 }
                 //判断是否有工程量清单
-                if (QUANETIX.BT.Framework.GlobalHelper.IsExistBill && directory.Text.Contains("商务标评审"))
+                if (GlobalHelper.IsExistBill && directory.Text.Contains("商务标评审"))
                 {
                     // The bill entry is added only when the outline lacks one. It has no Name, so
                     // it is never ticked at load.

@@ -16,7 +16,7 @@ namespace QUANETIX.BT.App
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            this.btnAddFile = new QUANETIX.UI.UIPanel();
+            this.toolbarPanel = new QUANETIX.UI.UIPanel();
             this.tableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
             this.btnClearFile = new QUANETIX.UI.UIButton();
             this.btnEditFile = new QUANETIX.UI.UIButton();
@@ -26,29 +26,29 @@ namespace QUANETIX.BT.App
             this.uiPanel2 = new QUANETIX.UI.UIPanel();
             this.pdfViewer1 = new PdfiumViewer.PdfViewer();
             this.uiToolTip1 = new QUANETIX.UI.UIToolTip(this.components);
-            this.btnAddFile.SuspendLayout();
+            this.toolbarPanel.SuspendLayout();
             this.tableLayoutPanel1.SuspendLayout();
             this.uiPanel2.SuspendLayout();
             this.SuspendLayout();
             // 
-            // btnAddFile
+            // toolbarPanel
             // 
-            this.btnAddFile.Controls.Add(this.tableLayoutPanel1);
-            this.btnAddFile.Dock = System.Windows.Forms.DockStyle.Top;
-            this.btnAddFile.FillColor = System.Drawing.Color.FromArgb(250, 250, 250);
-            this.btnAddFile.Font = new System.Drawing.Font("微软雅黑", 12F);
-            this.btnAddFile.Location = new System.Drawing.Point(0, 0);
-            this.btnAddFile.Margin = new System.Windows.Forms.Padding(4, 5, 4, 5);
-            this.btnAddFile.MinimumSize = new System.Drawing.Size(1, 1);
-            this.btnAddFile.Name = "btnAddFile";
-            this.btnAddFile.RadiusSides = QUANETIX.UI.UICornerRadiusSides.None;
-            this.btnAddFile.RectColor = System.Drawing.Color.Silver;
-            this.btnAddFile.RectSides = System.Windows.Forms.ToolStripStatusLabelBorderSides.Bottom | System.Windows.Forms.ToolStripStatusLabelBorderSides.Left | System.Windows.Forms.ToolStripStatusLabelBorderSides.Right;
-            this.btnAddFile.Size = new System.Drawing.Size(1149, 53);
-            this.btnAddFile.Style = QUANETIX.UI.UIStyle.Custom;
-            this.btnAddFile.StyleCustomMode = true;
-            this.btnAddFile.TabIndex = 0;
-            this.btnAddFile.Text = null;
+            this.toolbarPanel.Controls.Add(this.tableLayoutPanel1);
+            this.toolbarPanel.Dock = System.Windows.Forms.DockStyle.Top;
+            this.toolbarPanel.FillColor = System.Drawing.Color.FromArgb(250, 250, 250);
+            this.toolbarPanel.Font = new System.Drawing.Font("微软雅黑", 12F);
+            this.toolbarPanel.Location = new System.Drawing.Point(0, 0);
+            this.toolbarPanel.Margin = new System.Windows.Forms.Padding(4, 5, 4, 5);
+            this.toolbarPanel.MinimumSize = new System.Drawing.Size(1, 1);
+            this.toolbarPanel.Name = "toolbarPanel";
+            this.toolbarPanel.RadiusSides = QUANETIX.UI.UICornerRadiusSides.None;
+            this.toolbarPanel.RectColor = System.Drawing.Color.Silver;
+            this.toolbarPanel.RectSides = System.Windows.Forms.ToolStripStatusLabelBorderSides.Bottom | System.Windows.Forms.ToolStripStatusLabelBorderSides.Left | System.Windows.Forms.ToolStripStatusLabelBorderSides.Right;
+            this.toolbarPanel.Size = new System.Drawing.Size(1149, 53);
+            this.toolbarPanel.Style = QUANETIX.UI.UIStyle.Custom;
+            this.toolbarPanel.StyleCustomMode = true;
+            this.toolbarPanel.TabIndex = 0;
+            this.toolbarPanel.Text = null;
             // 
             // tableLayoutPanel1
             // 
@@ -168,7 +168,7 @@ namespace QUANETIX.BT.App
             this.uiPanel2.Size = new System.Drawing.Size(1149, 584);
             this.uiPanel2.Style = QUANETIX.UI.UIStyle.Custom;
             this.uiPanel2.TabIndex = 1;
-            this.uiPanel2.Text = "1111111111";
+            this.uiPanel2.Text = null;
             // 
             // pdfViewer1
             // 
@@ -198,20 +198,20 @@ namespace QUANETIX.BT.App
             this.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Zoom;
             this.ClientSize = new System.Drawing.Size(1149, 637);
             this.Controls.Add(this.uiPanel2);
-            this.Controls.Add(this.btnAddFile);
+            this.Controls.Add(this.toolbarPanel);
             this.Name = "PdfViewFrm";
             this.RectColor = System.Drawing.Color.Silver;
             this.RectSides = System.Windows.Forms.ToolStripStatusLabelBorderSides.Left;
             this.Style = QUANETIX.UI.UIStyle.Custom;
-            this.Text = "PdfViewFrm11111111";
-            this.btnAddFile.ResumeLayout(false);
+            this.Text = "PdfViewFrm";
+            this.toolbarPanel.ResumeLayout(false);
             this.tableLayoutPanel1.ResumeLayout(false);
             this.uiPanel2.ResumeLayout(false);
             this.ResumeLayout(false);
             this.PerformLayout();
         }
 
-        private QUANETIX.UI.UIPanel btnAddFile;
+        private QUANETIX.UI.UIPanel toolbarPanel;
         private QUANETIX.UI.UIPanel uiPanel2;
         private QUANETIX.UI.UIButton btnClearFile;
         private QUANETIX.UI.UIButton btnLoadFile;

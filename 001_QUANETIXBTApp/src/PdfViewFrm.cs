@@ -35,8 +35,8 @@ namespace QUANETIX.BT.App
             if (data != null)
             {
                 _data = data;
-                _filePath = _data.FilePath?.ToString();
-                _attachmentPath = _data.AttachmentPath?.ToString();
+                _filePath = _data.FilePath;
+                _attachmentPath = _data.AttachmentPath;
                 // a new page shows no node yet (else the node a page showed before is not shown)
                 _currentNodeText = string.Empty;
             }
@@ -74,7 +74,7 @@ namespace QUANETIX.BT.App
             uiPanel2.Visible = false;
             btnEditFile.Visible = false;
 
-            var item = $"{_currentNodeText}打开失败";
+            var tips = $"{_currentNodeText}打开失败";
             try
             {
                 isExistBill = false;
@@ -83,21 +83,20 @@ namespace QUANETIX.BT.App
 
                 btnExportFile.Visible = isExistBill;
 
-                var directorys = _data.FileDirectorys;
                 // Only the first Nodes of the matching directory is searched, which matches where
                 // SavePgbfAttachment writes.
-                var nodes = directorys.DirectoryList.Where(d => d.Text == _parentNodeText).FirstOrDefault()?.NodesList.FirstOrDefault()
+                var fileNode = _data.FileDirectorys.DirectoryList.Where(d => d.Text == _parentNodeText).FirstOrDefault()?.NodesList.FirstOrDefault()
                     ?.NodeList.Where(n => n.Text == _currentNodeText).FirstOrDefault();
-                if ((nodes?.Value).IsNull()) return;
+                if ((fileNode?.Value).IsNull()) return;
 
                 WaitHelper.Show("正在打开中，请稍候...");
 
                 // The stored value is a file name relative to _filePath.
-                _importedPdfPath = Path.Combine(_filePath, nodes?.Value);
-                if ((nodes?.Word).IsNotNull())
+                _importedPdfPath = Path.Combine(_filePath, fileNode.Value);
+                if (fileNode.Word.IsNotNull())
                 {
                     btnEditFile.Visible = true;
-                    _importedWordPath = Path.Combine(_filePath, nodes?.Word);
+                    _importedWordPath = Path.Combine(_filePath, fileNode.Word);
                 }
                 if (!File.Exists(_importedPdfPath))
                 {
@@ -109,7 +108,7 @@ namespace QUANETIX.BT.App
             }
             catch (Exception ex)
             {
-                LogManager.Instance.Error(new string[] { item, ex.ToString() });
+                LogManager.Instance.Error(new string[] { tips, ex.ToString() });
             }
             finally
             {
@@ -166,8 +165,7 @@ namespace QUANETIX.BT.App
                     // this method.
                     if (Const.ExtWordStr.Contains(ext))
                     {
-                        var newWord = id + ext;
-                        _importedWordPath = Path.Combine(_filePath, newWord);
+                        _importedWordPath = Path.Combine(_filePath, id + ext);
                         File.Copy(filename, _importedWordPath);
 
                         WaitHelper.Close();
@@ -331,7 +329,6 @@ namespace QUANETIX.BT.App
                 var f_n = f_ns.NodeList.Where(n => n.Text == _currentNodeText).FirstOrDefault();
                 if (f_n == null)
                 {
-                    var newNodes = new Nodes();
                     f_ns.NodeList.Add(new Node { Text = _currentNodeText, Value = pdfName, Word = wordName });
                 }
                 else
@@ -378,10 +375,9 @@ namespace QUANETIX.BT.App
                 };
                 if (save.ShowDialog() == DialogResult.OK)
                 {
-                    var targetPath = save.FileName;
                     // Overwriting is allowed because the dialog has already asked about an
                     // existing name.
-                    File.Copy(_importedPdfPath, targetPath, true);
+                    File.Copy(_importedPdfPath, save.FileName, true);
                     save.Dispose();
 
                     UIMessageDialog.ShowInfoDialog(this, "提取成功！", Style);
@@ -482,8 +478,7 @@ namespace QUANETIX.BT.App
             catch (Exception ex)
             {
                 LogManager.Instance.Error(new string[] { $"新建Word失败:{ex}" });
-                var frmTips = "新建Word失败，请在软件外新建后重新导入！";
-                UIMessageDialog.ShowErrorDialog(this, frmTips, UIStyle.Red);
+                UIMessageDialog.ShowErrorDialog(this, "新建Word失败，请在软件外新建后重新导入！", UIStyle.Red);
             }
         }
     }

@@ -30,13 +30,13 @@ namespace QUANETIX.BT.App
             GlobalHelper.ZbItems = zbType.SummaryItemList[0]?.SummaryItemList;
             // Dock=Top controls added later sit above earlier ones, so adding them in reverse
             // keeps the configured field order on screen.
-            foreach (var item2 in GlobalHelper.ZbItems.ToArray().Reverse())
+            foreach (var item in GlobalHelper.ZbItems.ToArray().Reverse())
             {
                 // Tender fields are always display-only. This overwrites the shared item objects
                 // held in GlobalHelper.
-                item2.IsReadOnly = "1";
-                item2.Required = "0";
-                zbPanel.Controls.Add(GetLabelInput(item2));
+                item.IsReadOnly = "1";
+                item.Required = "0";
+                zbPanel.Controls.Add(GetLabelInput(item));
             }
 
             //投标部分
@@ -54,10 +54,10 @@ namespace QUANETIX.BT.App
                     old.Dispose();
                 tbPanel.Controls.Clear();
                 //投标部分
-                foreach (var item2 in GlobalHelper.TbItems.ToArray().Reverse())
+                foreach (var item in GlobalHelper.TbItems.ToArray().Reverse())
                 {
-                    item2.IsReadOnly = "0";
-                    tbPanel.Controls.Add(GetLabelInput(item2));
+                    item.IsReadOnly = "0";
+                    tbPanel.Controls.Add(GetLabelInput(item));
                 }
             }
         }
@@ -83,14 +83,13 @@ namespace QUANETIX.BT.App
 
         private void TBBJEnter(object sender, EventArgs e)
         {
-            var msg = "投标报价不可手动填写，导入工程量投标报价后自动回显";
-            UIMessageTip.Show(msg);
+            UIMessageTip.Show("投标报价不可手动填写，导入工程量投标报价后自动回显");
         }
 
         private void txtVale_KeyPress(object sender, KeyPressEventArgs e)
         {
             //判断是不是数字和小数点  
-            if (Char.IsDigit(e.KeyChar) || e.KeyChar == (char)8 || e.KeyChar == '.')
+            if (Char.IsDigit(e.KeyChar) || e.KeyChar == (char)Keys.Back || e.KeyChar == '.')
             {
                 e.Handled = false;
             }
