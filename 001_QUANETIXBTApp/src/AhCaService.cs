@@ -180,7 +180,7 @@ namespace QUANETIX.BT.App
             ConcurrentBag<string> zip = new ConcurrentBag<string>();
             try
             {
-                var zbsl = GlobalHelper.GetZbValueByToken("ZB_PRJ_BDH");
+                var bdh = GlobalHelper.GetZbValueByToken("ZB_PRJ_BDH");
 
                 //获取本次加密AES KEY
                 string password = Common.AesEncryptHepler.GetIv(15, "abcdefghijklmnopqrstuvwxyz0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ");
@@ -226,7 +226,6 @@ namespace QUANETIX.BT.App
                 // reopens it only after its dialog succeeds.
                 WaitHelper.Close();
                 var encrytStr = string.Empty;
-                var encSignStr = string.Empty;//合肥CA 签名字符串
                 var signCert = string.Empty;
                 var jmfEncryptStr = string.Empty;
                 var serviceIdentifier = string.Empty;
@@ -329,12 +328,12 @@ namespace QUANETIX.BT.App
                         WaitHelper.Close();
                         throw new Exception("解密符校验失败！");
                     }
-                    Common.LogManager.Instance.Info(zbsl, "解密符", jmfEncryptStr);
+                    Common.LogManager.Instance.Info(bdh, "解密符", jmfEncryptStr);
                 }
 
                 #endregion
-                Common.LogManager.Instance.Warn("加密成功", Common.EnumUtil.GetDescription(GlobalHelper.AuthTpye, true), zbsl, certificateName, Common.OsHelper.GetInternetIp());
-                Common.LogManager.Instance.Info("加密成功", Common.EnumUtil.GetDescription(GlobalHelper.AuthTpye, true), zbsl, certificateName, encrytStr);
+                Common.LogManager.Instance.Warn("加密成功", Common.EnumUtil.GetDescription(GlobalHelper.AuthTpye, true), bdh, certificateName, Common.OsHelper.GetInternetIp());
+                Common.LogManager.Instance.Info("加密成功", Common.EnumUtil.GetDescription(GlobalHelper.AuthTpye, true), bdh, certificateName, encrytStr);
                 //投标文件根据size 分包
                 Stopwatch stopwatch = new Stopwatch();
 
@@ -372,9 +371,9 @@ namespace QUANETIX.BT.App
                                 //读取文件流到数组
                                 fileStream.Read(tmpByte, 0, (int)(fileStream.Length));
                                 //将数组内的二进制数据进行加密操作
-                                var dncrytbyt = Common.AesEncryptHepler.AESEncrypt(tmpByte, password + "0");
+                                var encryptedBytes = Common.AesEncryptHepler.AESEncrypt(tmpByte, password + "0");
                                 //保存加密后的文件
-                                fileStreamSave.Write(dncrytbyt, 0, dncrytbyt.Length);
+                                fileStreamSave.Write(encryptedBytes, 0, encryptedBytes.Length);
                                 zip.Add(dirFileNamePath);
                                 delFiles.Add(dirFileNamePath);
                                 fileStreamSave.Dispose();
@@ -419,7 +418,7 @@ namespace QUANETIX.BT.App
                 // is appended to files further down.
                 FileModel fileModel = new FileModel(tfile, encrytStr, signCert, files.Count, "", serviceIdentifier, uuid);
                 fileModel.authType = Common.EnumUtil.GetDescription(GlobalHelper.AuthTpye, true);
-                fileModel.BidSectionNo = zbsl;
+                fileModel.BidSectionNo = bdh;
                 fileModel.OrgCode = certificateO;
                 fileModel.OrgName = certificateName;
                 fileModel.ZbFileVersion = GlobalHelper.ZbFileVersion;
@@ -436,8 +435,7 @@ namespace QUANETIX.BT.App
                 // Every public property of fileModel is copied into signs by name. An existing
                 // token is overwritten, and a missing one is appended. A property added to
                 // FileModel therefore shows up in TbFile.xml automatically.
-                var fields = fileModel.GetType().GetProperties();
-                foreach (var p in fields)
+                foreach (var p in fileModel.GetType().GetProperties())
                 {
                     var field = signs.SignList.Find(s => s.Token == p.Name);
                     if (field == null)
@@ -450,8 +448,7 @@ namespace QUANETIX.BT.App
                     }
                 }
                 var TbFilePath = Path.Combine(path, "TbFile.xml");
-                var isSuccessed = Common.XmlHelper.SerializerFile(signs, TbFilePath);
-                if (!isSuccessed)
+                if (!Common.XmlHelper.SerializerFile(signs, TbFilePath))
                 {
                     Common.LogManager.Instance.Error("xml校验失败", TbFilePath, signs?.ToString());
                     throw new Exception("加密校验失败！");
@@ -464,7 +461,7 @@ namespace QUANETIX.BT.App
                 zip.Add(TbFilePath);
                 files.Add(TbFilePath);
                 //压缩文件夹 视频
-                if (zip == null || zip.ToList().Count < 3)
+                if (zip == null || zip.Count < 3)
                 {
                     Common.LogManager.Instance.Error("文件压缩失败：待压缩文件缺失");
                     throw new Exception("待压缩文件缺失，请重新生成！");
@@ -482,7 +479,7 @@ namespace QUANETIX.BT.App
             {
                 Common.LogManager.Instance.Error("加密异常:" + ex.ToString());
                 // Only the message is passed on. The full exception has just been logged.
-                throw new Exception(ex.Message.ToString());
+                throw new Exception(ex.Message);
             }
             finally
             {
@@ -502,7 +499,7 @@ namespace QUANETIX.BT.App
         {
             // A GUID-named folder keeps concurrent checks apart. It is deleted when the check
             // ends, passed or failed.
-            string _dncryptTempDirectory = Path.Combine(Common.PathHelper.AppTemporaryDir, "" + Guid.NewGuid().ToString() + "_DncryptTemp");
+            string _dncryptTempDirectory = Path.Combine(Common.PathHelper.AppTemporaryDir, Guid.NewGuid() + "_DncryptTemp");
             try
             {
                 FileHelper.CreateDir(_dncryptTempDirectory);
@@ -522,8 +519,7 @@ namespace QUANETIX.BT.App
                         {
                             throw new Exception("解密失败");
                         }
-                        string Pp = Path.GetFileNameWithoutExtension(item);
-                        string decryPath = _dncryptTempDirectory + "\\" + Pp + ".zip";
+                        string decryPath = _dncryptTempDirectory + "\\" + Path.GetFileNameWithoutExtension(item) + ".zip";
                         using (FileStream decryFileStream = new FileStream(decryPath, FileMode.Create,
                                        FileAccess.ReadWrite))
                         {
@@ -602,8 +598,7 @@ namespace QUANETIX.BT.App
                 Directory.CreateDirectory(unzipPath);
                 // Unpacking proves that the merged archive is complete and readable. Failure here
                 // means the encrypted bid could not be restored.
-                var sevSucc = Common.SevZipHelper.Un7Z(merge, unzipPath);
-                if (!sevSucc)
+                if (!Common.SevZipHelper.Un7Z(merge, unzipPath))
                 {
                     throw new Exception("解密解压异常");
                 }
@@ -668,12 +663,12 @@ namespace QUANETIX.BT.App
                 Common.LogManager.Instance.Error("GetDicFiles加密失败：待加密文件缺失！");
                 return null;
             }
-            string compelter = Path.Combine(path, $@"{fileName}.zip");
+            string zipPath = Path.Combine(path, $@"{fileName}.zip");
             // Everything in path is packed into <fileName>.zip. When packing fails, the empty list
             // is returned.
-            if (Common.SevZipHelper.Zip7zFiles(fileInfos.Select(m => m.FullName).ToList(), compelter))
+            if (Common.SevZipHelper.Zip7zFiles(fileInfos.Select(m => m.FullName).ToList(), zipPath))
             {
-                IFileCut fileCut = new FileSplit(compelter);
+                IFileCut fileCut = new FileSplit(zipPath);
                 // The threshold is 150 * 1024 * 1024 = 157,286,400 bytes. A 400 MB archive becomes
                 // 0.zip, 1.zip and 2.zip of 150, 150 and 100 MB, and the whole archive is deleted.
                 if (fileCut.FileSize > 150 * 1024 * 1024)
@@ -686,7 +681,7 @@ namespace QUANETIX.BT.App
                         FileHelper.BytesFile(fileCut.getPiece(i), outfile);
                         files.Add(outfile);
                     }
-                    FileHelper.DeleteFile(compelter);
+                    FileHelper.DeleteFile(zipPath);
                 }
                 else
                 {
@@ -695,7 +690,7 @@ namespace QUANETIX.BT.App
                     var outfile = Path.Combine(path, $@"0.zip");
                     File.Delete(outfile);
                     //文件移动
-                    Directory.Move(compelter, outfile);
+                    Directory.Move(zipPath, outfile);
                     files.Add(outfile);
                 }
             }

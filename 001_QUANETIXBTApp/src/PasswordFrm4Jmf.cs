@@ -116,7 +116,7 @@ namespace QUANETIX.BT.App
         /// </summary>
         private void CheckJmf(KeyPressEventArgs e)
         {
-            if (Char.IsLetterOrDigit(e.KeyChar) || (e.KeyChar == 8))  //KeyChar == 8 退格键
+            if (Char.IsLetterOrDigit(e.KeyChar) || (e.KeyChar == (char)Keys.Back))  //退格键
             {
                 e.Handled = false;
             }

@@ -145,13 +145,13 @@ namespace QUANETIX.BT.Common.mobileAuth.request.sasd
     /// <summary>Asks for the 数信签 task's state, and its login once approved.</summary>
     public class QueryTask : MobileRequest<response.sasd.QueryTaskResponse>
     {
-        private readonly string _obvavanUuid;
+        private readonly string _taskId;
 
-        public QueryTask(string obvavanUuid) : base("SasdUrl", "queryLoginTask")
+        public QueryTask(string taskId) : base("SasdUrl", "queryLoginTask")
         {
-            _obvavanUuid = obvavanUuid;
+            _taskId = taskId;
         }
 
-        protected override object Body => new { id = _obvavanUuid };
+        protected override object Body => new { id = _taskId };
     }
 }

@@ -55,8 +55,7 @@ namespace QUANETIX.BT.App.forms.cashare
                 CAShareUseScene = "00",//签章请求参数
                 keyParameter = keyParameter
             };
-            var JSON = JSONHelper.EntityToJSON(messageModel);//参数封装成json
-            return JSON;
+            return JSONHelper.EntityToJSON(messageModel);//参数封装成json
         }
 
 
@@ -105,8 +104,7 @@ namespace QUANETIX.BT.App.forms.cashare
                 CAShareUseScene = "01",
                 keyParameter = keyParameter,
             };
-            var JSON = JSONHelper.EntityToJSON(messageModel);
-            return JSON;
+            return JSONHelper.EntityToJSON(messageModel);
         }
     }
 

@@ -23,11 +23,10 @@ namespace QUANETIX.BT.App.forms.cashare
                 // running. With five or more it assumes the client is already up and does nothing.
                 if (Process.GetProcessesByName("CAShareSignatureClient").Length < 5)
                 {//进程少于5个说明没打开..
-                    var domains = "CAShareDetectInstallTool";
                     // The client is located through its registered URL protocol handler. If the
                     // key is missing, key is null and the catch turns that into the "not
                     // installed" error.
-                    using RegistryKey key = Registry.ClassesRoot.OpenSubKey(domains + "\\shell\\open\\command", false);
+                    using RegistryKey key = Registry.ClassesRoot.OpenSubKey("CAShareDetectInstallTool\\shell\\open\\command", false);
                     // Removes the quoted "%1" placeholder from the command line, leaving only the
                     // executable path.
                     var exepatch = key.GetValue("").ToString().Replace("\"%1\"", "").Trim();
