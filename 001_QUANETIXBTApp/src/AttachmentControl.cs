@@ -115,8 +115,7 @@ namespace QUANETIX.BT.App
 
                     if (saveFileDialog.ShowDialog() == DialogResult.OK)
                     {
-                        string saveFilePath = saveFileDialog.FileName;
-                        AttachmentHandle?.Invoke(this, null, AttachmentEventEnum.DOWNLOAD_TEMPLATE, saveFilePath);
+                        AttachmentHandle?.Invoke(this, null, AttachmentEventEnum.DOWNLOAD_TEMPLATE, saveFileDialog.FileName);
 
                         saveFileDialog.Dispose();
                     }
@@ -142,13 +141,13 @@ namespace QUANETIX.BT.App
 
                 //添加文件系统权限
 				string account = "Administrator";
-				string account1 = Environment.UserName;
+				string userName = Environment.UserName;
 				string right = "F";
 				// Right "F" is granted to both accounts on the chosen path before the file is
 				// checked or handed on: the administrator the program runs as and the user who
 				// chose it, not every user of the machine.
 				FileHelper.AddDirectorySecurity(strName, account, right);
-				FileHelper.AddDirectorySecurity(strName, account1, right);
+				FileHelper.AddDirectorySecurity(strName, userName, right);
 
                 // A missing file shows an error and raises no event.
                 if (!File.Exists(strName))
@@ -193,8 +192,7 @@ namespace QUANETIX.BT.App
 
             if (saveFileDialog.ShowDialog() == DialogResult.OK)
             {
-                string saveFilePath = saveFileDialog.FileName;
-                AttachmentHandle?.Invoke(this, e, AttachmentEventEnum.DOWNLOAD, saveFilePath);
+                AttachmentHandle?.Invoke(this, e, AttachmentEventEnum.DOWNLOAD, saveFileDialog.FileName);
 
                 saveFileDialog.Dispose();
             }

@@ -246,7 +246,7 @@ namespace QUANETIX.BT.App
             catch (Exception ex)
             {
                 WaitHelper.Close();
-                this.Invoke(new Action(() => UIMessageDialog.ShowInfoDialog(this, ex.Message.ToString(), this.Style)));
+                this.Invoke(new Action(() => UIMessageDialog.ShowInfoDialog(this, ex.Message, this.Style)));
             }
         }
 
@@ -311,7 +311,7 @@ namespace QUANETIX.BT.App
             catch (Exception ex)
             {
                 WaitHelper.Close();
-                this.Invoke(new Action(() => UIMessageDialog.ShowInfoDialog(this, ex.Message.ToString(), this.Style)));
+                this.Invoke(new Action(() => UIMessageDialog.ShowInfoDialog(this, ex.Message, this.Style)));
             }
 
         }
@@ -372,7 +372,7 @@ namespace QUANETIX.BT.App
             catch (Exception ex)
             {
                 WaitHelper.Close();
-                this.Invoke(new Action(() => UIMessageDialog.ShowInfoDialog(this, ex.Message.ToString(), this.Style)));
+                this.Invoke(new Action(() => UIMessageDialog.ShowInfoDialog(this, ex.Message, this.Style)));
             }
 
         }

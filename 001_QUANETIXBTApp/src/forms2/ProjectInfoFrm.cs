@@ -184,9 +184,9 @@ namespace QUANETIX.BT.App.forms2
 
         private void uiTextBox_KeyPress(object sender, KeyPressEventArgs e)
         {
-            // Only digits, backspace (char 8) and '.' get through. Pasted text does not raise
+            // Only digits, backspace and '.' get through. Pasted text does not raise
             // KeyPress, so the length limit in TextChangedEvent still applies to it.
-            if ((char.IsDigit(e.KeyChar) || e.KeyChar == (char)8) || e.KeyChar == '.')
+            if ((char.IsDigit(e.KeyChar) || e.KeyChar == (char)Keys.Back) || e.KeyChar == '.')
             {
                 e.Handled = false;
             }
@@ -243,7 +243,6 @@ namespace QUANETIX.BT.App.forms2
             try
             {
                 AttachmentControl control = (AttachmentControl)sender;
-                string key = control.uiTextBox.Name;
 
                 Attachment cbfjAttachment = _attachmentList?.Find(m => m.Token == "唱标附件");
 
@@ -355,7 +354,7 @@ namespace QUANETIX.BT.App.forms2
             }
             catch (Exception ex)
             {
-                UIMessageDialog.ShowInfoDialog(this, ex.Message.ToString(), Style);
+                UIMessageDialog.ShowInfoDialog(this, ex.Message, Style);
                 LogManager.Instance.Info($"{eventType}:{ex}");
             }
         }
