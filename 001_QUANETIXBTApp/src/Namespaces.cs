@@ -1,4 +1,4 @@
-// Named by a using in forms2/InfoFrm.cs; 001 uses no type from it.
+// Named by a using in forms2/InfoFrm.cs, which uses no type from it.
 namespace QUANETIX.BT.Licensing
 {
 }

@@ -3,8 +3,8 @@ using System;
 namespace QUANETIX.UI
 {
     /// <summary>
-    /// Colour theme of a form or control. Custom keeps the colours set on it, and every 001 form
-    /// and control is Custom; the message dialogs take the others by name.
+    /// Colour theme of a form or control. Custom keeps the colours set on it; the message dialogs
+    /// take the others by name.
     /// </summary>
     public enum UIStyle
     {

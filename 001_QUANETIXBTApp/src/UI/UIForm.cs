@@ -9,8 +9,8 @@ namespace QUANETIX.UI
     /// A borderless form that draws its own 35 px title bar (filled with RectColor: icon, Text in
     /// TitleForeColor, close / maximise / minimise boxes; dragging it moves the form) and, with
     /// ShowRect, a border in RectColor (else on RectSides). ShowDragStretch lets the bottom-right
-    /// corner resize it; ShowShadow asks for a drop shadow. ShowRadius is kept: every 001 form has
-    /// square corners, which is what a plain form draws.
+    /// corner resize it; ShowShadow asks for a drop shadow. ShowRadius draws nothing: the corners
+    /// are square, as a plain form draws them.
     /// </summary>
     public class UIForm : Form
     {

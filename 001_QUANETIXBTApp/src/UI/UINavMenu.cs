@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace QUANETIX.UI
 {
-    /// <summary>The menu entry of a node, handed to MenuItemClick; 001 reads nothing from it.</summary>
+    /// <summary>The menu entry of a node, handed to MenuItemClick.</summary>
     public class NavMenuItem
     {
     }

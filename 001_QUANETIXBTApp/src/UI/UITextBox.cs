@@ -6,7 +6,7 @@ namespace QUANETIX.UI
     /// <summary>
     /// A text box bordered in RectColor and filled with FillColor, showing Watermark while it is
     /// empty and unfocused. With EnterAsTab the Enter key moves the focus on. Maximum and Minimum
-    /// are kept for a numeric box; 001's boxes all take text, so nothing reads them.
+    /// are only stored; nothing reads them.
     /// </summary>
     public class UITextBox : TextBox
     {
