@@ -140,7 +140,7 @@ namespace BatchSignTool
                 {
 
 
-                    reader = new iTextSharp.text.pdf.PdfReader(file);
+                    reader = new PdfReader(file);
                     int totalPage = reader.NumberOfPages;
                     // Pages past the end are clamped to the last page. A value of 0 or below is
                     // not clamped here; that throws or fails inside the reader and ends in the
@@ -194,9 +194,7 @@ namespace BatchSignTool
 
                 XmlNode xNode = xDoc.SelectSingleNode("//Title");
 
-                string title = xNode == null ? "" : xNode.InnerText;
-
-                return title;
+                return xNode == null ? "" : xNode.InnerText;
             }
             catch
             {
@@ -235,12 +233,12 @@ namespace BatchSignTool
         public static List<EStamper.Token.OBVAVANStamp> ListStamp = new List<EStamper.Token.OBVAVANStamp>();
 
         /// <summary>
-        /// 高度的比例
+        /// 宽度的比例
         /// </summary>
         public static float percentX;
 
         /// <summary>
-        /// 宽度的比例
+        /// 高度的比例
         /// </summary>
         public static float percentY;
 
@@ -274,8 +272,7 @@ namespace BatchSignTool
                 }
                 else
                 {
-                    string path = Path.GetDirectoryName(FilePath);
-                    return path;
+                    return Path.GetDirectoryName(FilePath);
 
                 }
             }

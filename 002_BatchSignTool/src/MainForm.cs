@@ -119,8 +119,7 @@ namespace BatchSignTool
             userList.AddItems(names);
             foreach (UserSelectItem item in userList.Controls)
             {
-                UserSelectItem picked = item;
-                item.Controls[0].Click += (s, ev) => PickUser(picked);
+                item.Controls[0].Click += (s, ev) => PickUser(item);
             }
         }
 

@@ -60,9 +60,8 @@ namespace BatchSignTool
                 this.BorderStyle = BorderStyle.FixedSingle;
                 #endregion
             }
-            catch (Exception eee)
+            catch (Exception)
             {
-                string error_msg = eee.Message;
             }
         }
 
@@ -147,11 +146,11 @@ namespace BatchSignTool
                     // 0xa1 is WM_NCLBUTTONDOWN and 2 is HTCAPTION, so Windows treats the press as
                     // a title-bar grab and moves the control itself; releasing capture first lets
                     // that message start the drag.
-                    IntPtr v_intptr = PostMessage((sender as Control).Handle, 0xa1, (IntPtr)2, (IntPtr)(((e.Y) << 16) | e.X));
+                    PostMessage((sender as Control).Handle, 0xa1, (IntPtr)2, (IntPtr)((e.Y << 16) | e.X));
                 }
                 else if (e.Button == MouseButtons.Right)//右键菜单，删除选中印章
                 {
-                    DeleteSealBox();
+                    AttachDeleteMenu();
                 }
             }
             catch { }
@@ -159,7 +158,7 @@ namespace BatchSignTool
         /// <summary>
         /// 右键删除印章
         /// </summary>
-        private void DeleteSealBox()
+        private void AttachDeleteMenu()
         {
             try
             {
