@@ -29,16 +29,14 @@ namespace USBListener
         {
             JsonSerializerSettings jsonSerializerSettings = new JsonSerializerSettings();
             jsonSerializerSettings.NullValueHandling = NullValueHandling.Ignore;
-            string json = JsonConvert.SerializeObject(o, Formatting.Indented, jsonSerializerSettings);
-            return json;
+            return JsonConvert.SerializeObject(o, Formatting.Indented, jsonSerializerSettings);
         }
 
         public static string SerializeObject(object o, Formatting format)
         {
             JsonSerializerSettings jsonSerializerSettings = new JsonSerializerSettings();
             jsonSerializerSettings.NullValueHandling = NullValueHandling.Ignore;
-            string json = JsonConvert.SerializeObject(o, format, jsonSerializerSettings);
-            return json;
+            return JsonConvert.SerializeObject(o, format, jsonSerializerSettings);
         }
 
         /// <summary>
@@ -49,8 +47,7 @@ namespace USBListener
         /// <returns></returns>
         public static T DeserializeAnonymousType<T>(string json, T anonymousTypeObject)
         {
-            T aa = JsonConvert.DeserializeAnonymousType(json, anonymousTypeObject);
-            return aa;
+            return JsonConvert.DeserializeAnonymousType(json, anonymousTypeObject);
         }
 
         /// <summary>
@@ -108,15 +105,13 @@ namespace USBListener
         public static string GetErrorString(Exception ex)
         {
             var o = new { code = -101, message = ex.Message };
-            string returnInfo = SerializeObject(o);
-            return returnInfo;
+            return SerializeObject(o);
         }
 
         public static string GetSuccessString()
         {
             var o = new { code = 0, message = "success" };
-            string returnInfo = SerializeObject(o);
-            return returnInfo;
+            return SerializeObject(o);
         }
 
         /// <summary>
@@ -250,8 +245,7 @@ namespace USBListener
                 ReturnInfo info = new ReturnInfo();
                 info = DeserializeAnonymousType(returnInfo, info);
 
-                bool ret = (info.ErrorCode == "00000000");
-                return ret;
+                return info.ErrorCode == "00000000";
             }
             catch { return false; }
         }

@@ -33,16 +33,16 @@ namespace USBListener
         private string GetOpenFilePath(string fileType="")
         {
             //创建对话框  
-            OpenFileDialog sfd = new OpenFileDialog();
+            OpenFileDialog openDialog = new OpenFileDialog();
             //对话框标题  
-            sfd.Title = "打开文档";
+            openDialog.Title = "打开文档";
             string strFilter = "PDF 和 OFD 文档 (*.pdf;*.ofd)|*.pdf;*.ofd";
             if (fileType == "pdf") strFilter = "PDF 文档 (*.pdf)|*.pdf";
             else if (fileType == "ofd") strFilter = "OFD 文档 (*.ofd)|*.ofd";
-            sfd.Filter = strFilter;
-            if (sfd.ShowDialog(this) == DialogResult.OK)
+            openDialog.Filter = strFilter;
+            if (openDialog.ShowDialog(this) == DialogResult.OK)
             {
-                filePath = sfd.FileName;
+                filePath = openDialog.FileName;
             }
             return filePath;
         }

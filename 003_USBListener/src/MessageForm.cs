@@ -28,9 +28,9 @@ namespace USBListener
                 {
 
                     // WParam is an UInt32
-                    UInt32 temp = (UInt32)m.WParam.ToInt32();
+                    UInt32 eventType = (UInt32)m.WParam.ToInt32();
 
-                    switch (temp)
+                    switch (eventType)
                     {
                         case USBNotification.DBT_DEVICEARRIVAL:
                             break;

@@ -107,14 +107,14 @@ namespace USBListener
                             var nextMessage = Interlocked.Exchange(ref _nextMessage, null); //二维码显示期间读到的消息
                             var message = nextMessage != null ? nextMessage.Result : reader.ReadLine();
                             //多行读取
-                            StringBuilder responseMsg = new StringBuilder();
-                            responseMsg.Append(message);
+                            StringBuilder requestMsg = new StringBuilder();
+                            requestMsg.Append(message);
                             while (reader.Peek() > 0)
                             {
                                 message = reader.ReadLine();
-                                responseMsg.Append(message);
+                                requestMsg.Append(message);
                             }
-                            message = responseMsg.ToString();
+                            message = requestMsg.ToString();
 
 
                             if (string.IsNullOrEmpty(message))
@@ -132,15 +132,13 @@ namespace USBListener
                         catch (IOException ioEx)
                         {
                             continueConnection = false;
-                            var d = new { code = -1, message = ioEx.Message };
-                            string info = HttpUtil.SerializeObject(d);
+                            string info = HttpUtil.SerializeObject(new { code = -1, message = ioEx.Message });
                             writer.WriteLine(info);
                             WriteDataToFile(info);
                         }
                         catch (Exception ex)
                         {
-                            var d = new { code = -1, message = ex.Message };
-                            string info = HttpUtil.SerializeObject(d);
+                            string info = HttpUtil.SerializeObject(new { code = -1, message = ex.Message });
                             writer.WriteLine(info);
                             writer.Flush();
                             WriteDataToFile(info);
@@ -178,10 +176,9 @@ namespace USBListener
                 var p = new { cmdtype = 0, msg = "success", Hash = "", Cert = "" };
                 p = HttpUtil.DeserializeAnonymousType(msg, p);
                 //返回的是base64编码的签名结果
-                string signValueHex = YSTSigner.GetSignValue(p.Hash, p.Cert);
-                var d = new { code = 0, message = "success", SignedValue = signValueHex };
-                returnInfo = HttpUtil.SerializeObject(d);
-                return returnInfo;
+                string signValueBase64 = YSTSigner.GetSignValue(p.Hash, p.Cert);
+                var d = new { code = 0, message = "success", SignedValue = signValueBase64 };
+                return HttpUtil.SerializeObject(d);
             }
             if (message.StartsWith("QRCode="))
             {

@@ -33,7 +33,6 @@ namespace USBListener
         {
             try
             {
-                IntPtr DevNotifyHandle = IntPtr.Zero;
                 Guid guid = new Guid(GUID_DEVINTERFACE_USB_DEVICE);
 
                 DEV_BROADCAST_DEVICEINTERFACE DevBroadcastDeviceInterface = new DEV_BROADCAST_DEVICEINTERFACE();
@@ -43,13 +42,10 @@ namespace USBListener
                 DevBroadcastDeviceInterface.dbcc_classguid = guid;
                 DevBroadcastDeviceInterface.dbcc_devicetype = (int)DBT_DEVTYP_DEVICEINTERFACE;
 
-                DevNotifyHandle = RegisterDeviceNotification(hHandle, DevBroadcastDeviceInterface, DEVICE_NOTIFY_WINDOW_HANDLE);
-
-                return DevNotifyHandle;
+                return RegisterDeviceNotification(hHandle, DevBroadcastDeviceInterface, DEVICE_NOTIFY_WINDOW_HANDLE);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string s = ex.Message;
                 return IntPtr.Zero;
             }
         }

@@ -72,8 +72,7 @@ namespace USBListener
                 }
 
                 var o = new { code = 0, message = "success", Cert = certBase64, personSeal = personSealList, unitSeal = unitSealList };
-                string returnInfo = HttpUtil.SerializeObject(o);
-                return returnInfo;
+                return HttpUtil.SerializeObject(o);
             }
             catch (Exception ex)
             {
@@ -86,9 +85,8 @@ namespace USBListener
         {
             try
             {
-                var res = InitYSTService();
-                var result = GetYSTSeal();
-                return result;
+                InitYSTService();
+                return GetYSTSeal();
             }
             catch (Exception ex)
             {
@@ -113,12 +111,12 @@ namespace USBListener
                 {
                     InitYSTService();
                 }
-                string signValueHex = ca.GetSignValue(cert, hash);
-                if (string.IsNullOrEmpty(signValueHex))
+                string signValueBase64 = ca.GetSignValue(cert, hash);
+                if (string.IsNullOrEmpty(signValueBase64))
                 {
                     throw new Exception("请在手机端粤商通APP中保持连接状态，或者退出签章重新登录");
                 }
-                return signValueHex;
+                return signValueBase64;
             }
             catch (Exception ex)
             {
