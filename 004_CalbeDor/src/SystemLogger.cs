@@ -228,8 +228,7 @@ public static class SystemLogger
     }
     public static void SetDefalutLogFile()
     { 
-        string logfile = @"Logs/SDKLog.txt";
-        SystemLogger.SetLogFilePath(logfile);
+        SystemLogger.SetLogFilePath(@"Logs/SDKLog.txt");
     }
     /// <summary>
     /// 写日志并截断异常栈
@@ -243,8 +242,7 @@ public static class SystemLogger
         // ex must not be null here, since its Message is read unguarded.
         builder.Append("; 捕获异常信息：" + ex.Message);
         builder.Append("\r\n" + ex.StackTrace);
-        String msg = builder.ToString();
-        SystemLogger.Log(msg);
+        SystemLogger.Log(builder.ToString());
     }
 
     /// <summary>
@@ -259,8 +257,7 @@ public static class SystemLogger
         // lex.Error must be non-null; its Issue text stands in for the exception message.
         builder.Append("; 捕获异常信息：" + lex.Error.Issue);
         builder.Append("\r\n" + lex.StackTrace);
-        String msg = builder.ToString();
-        SystemLogger.Log(msg);
+        SystemLogger.Log(builder.ToString());
     }
     /// <summary>
     /// 写日志并截断异常栈，准确的说出在哪个文件哪一行，仅仅限于TraceAPI使用。
@@ -276,8 +273,7 @@ public static class SystemLogger
         // null and 0.
         builder.Append("\r\n" + sf.GetFileName());
         builder.Append("; 所在行数：" + sf.GetFileLineNumber());
-        String msg = builder.ToString();
-        SystemLogger.Log(msg);
+        SystemLogger.Log(builder.ToString());
     }
     #region 临时记录信息到指定文件
     /// <summary>
@@ -331,7 +327,7 @@ public static class SystemLogger
     /// <returns></returns>
     public static string ReadIniFile(string iniFile, string name)
     {
-        string sheildContent = "";
+        string result = "";
         if (!File.Exists(iniFile))
         {
             // A missing file and a missing key both come back as "", so callers cannot tell them
@@ -353,7 +349,7 @@ public static class SystemLogger
                     string value = line.Substring(pos + 1, line.Length - pos- 1);
                     if (key == name)
                     {
-                        sheildContent = value;
+                        result = value;
                         // The first matching line wins; later duplicates are ignored.
                         break;
                     }
@@ -364,10 +360,10 @@ public static class SystemLogger
         catch (Exception e)
         {
             string emsg = e.Message;
-            sheildContent = "";
+            result = "";
             re.Close();
         }
-        return sheildContent;
+        return result;
     }
 
     public static Dictionary<string, string> ReadIniFile(string iniFile)
@@ -438,8 +434,7 @@ public static class SystemLogger
                 ni.Append("\r\n");
             }
 
-            String line = ni.ToString();
-            noticeFile.Write(line);
+            noticeFile.Write(ni.ToString());
 
             return true;
         }
@@ -473,14 +468,13 @@ public static class SystemLogger
         }
         // A missing key is simply appended; an existing one, even with an empty value, is rewritten
         // below.
-        string localShieldContent = ReadIniFile(iniFile, key);
-        if (string.IsNullOrEmpty(localShieldContent) && !Array.Exists(File.ReadAllLines(iniFile, Encoding.Default), l => l.StartsWith(key + "=")))
+        string oldValue = ReadIniFile(iniFile, key);
+        if (string.IsNullOrEmpty(oldValue) && !Array.Exists(File.ReadAllLines(iniFile, Encoding.Default), l => l.StartsWith(key + "=")))
         {
             StreamWriter writer = new StreamWriter(iniFile, true, Encoding.Default);
             try
             {
-                string newLine = key + "=" + val;
-                writer.WriteLine(newLine);
+                writer.WriteLine(key + "=" + val);
                 writer.Flush();
                 writer.Close();
             }
@@ -528,8 +522,7 @@ public static class SystemLogger
                 
                 StreamWriter writer = new StreamWriter(iniFile, false, Encoding.Default);
                 sb.Append(key + "=" + val);
-                string toWrite = sb.ToString();
-                writer.WriteLine(toWrite);
+                writer.WriteLine(sb.ToString());
 
                 writer.Flush();
                 writer.Close();
@@ -547,13 +540,12 @@ public static class SystemLogger
             string pathXml = @"config/ToolConfig.xml";
             // The bytes are read into memory first so the file is not held open while the XML is
             // parsed.
-            MemoryStream ms1 = new MemoryStream(File.ReadAllBytes(pathXml));
+            MemoryStream ms = new MemoryStream(File.ReadAllBytes(pathXml));
             XmlDocument xml = new XmlDocument();
-            xml.Load(ms1);
+            xml.Load(ms);
             XmlNode node = xml.SelectSingleNode("/ConfigData/TELTEVAN/Title");
             // A missing node gives "", and so does any read or parse failure via the catch.
-            string title = node == null ? "" : node.InnerText;
-            return title;
+            return node == null ? "" : node.InnerText;
         }
         catch
         {

@@ -77,8 +77,7 @@ namespace CalbeDor
 					try
 					{
 						string part = sealParts[i];
-						bool isBase64 = IsBase64String(part);
-						if (isBase64)
+						if (IsBase64String(part))
 						{
 							byte[] sealBytes = Convert.FromBase64String(part);
 							if (!Decode_GMSeal(sealBytes) && !Decode_GBSeal(sealBytes))
@@ -101,12 +100,11 @@ namespace CalbeDor
 						byte[] imageBytes = Convert.FromBase64String(imageBase64);
 						System.Drawing.Image img = ImageUtil.byteArrayToImage(imageBytes);
 						float dpi = 96f;
-						float widthMm = (float)((double)(img.Width * 25.4) / (double)dpi);
-						float heightMm = (float)((double)(img.Height * 25.4) / (double)dpi);
+						float widthMm = (float)(img.Width * 25.4 / dpi);
+						float heightMm = (float)(img.Height * 25.4 / dpi);
 						float width = 0f;
 						float height = 0f;
-						bool hasSize = GetSealSize(sizeData, ref width, ref height);
-						if (hasSize)
+						if (GetSealSize(sizeData, ref width, ref height))
 						{
 							widthMm = width;
 							heightMm = height;
@@ -401,15 +399,14 @@ namespace CalbeDor
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void ReadStamp_test(byte[] _data)
+		public void ReadStamp_test(byte[] imageBytes)
 		{
 			try
 			{
-				byte[] imageBytes = _data;
 				System.Drawing.Image img = ImageUtil.byteArrayToImage(imageBytes);
 				float horizontalResolution = img.HorizontalResolution;
-				float widthMm = (float)((double)(img.Width * 25.4) / (double)horizontalResolution);
-				float heightMm = (float)((double)(img.Height * 25.4) / (double)horizontalResolution);
+				float widthMm = (float)(img.Width * 25.4 / horizontalResolution);
+				float heightMm = (float)(img.Height * 25.4 / horizontalResolution);
 				string keyId = "RTXsign";
 				string companyId = Guid.NewGuid().ToString();
 				string name = "mstsc.exe";
@@ -439,8 +436,7 @@ namespace CalbeDor
 				AlgorithmIdentifier sigAlgID = new AlgorithmIdentifier(algorithmOid);
 				DerBitString sigBits = (DerBitString)certSequence[2];
 				X509CertificateStructure certificateStructure = new X509CertificateStructure(tbsCertificate, sigAlgID, sigBits);
-				X509Certificate result = new X509Certificate(certificateStructure);
-				return result;
+				return new X509Certificate(certificateStructure);
 			}
 			catch
 			{

@@ -79,8 +79,7 @@ namespace CalbeDor
                     // file with that exact name.
                     if (fileName != DataDefine.AllStamp && ListFileName[i] != fileName)
                         continue;
-                    String CurBase64 = ListSealData[i];
-                    byte[] data = Convert.FromBase64String(CurBase64);
+                    byte[] data = Convert.FromBase64String(ListSealData[i]);
                     OBVAVANStamp stamp = decoder.ReadAsn1Seal(data);
                     if (stamp != null)
                     {
@@ -248,8 +247,7 @@ namespace CalbeDor
         {
             try
             {
-                List<string> fileList = SafUtil.GetUkeyFileName(container);
-                return fileList;
+                return SafUtil.GetUkeyFileName(container);
             }
             catch (Exception ex)
             {
@@ -273,8 +271,7 @@ namespace CalbeDor
                 if (String.IsNullOrEmpty(writeBase64))
                     return null;
 
-                byte[] data = Convert.FromBase64String(writeBase64);
-                return data;
+                return Convert.FromBase64String(writeBase64);
             }
             catch (Exception ex)
             {
@@ -369,16 +366,14 @@ namespace CalbeDor
                 if (serviceToken.Equals(""))
                 {
                     SystemLogger.Log("serviceToken == empty" + trustId);
-                    var ex = new LocalException(6004,"serviceToken==empty");
-                    throw ex;
+                    throw new LocalException(6004,"serviceToken==empty");
                 }
 
                 string[] seals = getSealFromService(tsaService, cert, serviceToken, trustId, false);
-                int sealLen = seals.Length;
 
                 //解析印章；
-                OBVAVANStampDecoder _Decoder = new OBVAVANStampDecoder();
-                for (int i = 0; i < sealLen; i++)
+                OBVAVANStampDecoder decoder = new OBVAVANStampDecoder();
+                for (int i = 0; i < seals.Length; i++)
                 {
                     // Cloud seals load all or nothing. If any one seal fails to decode, the list
                     // is emptied and -1007 is thrown.
@@ -388,7 +383,7 @@ namespace CalbeDor
                         if (data == null)
                             break;
 
-                        OBVAVANStamp newStamp = _Decoder.ReadAsn1Seal(data);
+                        OBVAVANStamp newStamp = decoder.ReadAsn1Seal(data);
                         if (newStamp != null)
                         {
                             newStamp.Source = DataDefine.CloudStamp;
@@ -399,10 +394,10 @@ namespace CalbeDor
                             throw new LocalException(1001, "newStamp == null");
                         }
                     }
-                    catch (Exception e4)
+                    catch (Exception e)
                     {
                         _CloudStampList.Clear();
-                        SystemLogger.Log("ex",e4);
+                        SystemLogger.Log("ex",e);
                         throw new LocalException(-1007, "newStamp == null");
                     }
                 }
@@ -477,9 +472,9 @@ namespace CalbeDor
         {
             string ret = string.Empty;
             string value = string.Empty;
-            string licenseId = "TSA";
+            string serviceType = "TSA";
             string requestXml = "<tsa_service><servicetype>[servicetype]</servicetype><trustid>[trustid]</trustid></tsa_service>";
-            requestXml = requestXml.Replace("[servicetype]", licenseId);
+            requestXml = requestXml.Replace("[servicetype]", serviceType);
             requestXml = requestXml.Replace("[trustid]", trustId);
             try
             {
@@ -491,15 +486,14 @@ namespace CalbeDor
 
                 // A response missing the "result" or "token" entry throws KeyNotFoundException,
                 // which is reported as 6003.
-                value = entryDic["result"].ToString();
+                value = entryDic["result"];
                 // An empty result gives back an empty token instead of throwing, and GetCloudStamp
                 // turns that into 6004.
                 if ("" == value)
                 {
                     return ret;
                 }
-                String tokenValue = entryDic["token"].ToString();
-                ret = tokenValue;
+                ret = entryDic["token"];
             }
             catch (LocalException le)
             {
@@ -537,36 +531,34 @@ namespace CalbeDor
             try
             {
 
-                string xmlTyped = "<xml_typed>false</xml_typed>";
-                RSASigner RSAsigner = new RSASigner();
+                string signature = "<xml_typed>false</xml_typed>";
+                RSASigner signer = new RSASigner();
                 // The placeholder text above is overwritten with the signature of requestXml,
                 // which is sent as the third argument.
-                xmlTyped = RSAsigner.SignData(requestXml);
+                signature = signer.SignData(requestXml);
                 DateTime dtSOBefor = System.DateTime.Now;
-                string resultSealXml = _service.sealOperator(userName, requestXml, xmlTyped);
+                string resultSealXml = _service.sealOperator(userName, requestXml, signature);
                 DateTime dtSOAfter = System.DateTime.Now;
 
                 resultSealXml = sealResultFormat(resultSealXml);
                 Map map = ObjectXMLSerializer<Map>.LoadString(resultSealXml);
                 Dictionary<string, string> entryDic = map.Entry;
-                ret = entryDic["result"].ToString();
+                ret = entryDic["result"];
                 // Only a result of "1" counts as success. Anything else throws with the service's
                 // "error" entry as the message.
                 if (ret != "1")
                 {
-                    String err = entryDic["error"].ToString();
-                    SystemLogger.Log("GetSealFromService return:" + ret.ToString());
+                    String err = entryDic["error"];
+                    SystemLogger.Log("GetSealFromService return:" + ret);
                     throw new LocalException(1000, err);
                 }
                 else
                 {
-                    string sealValue = entryDic["seal_data"].ToString();
+                    string sealValue = entryDic["seal_data"];
                     // The split happens on every single '%' and empty pieces are dropped, so a
                     // "%%" separator yields the separate Base64 seals. For example "A%%B" gives
                     // {"A","B"}.
-                    string[] result = sealValue.Split(new char[] { '%', '%' }, StringSplitOptions.RemoveEmptyEntries);
-
-                    return result;
+                    return sealValue.Split(new char[] { '%', '%' }, StringSplitOptions.RemoveEmptyEntries);
                 }
             }
             catch (LocalException le)

@@ -156,10 +156,8 @@ namespace CalbeDor
         /// <returns></returns>
         public static UInt32 DisableNotifications(IntPtr hHandle)
         {
-            uint ret;
             // Takes the handle returned by EnableNotifications, not the window handle.
-            ret = UnregisterDeviceNotification(hHandle);
-            return ret;
+            return UnregisterDeviceNotification(hHandle);
         }
     }
 }

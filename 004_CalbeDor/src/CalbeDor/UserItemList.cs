@@ -80,8 +80,7 @@ namespace CalbeDor
 
             foreach (String userName in listName)
             {
-                UserSelectItem uItem = new UserSelectItem(userName);
-                AddItem(uItem);
+                AddItem(new UserSelectItem(userName));
             }
             LayoutItems();
         }
@@ -108,8 +107,7 @@ namespace CalbeDor
             int pos = 0;
             foreach (UserSelectItem item in ListItem)
             {
-                String itemname = item.GetItemName();
-                if (itemname == name)
+                if (item.GetItemName() == name)
                 {
                     this.Controls.Remove(item);
                     break;

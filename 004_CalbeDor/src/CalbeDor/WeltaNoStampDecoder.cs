@@ -59,16 +59,13 @@ namespace CalbeDor
                 string text = "\\";
                 // Converts pixels to whole millimetres at 96 DPI, truncating: a 200 px wide image
                 // gives 200 * 25.4 / 96 = 52.9, stored as 52.
-                int width = (int)((double)image.Width * 25.4 / 96.0);
-                int height = (int)((double)image.Height * 25.4 / 96.0);
-                OBVAVANStamp stamp = new OBVAVANStamp(hex, DateTime.MaxValue, DateTime.MaxValue, image, picData, (float)width, (float)height, text, "0", "WeltaNo", null);
-                return stamp;
+                int width = (int)(image.Width * 25.4 / 96.0);
+                int height = (int)(image.Height * 25.4 / 96.0);
+                return new OBVAVANStamp(hex, DateTime.MaxValue, DateTime.MaxValue, image, picData, width, height, text, "0", "WeltaNo", null);
             }
             catch (Exception ex)
             {
-                string message = "读取印章错误:";
-                Exception error = ex;
-                SystemLogger.Log(message, error);
+                SystemLogger.Log("读取印章错误:", ex);
             }
             // Any failure while hashing or loading the image is logged and reported as null
             // instead of thrown.
@@ -79,36 +76,35 @@ namespace CalbeDor
         private void Decode(byte[] data)
         {
             Asn1InputStream asn1InputStream = new Asn1InputStream(new MemoryStream(data));
-            Asn1Object obj = asn1InputStream.ReadObject();
-            Asn1Sequence asn1Sequence = obj as Asn1Sequence;
+            Asn1Sequence root = asn1InputStream.ReadObject() as Asn1Sequence;
             // Expects the outer structure to be a SEQUENCE whose first element is itself a
             // SEQUENCE; any other shape ends in a null or cast exception, which Decode does not
             // catch.
-            Asn1Sequence asn1Sequence2 = (Asn1Sequence)asn1Sequence[0];
+            Asn1Sequence sealInfo = (Asn1Sequence)root[0];
             
-            DerIA5String derIA5String = (DerIA5String)asn1Sequence2[1];
-            string stampVersion = derIA5String.GetString();
-            Asn1Sequence asn1Sequence3 = (Asn1Sequence)asn1Sequence2[2];
+            DerIA5String sealIdString = (DerIA5String)sealInfo[1];
+            string sealId = sealIdString.GetString();
+            Asn1Sequence property = (Asn1Sequence)sealInfo[2];
             
-            DerUtf8String derUtf8String = (DerUtf8String)asn1Sequence3[1];
+            DerUtf8String derUtf8String = (DerUtf8String)property[1];
             string personName = derUtf8String.GetString();
-            Asn1Sequence v4Data = (Asn1Sequence)asn1Sequence2[3];
+            Asn1Sequence picture = (Asn1Sequence)sealInfo[3];
             
-            DerIA5String derIA5String2 = (DerIA5String)v4Data[0];
+            DerIA5String pictureTypeString = (DerIA5String)picture[0];
             // Lower-cased so that later comparisons of the content type do not depend on case.
-            string strStampContentType = derIA5String2.GetString().ToLower();
+            string strStampContentType = pictureTypeString.GetString().ToLower();
             
             // Field order in this inner sequence is fixed: content type, picture octets, width,
             // height. Width and height are taken as already in millimetres, unlike ReadPicture,
             // which derives them from pixels.
-            Asn1OctetString asn1OctetString = (Asn1OctetString)v4Data[1];
-            byte[] rawPictureData = asn1OctetString.GetOctets();
+            Asn1OctetString pictureOctets = (Asn1OctetString)picture[1];
+            byte[] rawPictureData = pictureOctets.GetOctets();
             Image stampPicture = ImageUtil.byteArrayToImage(rawPictureData);
-            DerInteger derInteger = (DerInteger)v4Data[2];
-            DerInteger derInteger2 = (DerInteger)v4Data[3];
-            int stampWidth = derInteger.Value.IntValue;
-            int stampHeight = derInteger2.Value.IntValue;
-            OBVAVANStamp stampInfo = new OBVAVANStamp(stampVersion, DateTime.MaxValue, DateTime.MaxValue, stampPicture, rawPictureData, (float)stampWidth, (float)stampHeight, personName, strStampContentType, "WeltaNo", data);
+            DerInteger widthInteger = (DerInteger)picture[2];
+            DerInteger heightInteger = (DerInteger)picture[3];
+            int stampWidth = widthInteger.Value.IntValue;
+            int stampHeight = heightInteger.Value.IntValue;
+            OBVAVANStamp stampInfo = new OBVAVANStamp(sealId, DateTime.MaxValue, DateTime.MaxValue, stampPicture, rawPictureData, stampWidth, stampHeight, personName, strStampContentType, "WeltaNo", data);
             stampInfo.Source = "ss";
             // Each decoded seal is appended; repeated reads add duplicates until ClearStampList is
             // called.
