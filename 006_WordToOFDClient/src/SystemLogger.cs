@@ -21,8 +21,7 @@ public static class SystemLogger
         sb.Append(ex.Message);
         sb.Append("\r\n");
         sb.Append(ex.StackTrace);
-        string msg = sb.ToString();
-        Log(msg);
+        Log(sb.ToString());
     }
 
     /// <summary>
@@ -126,8 +125,7 @@ public static class SystemLogger
         try
         {
             string iniFile = @"C:\Program Files (x86)\TrustReader\TrustStamp.ini";
-            string subStr = ReadIniFile(iniFile, "title");
-            return subStr;
+            return ReadIniFile(iniFile, "title");
         }
         catch
         {

@@ -23,8 +23,7 @@ namespace WordToOFDClient
         {
             var jsetting = new JsonSerializerSettings();
             jsetting.NullValueHandling = NullValueHandling.Ignore;
-            string sContent = JsonConvert.SerializeObject(o, Formatting.Indented, jsetting);
-            return sContent;
+            return JsonConvert.SerializeObject(o, Formatting.Indented, jsetting);
         }
 
         public static JObject GetJObjectFromJson(string args)
@@ -32,9 +31,7 @@ namespace WordToOFDClient
             // The "jsondata:" prefix is nine characters long, hence Substring(9). The cast throws
             // if the payload is a JSON array or scalar rather than an object.
             if (args.StartsWith("jsondata:")) { args = args.Substring(9); }
-            string sJson = args;
-            JObject json = (JObject)JsonConvert.DeserializeObject(sJson);
-            return json;
+            return (JObject)JsonConvert.DeserializeObject(args);
         }
 
         #endregion json
@@ -79,11 +76,10 @@ namespace WordToOFDClient
         /// </summary>
         public static string ReplaceExtName(string fileName, string newExt)
         {
-            string fileSave = Path.ChangeExtension(fileName, newExt);
-            return fileSave;
+            return Path.ChangeExtension(fileName, newExt);
         }
 
-        public static string SaveFile(string sourceFile, string destFile, bool Convert = false)
+        public static string SaveFile(string sourceFile, string destFile, bool overwrite = false)
         {
             // Moving a file onto itself would fail, so the path is returned unchanged. The
             // comparison is an exact string match, so differing case or separators still go on to
@@ -93,7 +89,7 @@ namespace WordToOFDClient
             {
                 if (File.Exists(destFile))
                 {
-                    if (Convert)
+                    if (overwrite)
                     {
                         File.Delete(destFile);
                     }
@@ -139,24 +135,19 @@ namespace WordToOFDClient
 
         public static string StringToBase64String(string str)
         {
-            var getBytes = Encoding.UTF8.GetBytes(str);
-            string base64Chars = Convert.ToBase64String(getBytes);
-            return base64Chars;
+            return Convert.ToBase64String(Encoding.UTF8.GetBytes(str));
         }
 
         public static string Base64StringToString(string b64String)
         {
-            var getBytes = Convert.FromBase64String(b64String);
-            string result = Encoding.UTF8.GetString(getBytes);
-            return result;
+            return Encoding.UTF8.GetString(Convert.FromBase64String(b64String));
         }
 
         public static long GetFileSize(string filePath)
         {
             FileInfo dataFile = new FileInfo(filePath);
             // Integer division truncates to whole KB, so a 1023-byte file reports 0.
-            var length = dataFile.Length / 1024;
-            return length;
+            return dataFile.Length / 1024;
         }
 
         /// <summary>
@@ -249,12 +240,12 @@ namespace WordToOFDClient
             try
             {
                 toFileType = toFileType.ToLower();
-                var oo = new { filePath = wordFilePath, toFileType = toFileType };
-                string sContent = JsonObject(oo);
+                var request = new { filePath = wordFilePath, toFileType = toFileType };
+                string sContent = JsonObject(request);
                 string api = url + "ConvertWord";
                 // The whole JSON request is sent Base64-encoded as UTF-8.
-                string data1 = StringToBase64String(sContent);
-                string result = USBListener.HttpUtil.GetHttp(api, data1, "text/html;charset=UTF-8");
+                string base64Content = StringToBase64String(sContent);
+                string result = USBListener.HttpUtil.GetHttp(api, base64Content, "text/html;charset=UTF-8");
                 if (string.IsNullOrEmpty(result)) throw new LocalException(-5001, "无法从签章服务获取数据");
                 JObject obj = ConvertUtil.GetJObjectFromJson(result);
                 // A missing filePath becomes an empty string, which decodes to an empty result.
