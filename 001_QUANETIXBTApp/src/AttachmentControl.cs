@@ -116,13 +116,8 @@ namespace QUANETIX.BT.App
                     if (saveFileDialog.ShowDialog() == DialogResult.OK)
                     {
                         AttachmentHandle?.Invoke(this, null, AttachmentEventEnum.DOWNLOAD_TEMPLATE, saveFileDialog.FileName);
-
-                        saveFileDialog.Dispose();
                     }
-                    else
-                    {
-                        saveFileDialog.Dispose();
-                    }
+                    saveFileDialog.Dispose();
 
                     break;
             }
@@ -193,13 +188,8 @@ namespace QUANETIX.BT.App
             if (saveFileDialog.ShowDialog() == DialogResult.OK)
             {
                 AttachmentHandle?.Invoke(this, e, AttachmentEventEnum.DOWNLOAD, saveFileDialog.FileName);
-
-                saveFileDialog.Dispose();
             }
-            else
-            {
-                saveFileDialog.Dispose();
-            }
+            saveFileDialog.Dispose();
         }
 
         private void uiButton3_Click(object sender, EventArgs e)
